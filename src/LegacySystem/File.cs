@@ -1,0 +1,10 @@
+using UnityEngine;
+using System.IO;
+
+namespace LegacySystem {
+	namespace IO {
+		public class File {
+			public File() {}
+		}
+	}
+}

@@ -1,0 +1,28 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class PlayerJoinTeamButon : MonoBehaviour
+{
+    [SerializeField] private MultiplayerController multiPlayer;
+    [SerializeField] private CustomTeam custemTeam;
+
+
+    public int idTeam;
+
+    [SerializeField] private Text teamName;
+
+    public void click()
+    {
+        custemTeam.CloseList();
+        multiPlayer.TeamRequest(idTeam);
+    }
+
+    public void SetButton(int id, string teamName, MultiplayerController mp, CustomTeam ct)
+    {
+        idTeam = id;
+        this.teamName.text = teamName;
+        multiPlayer = mp;
+        custemTeam = ct;
+    }
+
+}

@@ -1,0 +1,5 @@
+public class Statistic
+{
+    public string name;
+    public float value;
+}
