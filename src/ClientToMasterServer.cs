@@ -200,6 +200,7 @@ public class ClientToMasterServer : MonoBehaviour
         {
             // The response text is used as-is as the key for the database lookup.
             playerIp = www.text;
+            ProfilesManager.ip = playerIp;
 
             BuildMasterServerIp();
 

@@ -69,7 +69,7 @@ public class CustomTeam : MonoBehaviour {
     {
         // The free-for-all panel appears only in DEATHMATCH and MINI_FFA rooms. This is set in
         // Awake, before Start hides the other panels.
-        teamFFA.SetActive(GameManager.GM.CurrentRoom.type == MasterServerCommand.RoomType.DEATHMATCH || GameManager.GM.CurrentRoom.type == MasterServerCommand.RoomType.MINI_FFA );
+        teamFFA.SetActive(GameManager.GM.CurrentRoom.type == MasterServerCommand.RoomType.FFA || GameManager.GM.CurrentRoom.type == MasterServerCommand.RoomType.MINI_FFA );
 
         canvasPlayerList.SetActive(false);
         canvasTamList.SetActive(false);

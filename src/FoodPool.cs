@@ -118,8 +118,8 @@ public class FoodPool : MonoBehaviour {
 	}
 
 	private int[] IndexToPos(int index) {
-		// Cell index runs row by row: with sceneSize 100, index 250 is x 50, y 2.
-		return new int[2]{ index % (int)Config.sceneSize, (int)Mathf.Floor(index / Config.sceneSize) };
+		// Cell index runs row by row: with sceneSizeX 100, index 250 is x 50, y 2.
+		return new int[2]{ index % (int)Config.sceneSizeX, (int)Mathf.Floor(index / Config.sceneSizeX) };
 	}
 
 	/// <summary>

@@ -364,7 +364,7 @@ public class ObjectDot : MonoBehaviour {
                 ballMaterialFitToScene.ChangeOverlayTexture(shieldOverlayTexture);
             }
 
-            if (parent.ActivePowerupEffect == PowerupManager.PowerupType.POWERUP) {
+            if (parent.ActivePowerupEffect == PowerupManager.PowerupType.BOOST) {
                 PowerupManager.PowerUpDotParticleEffect(parent.ActivePowerupEffect, this, endEffectTime);
                 // The camera effect plays only when this piece's owner is the local player.
                 if (GameManager.GM.dots.GetPlayerDot(id) == GameManager.GM.LocalPlayer)

@@ -160,7 +160,7 @@ public class RespawnWindow : MonoBehaviour
             SoundManager.SM.PlayMusic(SoundManager.Music.TIPTOPE, 1f);
         }
 
-        if (GameManager.GM.CurrentRoom.type == MasterServerCommand.RoomType.REGULAR || GameManager.GM.CurrentRoom.type == MasterServerCommand.RoomType.MINI_FFA)
+        if (GameManager.GM.CurrentRoom.type == MasterServerCommand.RoomType.FFA || GameManager.GM.CurrentRoom.type == MasterServerCommand.RoomType.MINI_FFA)
         {
             Score score = FindObjectOfType<Score>();
 
