@@ -365,7 +365,9 @@ namespace UnityEngine
                 building = false;
             }
             List<GameObject> added = objects.Skip(before).Where(o => !o.isAsset).ToList();
-            FillReferences(added, SceneObjects());
+            building = true;
+            try { FillReferences(added, SceneObjects()); }
+            finally { building = false; }
             foreach (GameObject go in objects.Skip(before).Where(o => !o.isAsset && o.activeInHierarchy).ToList())
                 foreach (Component c in go.components.ToList())
                     if (c is MonoBehaviour) Wake((MonoBehaviour)c);

@@ -58,6 +58,12 @@ namespace UnityEngine
             return null;
         }
 
+        /// <summary>Every object of that type on an active object.</summary>
+        public static T[] FindObjectsOfType<T>() where T : Object
+        {
+            return Engine.SceneObjects().Where(go => go.activeInHierarchy).SelectMany(go => go.GetComponents<T>()).ToArray();
+        }
+
         public static T Instantiate<T>(T original) where T : Object { return (T)Engine.Clone(original, null); }
 
         public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)

@@ -170,6 +170,14 @@ namespace UnityEngine.UI
 
         public void ActivateInputField() { isFocused = true; }
 
+        /// <summary>A field has its "Text" child, as the engine's default input field does.</summary>
+        void Awake()
+        {
+            if (transform.FindChild("Text") != null) return;
+            GameObject label = new GameObject("Text", typeof(Text));
+            label.transform.SetParent(transform);
+        }
+
         /// <summary>What typing and leaving the field does: each character through onValidateInput, then onEndEdit.</summary>
         public void Type(string typed)
         {

@@ -1,0 +1,124 @@
+using System;
+using System.Collections.Concurrent;
+using System.Diagnostics;
+using System.Globalization;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// The start: loads scene 0 and runs the player loop in real time, taking typed lines as the
+/// person's hands. Lines: "Type.Method args" (a public method of an active script, as a button or
+/// field would call it), "key NAME", "joystick X Y", "touch X Y", "wait SECONDS", "screen", "quit".
+/// </summary>
+public static class Program
+{
+    const float Frame = 1f / 30f;
+    static readonly ConcurrentQueue<string> lines = new ConcurrentQueue<string>();
+    static bool quit;
+
+    public static void Main(string[] args)
+    {
+        foreach (string pair in (Environment.GetEnvironmentVariable("STUB_ADDRESSES") == null ? DefaultAddresses : "").Split(',', StringSplitOptions.RemoveEmptyEntries))
+            StubSettings.Addresses[pair.Split('=')[0]] = pair.Split('=')[1];
+        Scenes.Register();
+        UnityEngine.SceneManagement.SceneManager.LoadScene(0);
+
+        new Thread(() =>
+        {
+            string line;
+            while ((line = Console.ReadLine()) != null) lines.Enqueue(line);
+            lines.Enqueue("quit");
+        }) { IsBackground = true }.Start();
+
+        Stopwatch clock = Stopwatch.StartNew();
+        float waitUntil = 0f;
+        while (!quit)
+        {
+            float started = (float)clock.Elapsed.TotalSeconds;
+            string line;
+            while (Time.time >= waitUntil && lines.TryDequeue(out line))
+            {
+                float wait = Run(line.Trim());
+                if (wait > 0f) waitUntil = Time.time + wait;
+            }
+            Engine.Step(Frame);
+            int rest = (int)((Frame - ((float)clock.Elapsed.TotalSeconds - started)) * 1000);
+            if (rest > 0) Thread.Sleep(rest);
+        }
+    }
+
+    /// <summary>The names the code uses, pointed at the stand-in servers on this machine.</summary>
+    const string DefaultAddresses =
+        "https://serverlist.example=http://127.0.0.1:8080,https://gateway.gameserver.example=http://127.0.0.1:8080,"
+        + "ws://master.gameserver.example=ws://127.0.0.1,wss://master.gameserver.example=ws://127.0.0.1";
+
+    /// <summary>Does what the line says; returns how long to wait before the next line.</summary>
+    static float Run(string line)
+    {
+        if (line.Length == 0 || line.StartsWith("#")) return 0f;
+        string[] words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+        try
+        {
+            switch (words[0])
+            {
+                case "quit": quit = true; return 0f;
+                case "wait": return float.Parse(words[1], CultureInfo.InvariantCulture);
+                case "screen": PrintScreen(); return 0f;
+                case "key": Input.Press((KeyCode)Enum.Parse(typeof(KeyCode), words[1], true)); return 0f;
+                case "joystick":
+                    foreach (UltimateJoystick j in UnityEngine.Object.FindObjectsOfType<UltimateJoystick>())
+                        j.JoystickPosition = new Vector2(Number(words[1]), Number(words[2]));
+                    return 0f;
+                case "touch":
+                    Input.Touches.Clear();
+                    Input.Touches.Add(new Touch { position = new Vector2(Number(words[1]), Number(words[2])), phase = TouchPhase.Moved });
+                    return 0f;
+                case "release": Input.Touches.Clear(); return 0f;
+            }
+            Call(words[0], line.Substring(words[0].Length).Trim());
+        }
+        catch (Exception e)
+        {
+            Console.WriteLine("? " + line + ": " + e.Message);
+        }
+        return 0f;
+    }
+
+    static float Number(string s) { return float.Parse(s, CultureInfo.InvariantCulture); }
+
+    /// <summary>"Type.Method rest": the rest is one argument, or words for several.</summary>
+    static void Call(string target, string rest)
+    {
+        int dot = target.LastIndexOf('.');
+        string typeName = target.Substring(0, dot), methodName = target.Substring(dot + 1);
+        Type type = typeof(GameManager).Assembly.GetType(typeName) ?? typeof(Engine).Assembly.GetTypes().First(t => t.Name == typeName);
+        UnityEngine.Object script = UnityEngine.Object.FindObjectOfType(type);
+        if (script == null) throw new InvalidOperationException("no active " + typeName);
+        string[] parts = rest.Length == 0 ? new string[0] : rest.Split(' ');
+        MethodInfo method = type.GetMethods(BindingFlags.Instance | BindingFlags.Public)
+            .Where(m => m.Name == methodName).OrderBy(m => Math.Abs(m.GetParameters().Length - parts.Length)).First();
+        ParameterInfo[] ps = method.GetParameters();
+        if (ps.Length == 1 && parts.Length > 1) parts = new[] { rest };
+        object[] values = ps.Select((p, i) => i < parts.Length ? Convert.ChangeType(parts[i], p.ParameterType, CultureInfo.InvariantCulture) : p.DefaultValue).ToArray();
+        method.Invoke(script, values);
+    }
+
+    /// <summary>The active objects, indented by depth, with the texts they show.</summary>
+    static void PrintScreen()
+    {
+        foreach (GameObject root in UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.parent == null).Select(t => t.gameObject))
+            Print(root.transform, 0);
+    }
+
+    static void Print(Transform t, int depth)
+    {
+        if (!t.gameObject.activeInHierarchy) return;
+        Text text = t.GetComponent<Text>();
+        string shown = text != null && text.text.Length > 0 ? ": " + text.text.Replace("\n", " / ") : "";
+        Console.WriteLine(new string(' ', depth * 2) + t.gameObject.name + shown);
+        foreach (Transform child in t) Print(child, depth + 1);
+    }
+}

@@ -1,0 +1,92 @@
+using System;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+/// <summary>
+/// What Unity's saved scenes hold: the scene builders for scene 0 (menu), 1 (game) and 2, and the
+/// prefabs the scripts instantiate. Everything else a script refers to is filled by the engine
+/// stand-in as a loaded scene has it.
+/// </summary>
+public static class Scenes
+{
+    static readonly Type[] Menu =
+    {
+        typeof(MasterServerClient), typeof(Navigation), typeof(EntryPoint), typeof(ModeScreen), typeof(AccountPanel),
+        typeof(LoginMenuScript), typeof(RegisterMenuScript), typeof(ChangeDetailsScript), typeof(ShopWindow),
+        typeof(MoreSettingsPanel), typeof(HowToMenu), typeof(DotPanel), typeof(CustomDotGUI), typeof(JoinRoomByPort),
+        typeof(NotificationManager), typeof(PushwooshNotification), typeof(GameVersion), typeof(DemoDotScript),
+        typeof(PromotionPopup), typeof(RateUsPopup), typeof(RateQuestionPopup), typeof(RateQuestionDescription),
+        typeof(MessageWindow), typeof(MessageFromServerWindow), typeof(BuyResponseWindow), typeof(DataRemote),
+    };
+
+    static readonly Type[] Game =
+    {
+        typeof(MultiplayerController), typeof(PhysicsManager), typeof(InputController), typeof(UIChat), typeof(UIPing),
+        typeof(UISummary), typeof(UIPopup), typeof(UIMenuInGame), typeof(MenuSettingsPanel), typeof(UISettings),
+        typeof(UIDimmingEffect), typeof(UIAchievementNotification), typeof(RespawnWindow), typeof(PowerupManager),
+        typeof(RadarObjectPool), typeof(ObjectAdminView), typeof(ObjectGrid), typeof(SnakesManager), typeof(Score),
+        typeof(CustomTeam), typeof(YourTeam), typeof(CloadInv), typeof(GoalNotification), typeof(LevelUpNotification),
+        typeof(SendAchievAndStatData), typeof(TabKey),
+    };
+
+    public static void Register()
+    {
+        Engine.SceneBuilders[0] = BuildMenu;
+        Engine.SceneBuilders[1] = BuildGame;
+        Engine.SceneBuilders[2] = () => { };
+    }
+
+    static void BuildMenu()
+    {
+        // Kept across scenes by their own Awake: GameManager with its network parts and pools.
+        GameObject manager = new GameObject("GameManager", typeof(GameManager), typeof(EventBack), typeof(IAPManager), typeof(SoundManager));
+        Child(manager, typeof(ClientToServer), typeof(ClientToMasterServer), typeof(Commands), typeof(ObjectDotPool),
+            typeof(NewFoodPool), typeof(ColorQuadPool), typeof(SnakeFoodPool));
+        Set(manager.GetComponent<SoundManager>(), "soundPlayerPrefab", Prefab("SoundPlayer", typeof(AudioSource), typeof(SoundPlayer)));
+        Set(manager.GetComponentInChildren<ObjectDotPool>(), "dotPrefab", Prefab("Dot", typeof(ObjectDot)));
+        Set(manager.GetComponentInChildren<NewFoodPool>(), "foodPrefab", Prefab("Food", typeof(MeshRenderer), typeof(ObjectFood)));
+        Set(manager.GetComponentInChildren<ColorQuadPool>(), "colorQuadPrefab", Prefab("ColorQuad", typeof(MeshRenderer), typeof(ColorQuad)));
+        Set(manager.GetComponentInChildren<SnakeFoodPool>(), "snakeFoodPrefab", Prefab("SnakeFood", typeof(MeshRenderer), typeof(SnakeFood)));
+
+        new GameObject("Main Camera", typeof(Camera), typeof(MenuCamera));
+        new GameObject("EventSystem", typeof(EventSystem));
+        GameObject canvas = new GameObject("Canvas", typeof(Canvas));
+        Child(canvas, Menu);
+        Set(canvas.GetComponentInChildren<MasterServerClient>(), "roomButton",
+            Prefab("RoomButton", typeof(Image), typeof(Button), typeof(RoomButtonBehaviour)));
+    }
+
+    static void BuildGame()
+    {
+        GameObject camera = new GameObject("Main Camera", typeof(Camera), typeof(ObjectCamera));
+        camera.GetComponent<Camera>().orthographicSize = 10f;
+        GameObject canvas = new GameObject("Canvas", typeof(Canvas));
+        Child(canvas, Game);
+        Set(canvas.GetComponentInChildren<SnakesManager>(), "snakePrefab", Prefab("Snake", typeof(LineRenderer), typeof(Snake)));
+    }
+
+    /// <summary>One child of the parent for each script, named after it.</summary>
+    static void Child(GameObject parent, params Type[] scripts)
+    {
+        foreach (Type script in scripts)
+        {
+            GameObject go = new GameObject(script.Name, script);
+            go.transform.SetParent(parent.transform);
+        }
+    }
+
+    static GameObject Prefab(string name, params Type[] components)
+    {
+        return Engine.Prefab(name, root =>
+        {
+            foreach (Type t in components) root.AddComponent(t);
+        });
+    }
+
+    static void Set(object script, string field, object value)
+    {
+        script.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(script, value);
+    }
+}
