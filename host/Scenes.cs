@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -19,6 +21,7 @@ public static class Scenes
         typeof(NotificationManager), typeof(PushwooshNotification), typeof(GameVersion), typeof(DemoDotScript),
         typeof(PromotionPopup), typeof(RateUsPopup), typeof(RateQuestionPopup), typeof(RateQuestionDescription),
         typeof(MessageWindow), typeof(MessageFromServerWindow), typeof(BuyResponseWindow), typeof(DataRemote),
+        typeof(AwesomeStatisticsScroll), typeof(AchievementsHandler),
     };
 
     static readonly Type[] Game =
@@ -56,6 +59,38 @@ public static class Scenes
         Child(canvas, Menu);
         Set(canvas.GetComponentInChildren<MasterServerClient>(), "roomButton",
             Prefab("RoomButton", typeof(Image), typeof(Button), typeof(RoomButtonBehaviour)));
+        Set(manager.GetComponent<SoundManager>(), "sounds", Many<AudioClip>(manager, Enum.GetValues(typeof(SoundManager.Sound)).Length));
+        Set(manager.GetComponent<SoundManager>(), "musicTracks", Many<AudioClip>(manager, Enum.GetValues(typeof(SoundManager.Music)).Length));
+        List<ShopTab> tabs = Many<ShopTab>(canvas.GetComponentInChildren<ShopWindow>().gameObject, 6);
+        tabs.ForEach(tab => tab.gameObject.AddComponent<Image>());
+        Set(canvas.GetComponentInChildren<ShopWindow>(), "tabs", tabs);
+        Set(canvas.GetComponentInChildren<ShopWindow>(), "itemsScrollViews", Many<GameObject>(canvas.GetComponentInChildren<ShopWindow>().gameObject, 6));
+        Set(canvas.GetComponentInChildren<HowToMenu>(), "tutorialImages", Many<Image>(canvas.GetComponentInChildren<HowToMenu>().gameObject, 3).ToArray());
+        Set(canvas.GetComponentInChildren<AwesomeStatisticsScroll>(), "statisticColumnPrefab", Prefab("StatisticColumn", typeof(StatisticColumn)));
+        Set(canvas.GetComponentInChildren<AchievementsHandler>(), "singleAchievementPrefab",
+            Prefab("SingleAchievement", typeof(Button), typeof(SingleAchievementScript)));
+        canvas.GetComponentInChildren<DemoDotScript>().gameObject.AddComponent<MeshRenderer>();
+        canvas.GetComponentInChildren<DemoDotScript>().gameObject.AddComponent<BallMaterialFitToScene>();
+    }
+
+    /// <summary>
+    /// A list of n: blank assets, or children of the owner carrying the component (GameObjects for GameObject).
+    /// </summary>
+    static List<T> Many<T>(GameObject owner, int n) where T : UnityEngine.Object
+    {
+        List<T> list = new List<T>();
+        for (int i = 0; i < n; i++)
+        {
+            if (!typeof(Component).IsAssignableFrom(typeof(T)) && typeof(T) != typeof(GameObject))
+            {
+                list.Add((T)Activator.CreateInstance(typeof(T), true));
+                continue;
+            }
+            GameObject child = new GameObject(typeof(T).Name + i);
+            child.transform.SetParent(owner.transform);
+            list.Add(typeof(T) == typeof(GameObject) ? (T)(object)child : (T)(object)child.AddComponent(typeof(T)));
+        }
+        return list;
     }
 
     static void BuildGame()
