@@ -5,6 +5,7 @@ using System.Reflection;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
+using UnityStandardAssets.ImageEffects;
 
 /// <summary>
 /// What Unity's saved scenes hold: the scene builders for scene 0 (menu), 1 (game) and 2, and the
@@ -18,7 +19,7 @@ public static class Scenes
         typeof(MasterServerClient), typeof(Navigation), typeof(EntryPoint), typeof(ModeScreen), typeof(AccountPanel),
         typeof(LoginMenuScript), typeof(RegisterMenuScript), typeof(ChangeDetailsScript), typeof(ShopWindow),
         typeof(MoreSettingsPanel), typeof(HowToMenu), typeof(DotPanel), typeof(CustomDotGUI), typeof(JoinRoomByPort),
-        typeof(NotificationManager), typeof(PushwooshNotification), typeof(GameVersion), typeof(DemoDotScript),
+        typeof(GameVersion), typeof(DemoDotScript),
         typeof(PromotionPopup), typeof(RateUsPopup), typeof(RateQuestionPopup), typeof(RateQuestionDescription),
         typeof(MessageWindow), typeof(MessageFromServerWindow), typeof(BuyResponseWindow), typeof(DataRemote),
         typeof(AwesomeStatisticsScroll), typeof(AchievementsHandler),
@@ -34,8 +35,37 @@ public static class Scenes
         typeof(SendAchievAndStatData), typeof(TabKey),
     };
 
+    /// <summary>The components each script's object carries in the saved scenes, as the scripts look them up.</summary>
+    static readonly Dictionary<Type, Type[]> Companions = new Dictionary<Type, Type[]>
+    {
+        { typeof(BallMaterialFitToScene), new[] { typeof(MeshRenderer) } },
+        { typeof(CloneMaterialOnStart), new[] { typeof(MeshRenderer) } },
+        { typeof(ColorQuad), new[] { typeof(MeshRenderer) } },
+        { typeof(SnakeFood), new[] { typeof(MeshRenderer) } },
+        { typeof(ObjectGrid), new[] { typeof(MeshRenderer) } },
+        { typeof(DemoDotScript), new[] { typeof(MeshRenderer), typeof(BallMaterialFitToScene) } },
+        { typeof(ObjectCamera), new[] { typeof(Camera), typeof(Fisheye), typeof(MotionBlur) } },
+        { typeof(SoundPlayer), new[] { typeof(AudioSource) } },
+        { typeof(Snake), new[] { typeof(LineRenderer) } },
+        { typeof(ProgressBar), new[] { typeof(Scrollbar) } },
+        { typeof(GameVersion), new[] { typeof(Text) } },
+        { typeof(ShopTab), new[] { typeof(Image) } },
+        { typeof(RadarBlipScript), new[] { typeof(Image) } },
+        { typeof(RoomButtonBehaviour), new[] { typeof(Image), typeof(Button) } },
+        { typeof(PlayerListButton), new[] { typeof(Image), typeof(Text) } },
+        { typeof(ShopItem), new[] { typeof(Button) } },
+        { typeof(BonusShopItem), new[] { typeof(Button) } },
+        { typeof(SkinShopItem), new[] { typeof(Button) } },
+        { typeof(GetSkinShopItem), new[] { typeof(Button) } },
+        { typeof(LockedShopItem), new[] { typeof(Button) } },
+        { typeof(LoginRewardItem), new[] { typeof(Button) } },
+        { typeof(RewardAdItem), new[] { typeof(Button) } },
+        { typeof(FollowAnotherObject), new[] { typeof(ObjectDot) } },
+    };
+
     public static void Register()
     {
+        foreach (KeyValuePair<Type, Type[]> pair in Companions) Engine.Companions[pair.Key] = pair.Value;
         Engine.SceneBuilders[0] = BuildMenu;
         Engine.SceneBuilders[1] = BuildGame;
         Engine.SceneBuilders[2] = () => { };
@@ -48,11 +78,13 @@ public static class Scenes
         Child(manager, typeof(ClientToServer), typeof(ClientToMasterServer), typeof(Commands), typeof(ObjectDotPool),
             typeof(NewFoodPool), typeof(ColorQuadPool), typeof(SnakeFoodPool));
         Set(manager.GetComponent<SoundManager>(), "soundPlayerPrefab", Prefab("SoundPlayer", typeof(AudioSource), typeof(SoundPlayer)));
-        Set(manager.GetComponentInChildren<ObjectDotPool>(), "dotPrefab", Prefab("Dot", typeof(ObjectDot)));
+        Set(manager.GetComponentInChildren<ObjectDotPool>(), "dotPrefab", DotPrefab());
         Set(manager.GetComponentInChildren<NewFoodPool>(), "foodPrefab", Prefab("Food", typeof(MeshRenderer), typeof(ObjectFood)));
         Set(manager.GetComponentInChildren<ColorQuadPool>(), "colorQuadPrefab", Prefab("ColorQuad", typeof(MeshRenderer), typeof(ColorQuad)));
         Set(manager.GetComponentInChildren<SnakeFoodPool>(), "snakeFoodPrefab", Prefab("SnakeFood", typeof(MeshRenderer), typeof(SnakeFood)));
 
+        new GameObject("NotificationManager", typeof(NotificationManager));
+        new GameObject("PushwooshNotification", typeof(PushwooshNotification));
         new GameObject("Main Camera", typeof(Camera), typeof(MenuCamera));
         new GameObject("EventSystem", typeof(EventSystem));
         GameObject canvas = new GameObject("Canvas", typeof(Canvas));
@@ -67,8 +99,19 @@ public static class Scenes
         Set(canvas.GetComponentInChildren<ShopWindow>(), "itemsScrollViews", Many<GameObject>(canvas.GetComponentInChildren<ShopWindow>().gameObject, 6));
         Set(canvas.GetComponentInChildren<HowToMenu>(), "tutorialImages", Many<Image>(canvas.GetComponentInChildren<HowToMenu>().gameObject, 3).ToArray());
         Set(canvas.GetComponentInChildren<AwesomeStatisticsScroll>(), "statisticColumnPrefab", Prefab("StatisticColumn", typeof(StatisticColumn)));
-        Set(canvas.GetComponentInChildren<AchievementsHandler>(), "singleAchievementPrefab",
-            Prefab("SingleAchievement", typeof(Button), typeof(SingleAchievementScript)));
+        Set(canvas.GetComponentInChildren<AchievementsHandler>(), "singleAchievementPrefab", Engine.Prefab("SingleAchievement", root =>
+        {
+            GameObject image = new GameObject("achievementImage", typeof(Image), typeof(Button));
+            image.transform.SetParent(root.transform);
+            Set(root.AddComponent<SingleAchievementScript>(), "achievementImage", image.GetComponent<Image>());
+        }));
+        PromotionPopup promotion = canvas.GetComponentInChildren<PromotionPopup>();
+        promotion.descriptionTexts = promotion.headlineTexts = new[] { "" };
+        promotion.imagesOfStuffWeAreWorkingOn = new[] { new Sprite() };
+        // Windows and popups the scene keeps hidden until the code shows them.
+        foreach (Type hidden in new[] { typeof(PromotionPopup), typeof(RateUsPopup), typeof(RateQuestionPopup), typeof(RateQuestionDescription),
+            typeof(MessageWindow), typeof(MessageFromServerWindow), typeof(BuyResponseWindow) })
+            canvas.GetComponentsInChildren<MonoBehaviour>().First(b => b.GetType() == hidden).gameObject.SetActive(false);
         canvas.GetComponentInChildren<DemoDotScript>().gameObject.AddComponent<MeshRenderer>();
         canvas.GetComponentInChildren<DemoDotScript>().gameObject.AddComponent<BallMaterialFitToScene>();
     }
@@ -93,13 +136,30 @@ public static class Scenes
         return list;
     }
 
+    /// <summary>A cell: its shape child carries the material, and its name label is a prefab of its own.</summary>
+    static GameObject DotPrefab()
+    {
+        GameObject label = Prefab("DotName", typeof(Text));
+        return Engine.Prefab("ShapeObjectWithoutControllsIntegrated", root =>
+        {
+            root.AddComponent<FollowAnotherObject>().textGameobjectForBall = label;
+            new GameObject("Shape", typeof(BallMaterialFitToScene)).transform.SetParent(root.transform);
+            root.SetActive(false);
+        });
+    }
+
     static void BuildGame()
     {
-        GameObject camera = new GameObject("Main Camera", typeof(Camera), typeof(ObjectCamera));
+        GameObject camera = new GameObject("Main Camera", typeof(ObjectCamera));
         camera.GetComponent<Camera>().orthographicSize = 10f;
+        new GameObject("PlayerNames", typeof(Canvas));
         GameObject canvas = new GameObject("Canvas", typeof(Canvas));
         Child(canvas, Game);
-        Set(canvas.GetComponentInChildren<SnakesManager>(), "snakePrefab", Prefab("Snake", typeof(LineRenderer), typeof(Snake)));
+        Set(canvas.GetComponentInChildren<SnakesManager>(), "snakePrefab", Prefab("Snake", typeof(Snake)));
+        Set(canvas.GetComponentInChildren<RadarObjectPool>(), "radarDotPrefab", Prefab("RadarDot", typeof(RadarBlipScript)));
+        // Shown only while a powerup's effect runs.
+        Child(canvas, typeof(ProgressBar));
+        canvas.GetComponentInChildren<ProgressBar>().gameObject.SetActive(false);
     }
 
     /// <summary>One child of the parent for each script, named after it.</summary>

@@ -26,6 +26,12 @@ namespace UnityEngine
         /// <summary>Builders that add a scene's objects, by scene index; the host registers them.</summary>
         public static readonly Dictionary<int, Action> SceneBuilders = new Dictionary<int, Action>();
 
+        /// <summary>
+        /// Components a script's object carries with it in the saved scenes, added first wherever the script is added
+        /// (the host says which).
+        /// </summary>
+        public static readonly Dictionary<Type, Type[]> Companions = new Dictionary<Type, Type[]>();
+
         /// <summary>Exceptions thrown by scripts' messages; the engine logs them and goes on, as Unity does.</summary>
         public static readonly List<Exception> Exceptions = new List<Exception>();
 

@@ -41,7 +41,9 @@ namespace UnityEngine
         public static void DontDestroyOnLoad(Object obj)
         {
             GameObject go = obj as GameObject ?? (obj as Component)?.gameObject;
-            if (go != null) go.transform.root.gameObject.keepOnLoad = true;
+            if (go == null) return;
+            if (go.transform.parent == null) go.keepOnLoad = true;
+            else Debug.LogWarning("DontDestroyOnLoad only works for root GameObjects: " + go.name);
         }
 
         public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
@@ -122,6 +124,10 @@ namespace UnityEngine
 
         public Component AddComponent(Type type)
         {
+            Type[] companions;
+            if (Engine.Companions.TryGetValue(type, out companions))
+                foreach (Type companion in companions)
+                    if (GetComponent(companion) == null) AddComponent(companion);
             Component c = (Component)Activator.CreateInstance(type, true);
             c.gameObjectValue = this;
             components.Add(c);

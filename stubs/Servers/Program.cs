@@ -1,0 +1,115 @@
+// Stand-in servers for the game, on 127.0.0.1: the HTTP host (the server list IP_DB.json and the gateway's
+// "?e=ip"), the master server and the game server rooms (websockets, binary frames). Lines typed on the console
+// are what only a real server decides (a kick, a server message ...): "help" lists them.
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.WebSockets;
+using System.Threading.Tasks;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Hosting;
+using Microsoft.AspNetCore.Http;
+using Microsoft.Extensions.Logging;
+
+namespace Servers
+{
+    public class StandInServers
+    {
+        public readonly MasterServer Master;
+        readonly WebApplication app;
+
+        StandInServers(WebApplication app, MasterServer master)
+        {
+            this.app = app;
+            Master = master;
+        }
+
+        /// <summary>Starts the three servers on 127.0.0.1 at the given ports.</summary>
+        public static StandInServers Start(int httpPort, int masterPort, int gamePort)
+        {
+            WebApplicationBuilder builder = WebApplication.CreateBuilder();
+            builder.Logging.ClearProviders();
+            builder.WebHost.ConfigureKestrel(k =>
+            {
+                k.Listen(IPAddress.Loopback, httpPort);
+                k.Listen(IPAddress.Loopback, masterPort);
+                k.Listen(IPAddress.Loopback, gamePort);
+            });
+            WebApplication app = builder.Build();
+            MasterServer master = new MasterServer("127.0.0.1:" + gamePort);
+            app.UseWebSockets();
+
+            app.MapGet("/IP_DB.json", () => Results.File(Path.Combine(AppContext.BaseDirectory, "IP_DB.json"), "application/json"));
+            app.MapGet("/db/gateway.php", (HttpContext c) => c.Connection.RemoteIpAddress.MapToIPv4().ToString());
+            app.Map("/", async (HttpContext c) =>
+            {
+                if (!c.WebSockets.IsWebSocketRequest || c.Connection.LocalPort != masterPort) { c.Response.StatusCode = 404; return; }
+                Peer peer = new Peer(await c.WebSockets.AcceptWebSocketAsync());
+                master.Connected(peer);
+                await peer.Run(m => master.Handle(peer, m));
+                master.Disconnected(peer);
+            });
+            app.Map("/room/{number:int}", async (HttpContext c, int number) =>
+            {
+                RoomInfo room;
+                lock (master.Sync) room = master.Rooms.FirstOrDefault(r => r.Number == number);
+                if (!c.WebSockets.IsWebSocketRequest || room == null || c.Connection.LocalPort != gamePort) { c.Response.StatusCode = 404; return; }
+                Peer peer = new Peer(await c.WebSockets.AcceptWebSocketAsync());
+                room.Game.Join(peer);
+                await peer.Run(m => room.Game.Handle(peer, m));
+                room.Game.Left(peer);
+            });
+            app.StartAsync().Wait();
+            return new StandInServers(app, master);
+        }
+
+        public void Stop() { app.StopAsync().Wait(); }
+
+        /// <summary>An operator's line; returns what to print.</summary>
+        public string Command(string line)
+        {
+            string[] w = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            if (w.Length == 0) return "";
+            string rest = w.Length > 3 ? string.Join(" ", w.Skip(3)) : "";
+            RoomInfo room = null;
+            if (w.Length > 1)
+                lock (Master.Sync) room = Master.Rooms.FirstOrDefault(r => r.Number.ToString() == w[1]);
+            switch (w[0])
+            {
+                case "rooms":
+                    lock (Master.Sync)
+                        return string.Join("\n", Master.Rooms.Select(r => r.Number + " " + r.Name + " type " + r.Type + (r.Password.Length > 0 ? " (password)" : "")
+                            + ": " + string.Join(", ", r.Game.Players.Select(p => p.Id + " " + p.Name))));
+                case "message":
+                    Master.Broadcast(line.Substring(w[0].Length).Trim(), 0);
+                    return "sent";
+                case "kick":
+                    if (room == null || w.Length < 3) return "kick ROOM PLAYER REASON";
+                    return room.Game.Kick(int.Parse(w[2]), rest) ? "kicked" : "no such player";
+                default:
+                    return "rooms | message TEXT | kick ROOM PLAYER REASON";
+            }
+        }
+    }
+
+    public static class Program
+    {
+        public static void Main(string[] args)
+        {
+            int http = args.Length > 0 ? int.Parse(args[0]) : 8080;
+            int master = args.Length > 1 ? int.Parse(args[1]) : 8010;
+            int game = args.Length > 2 ? int.Parse(args[2]) : 9000;
+            StandInServers servers = StandInServers.Start(http, master, game);
+            Console.WriteLine("HTTP on 127.0.0.1:" + http + ", master server on " + master + ", game rooms on " + game);
+            string line;
+            while ((line = Console.ReadLine()) != null)
+            {
+                if (line.Trim() == "quit") break;
+                Console.WriteLine(servers.Command(line));
+            }
+            if (line == null) System.Threading.Thread.Sleep(System.Threading.Timeout.Infinite);
+            servers.Stop();
+        }
+    }
+}
