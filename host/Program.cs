@@ -11,7 +11,8 @@ using UnityEngine.UI;
 /// <summary>
 /// The start: loads scene 0 and runs the player loop in real time, taking typed lines as the
 /// person's hands. Lines: "Type.Method args" (a public method of an active script, as a button or
-/// field would call it), "key NAME", "joystick X Y", "touch X Y", "wait SECONDS", "screen", "quit".
+/// field would call it), "press NAME" (a button, by name or shown text), "type NAME TEXT" (an input field), "key NAME", "joystick X Y",
+/// "touch X Y", "release", "wait SECONDS", "screen", "world" (the cells and the camera), "quit".
 /// </summary>
 public static class Program
 {
@@ -56,7 +57,7 @@ public static class Program
         + "ws://master.gameserver.example=ws://127.0.0.1,wss://master.gameserver.example=ws://127.0.0.1";
 
     /// <summary>Does what the line says; returns how long to wait before the next line.</summary>
-    static float Run(string line)
+    public static float Run(string line)
     {
         if (line.Length == 0 || line.StartsWith("#")) return 0f;
         string[] words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
@@ -67,6 +68,11 @@ public static class Program
                 case "quit": quit = true; return 0f;
                 case "wait": return float.Parse(words[1], CultureInfo.InvariantCulture);
                 case "screen": PrintScreen(); return 0f;
+                case "world":
+                    foreach (ObjectDot dot in UnityEngine.Object.FindObjectsOfType<ObjectDot>())
+                        Console.WriteLine("dot " + dot.Id + " " + dot.Type + " of " + (dot.Parent != null ? dot.Parent.Name : "") + " at " + dot.transform.position + " mass " + dot.Mass);
+                    Console.WriteLine("camera at " + Camera.main.transform.position);
+                    return 0f;
                 case "key": Input.Press((KeyCode)Enum.Parse(typeof(KeyCode), words[1], true)); return 0f;
                 case "joystick":
                     foreach (UltimateJoystick j in UnityEngine.Object.FindObjectsOfType<UltimateJoystick>())
@@ -77,6 +83,8 @@ public static class Program
                     Input.Touches.Add(new Touch { position = new Vector2(Number(words[1]), Number(words[2])), phase = TouchPhase.Moved });
                     return 0f;
                 case "release": Input.Touches.Clear(); return 0f;
+                case "press": Press(Named(words[1])); return 0f;
+                case "type": Named(words[1]).GetComponent<InputField>().Type(line.Substring(line.IndexOf(words[1]) + words[1].Length).Trim()); return 0f;
             }
             Call(words[0], line.Substring(words[0].Length).Trim());
         }
@@ -87,6 +95,37 @@ public static class Program
         return 0f;
     }
 
+    /// <summary>An active object by name, or by a path of names "Parent/Child" read from the end.</summary>
+    static GameObject Named(string path)
+    {
+        string[] names = path.Split('/');
+        foreach (Transform t in UnityEngine.Object.FindObjectsOfType<Transform>())
+        {
+            Transform at = t;
+            int i = names.Length - 1;
+            while (at != null && i >= 0 && at.gameObject.name == names[i]) { at = at.parent; i--; }
+            if (i < 0) return t.gameObject;
+        }
+        // Else a button by the text it shows.
+        foreach (Button b in UnityEngine.Object.FindObjectsOfType<Button>())
+            if (b.GetComponentsInChildren<Text>().Any(t => t.text == path)) return b.gameObject;
+        throw new InvalidOperationException("no active " + path);
+    }
+
+    /// <summary>A click on a UI button, or a press and release of an on-screen button.</summary>
+    static void Press(GameObject target)
+    {
+        Button button = target.GetComponent<Button>();
+        if (button != null)
+        {
+            button.Press();
+            return;
+        }
+        UltimateButtonReceiver[] receivers = target.GetComponents<UltimateButtonReceiver>();
+        foreach (UltimateButtonReceiver r in receivers) r.UltimateButtonDown();
+        Engine.Post(() => Engine.Post(() => { foreach (UltimateButtonReceiver r in receivers) r.UltimateButtonUp(); }));
+    }
+
     static float Number(string s) { return float.Parse(s, CultureInfo.InvariantCulture); }
 
     /// <summary>"Type.Method rest": the rest is one argument, or words for several.</summary>
@@ -95,8 +134,10 @@ public static class Program
         int dot = target.LastIndexOf('.');
         string typeName = target.Substring(0, dot), methodName = target.Substring(dot + 1);
         Type type = typeof(GameManager).Assembly.GetType(typeName) ?? typeof(Engine).Assembly.GetTypes().First(t => t.Name == typeName);
-        UnityEngine.Object script = UnityEngine.Object.FindObjectOfType(type);
-        if (script == null) throw new InvalidOperationException("no active " + typeName);
+        // A scene's button may call a script whose object is hidden, so an inactive one is taken when no active one is.
+        UnityEngine.Object script = UnityEngine.Object.FindObjectOfType(type)
+            ?? Resources.FindObjectsOfTypeAll<MonoBehaviour>().FirstOrDefault(b => type.IsInstanceOfType(b));
+        if (script == null) throw new InvalidOperationException("no " + typeName);
         string[] parts = rest.Length == 0 ? new string[0] : rest.Split(' ');
         MethodInfo method = type.GetMethods(BindingFlags.Instance | BindingFlags.Public)
             .Where(m => m.Name == methodName).OrderBy(m => Math.Abs(m.GetParameters().Length - parts.Length)).First();

@@ -27,7 +27,7 @@ public static class Scenes
 
     static readonly Type[] Game =
     {
-        typeof(MultiplayerController), typeof(PhysicsManager), typeof(InputController), typeof(UIChat), typeof(UIPing),
+        typeof(UIChat), typeof(MultiplayerController), typeof(PhysicsManager), typeof(InputController), typeof(UIPing),
         typeof(UISummary), typeof(UIPopup), typeof(UIMenuInGame), typeof(MenuSettingsPanel), typeof(UISettings),
         typeof(UIDimmingEffect), typeof(UIAchievementNotification), typeof(RespawnWindow), typeof(PowerupManager),
         typeof(RadarObjectPool), typeof(ObjectAdminView), typeof(ObjectGrid), typeof(SnakesManager), typeof(Score),
@@ -75,6 +75,8 @@ public static class Scenes
     {
         // Kept across scenes by their own Awake: GameManager with its network parts and pools.
         GameObject manager = new GameObject("GameManager", typeof(GameManager), typeof(EventBack), typeof(IAPManager), typeof(SoundManager));
+        // The player's build: the camera follows the local player, not the admin's board view.
+        manager.GetComponent<GameManager>().AdminView = false;
         Child(manager, typeof(ClientToServer), typeof(ClientToMasterServer), typeof(Commands), typeof(ObjectDotPool),
             typeof(NewFoodPool), typeof(ColorQuadPool), typeof(SnakeFoodPool));
         Set(manager.GetComponent<SoundManager>(), "soundPlayerPrefab", Prefab("SoundPlayer", typeof(AudioSource), typeof(SoundPlayer)));
@@ -96,7 +98,8 @@ public static class Scenes
         List<ShopTab> tabs = Many<ShopTab>(canvas.GetComponentInChildren<ShopWindow>().gameObject, 6);
         tabs.ForEach(tab => tab.gameObject.AddComponent<Image>());
         Set(canvas.GetComponentInChildren<ShopWindow>(), "tabs", tabs);
-        Set(canvas.GetComponentInChildren<ShopWindow>(), "itemsScrollViews", Many<GameObject>(canvas.GetComponentInChildren<ShopWindow>().gameObject, 6));
+        Set(canvas.GetComponentInChildren<ShopWindow>(), "itemsScrollViews",
+            Many<ShopItemScrollView>(canvas.GetComponentInChildren<ShopWindow>().gameObject, 6).Select(v => v.gameObject).ToList());
         Set(canvas.GetComponentInChildren<HowToMenu>(), "tutorialImages", Many<Image>(canvas.GetComponentInChildren<HowToMenu>().gameObject, 3).ToArray());
         Set(canvas.GetComponentInChildren<AwesomeStatisticsScroll>(), "statisticColumnPrefab", Prefab("StatisticColumn", typeof(StatisticColumn)));
         Set(canvas.GetComponentInChildren<AchievementsHandler>(), "singleAchievementPrefab", Engine.Prefab("SingleAchievement", root =>
@@ -110,7 +113,7 @@ public static class Scenes
         promotion.imagesOfStuffWeAreWorkingOn = new[] { new Sprite() };
         // Windows and popups the scene keeps hidden until the code shows them.
         foreach (Type hidden in new[] { typeof(PromotionPopup), typeof(RateUsPopup), typeof(RateQuestionPopup), typeof(RateQuestionDescription),
-            typeof(MessageWindow), typeof(MessageFromServerWindow), typeof(BuyResponseWindow) })
+            typeof(MessageWindow), typeof(MessageFromServerWindow), typeof(BuyResponseWindow), typeof(JoinRoomByPort) })
             canvas.GetComponentsInChildren<MonoBehaviour>().First(b => b.GetType() == hidden).gameObject.SetActive(false);
         canvas.GetComponentInChildren<DemoDotScript>().gameObject.AddComponent<MeshRenderer>();
         canvas.GetComponentInChildren<DemoDotScript>().gameObject.AddComponent<BallMaterialFitToScene>();
@@ -155,8 +158,19 @@ public static class Scenes
         new GameObject("PlayerNames", typeof(Canvas));
         GameObject canvas = new GameObject("Canvas", typeof(Canvas));
         Child(canvas, Game);
+        // The chat's field and log sit on the canvas; MultiplayerController hides the chat's own object.
+        UIChat chat = canvas.GetComponentInChildren<UIChat>();
+        chat.textChat = Child<Text>(canvas, "textChat");
+        chat.infoText = Child<Text>(canvas, "infoText");
+        chat.inputChat = Child<InputField>(canvas, "inputChat");
         Set(canvas.GetComponentInChildren<SnakesManager>(), "snakePrefab", Prefab("Snake", typeof(Snake)));
         Set(canvas.GetComponentInChildren<RadarObjectPool>(), "radarDotPrefab", Prefab("RadarDot", typeof(RadarBlipScript)));
+        MultiplayerController controller = canvas.GetComponentInChildren<MultiplayerController>();
+        Leaderboard ffa = Child<Leaderboard>(canvas, "leaderboardPanel");
+        ffa.playerLabel = Many<Text>(ffa.gameObject, 11);
+        Set(controller, "leaderboardPanel", ffa.gameObject);
+        // The dimming's fade animation ends with its event.
+        canvas.GetComponentInChildren<UIDimmingEffect>().gameObject.AddComponent<Animator>().eventFunction = "OnFadeComplete";
         // Shown only while a powerup's effect runs.
         Child(canvas, typeof(ProgressBar));
         canvas.GetComponentInChildren<ProgressBar>().gameObject.SetActive(false);
@@ -170,6 +184,13 @@ public static class Scenes
             GameObject go = new GameObject(script.Name, script);
             go.transform.SetParent(parent.transform);
         }
+    }
+
+    static T Child<T>(GameObject parent, string name) where T : Component
+    {
+        GameObject go = new GameObject(name, typeof(T));
+        go.transform.SetParent(parent.transform);
+        return go.GetComponent<T>();
     }
 
     static GameObject Prefab(string name, params Type[] components)

@@ -24,11 +24,15 @@ public class StartTests
         serverList.Prefixes.Add("http://127.0.0.1:" + port + "/");
         serverList.Start();
         Task<HttpListenerContext> request = serverList.GetContextAsync();
+        string mapped;
+        StubSettings.Addresses.TryGetValue("https://serverlist.example", out mapped);
         StubSettings.Addresses["https://serverlist.example"] = "http://127.0.0.1:" + port;
 
+        Engine.Reset();
         Scenes.Register();
         UnityEngine.SceneManagement.SceneManager.LoadScene(0);
         Engine.RunUntil(() => request.IsCompleted, 5f);
+        if (mapped != null) StubSettings.Addresses["https://serverlist.example"] = mapped;
 
         Assert.True(GameManager.GM.playerSettings.muteSounds);
         Assert.Equal("SOCCER", GameManager.GM.playerSettings.globalDropdownValue);

@@ -64,6 +64,7 @@ namespace BestHTTP.WebSocket
         readonly ClientWebSocket socket = new ClientWebSocket();
         readonly CancellationTokenSource cancel = new CancellationTokenSource();
         readonly SemaphoreSlim sendLock = new SemaphoreSlim(1, 1);
+        readonly System.Threading.Channels.Channel<byte[]> outbox = System.Threading.Channels.Channel.CreateUnbounded<byte[]>();
         volatile bool open;
         int finished;
 
@@ -94,6 +95,7 @@ namespace BestHTTP.WebSocket
             {
                 await socket.ConnectAsync(uri, cancel.Token);
                 open = true;
+                _ = Task.Run(SendAll);
                 Engine.Post(() => { if (OnOpen != null) OnOpen(this); });
                 byte[] buffer = new byte[64 * 1024];
                 while (true)
@@ -150,17 +152,25 @@ namespace BestHTTP.WebSocket
             });
         }
 
+        /// <summary>Queued: messages leave in the order they were sent.</summary>
         public void Send(byte[] data)
         {
-            if (!open) return;
-            byte[] copy = (byte[])data.Clone();
-            Task.Run(async () =>
+            if (open) outbox.Writer.TryWrite((byte[])data.Clone());
+        }
+
+        async Task SendAll()
+        {
+            while (await outbox.Reader.WaitToReadAsync())
             {
-                await sendLock.WaitAsync();
-                try { await socket.SendAsync(new ArraySegment<byte>(copy), WebSocketMessageType.Binary, true, cancel.Token); }
-                catch (Exception) { }
-                finally { sendLock.Release(); }
-            });
+                byte[] data;
+                while (outbox.Reader.TryRead(out data))
+                {
+                    await sendLock.WaitAsync();
+                    try { if (open) await socket.SendAsync(new ArraySegment<byte>(data), WebSocketMessageType.Binary, true, cancel.Token); }
+                    catch (Exception) { }
+                    finally { sendLock.Release(); }
+                }
+            }
         }
 
         /// <summary>Starts the closing handshake; OnClosed follows when it is done.</summary>

@@ -21,9 +21,10 @@ namespace Servers
 
     public class Dot
     {
-        public int Id, Owner, Type;
+        public int Id, Owner, Type, EjectedBy;
+        public DateTime Born = DateTime.UtcNow;
         public float X, Y, DirX, DirY, Mass;
-        public bool Removed;
+        public bool Removed, Synced;
         public float Radius { get { return (float)Math.Sqrt(Mass * 0.12566371 / Math.PI); } }
     }
 
@@ -58,7 +59,7 @@ namespace Servers
             sync = master.Sync;
             food = new bool[info.SizeX * info.SizeY];
             blocks = info.Type == 3 ? 4 : info.Type == 4 ? 2 : 1;
-            for (int i = 0; i < food.Length / 64; i++) food[random.Next(food.Length)] = true;
+            for (int i = 0; i < food.Length / 8; i++) food[random.Next(food.Length)] = true;
         }
 
         public int PlayerCount { get { lock (sync) return players.Count; } }
@@ -67,7 +68,11 @@ namespace Servers
         {
             lock (sync)
             {
-                if (timer == null) timer = new Timer(_ => Step(), null, Tick, Tick);
+                if (timer == null) timer = new Timer(_ =>
+                {
+                    try { Step(); }
+                    catch (Exception e) { Console.WriteLine("room " + info.Name + ": " + e); }
+                }, null, Tick, Tick);
             }
         }
 
@@ -246,7 +251,7 @@ namespace Servers
             {
                 float[] dir = Direction(d, x, y);
                 d.Mass -= 2f * FoodMass;
-                AddDot(-1, 2, Clamp(d.X + dir[0] * (d.Radius + 1f), info.SizeX), Clamp(d.Y + dir[1] * (d.Radius + 1f), info.SizeY), 2f * FoodMass);
+                AddDot(-1, 2, Clamp(d.X + dir[0] * (d.Radius + 1f), info.SizeX), Clamp(d.Y + dir[1] * (d.Radius + 1f), info.SizeY), 2f * FoodMass).EjectedBy = p.Id;
             }
         }
 
@@ -277,7 +282,8 @@ namespace Servers
                     d.Y = Clamp(d.Y + dir[1] * step, info.SizeY);
                     d.DirX = dir[0];
                     d.DirY = dir[1];
-                    EatFood(d, eatenCells, eaterDots, newCells);
+                    // The client shows food flying to its eater, so a cell eats only once the players have seen it.
+                    if (d.Synced) EatFood(d, eatenCells, eaterDots, newCells);
                 }
                 EatDots();
 
@@ -294,6 +300,7 @@ namespace Servers
                 foreach (Dot d in dots.Values)
                     sync.Int(d.Id).Int(d.Owner).Float(d.X).Float(d.Y).Float(d.DirX).Float(d.DirY).Float(d.Mass).Int(d.Removed ? -1 : d.Type);
                 Broadcast(sync);
+                foreach (Dot d in dots.Values) d.Synced = true;
                 foreach (int id in dots.Values.Where(d => d.Removed).Select(d => d.Id).ToList()) dots.Remove(id);
             }
         }
@@ -330,6 +337,8 @@ namespace Servers
                     if (a == b || a.Removed || b.Removed || b.Owner == a.Owner) continue;
                     if (b.Type == 0 && a.Mass < EatRatio * b.Mass) continue;
                     if (b.Type != 0 && b.Type != 2) continue;
+                    // What a player ejects flies off before its own cells can take it back.
+                    if (b.EjectedBy == a.Owner && DateTime.UtcNow - b.Born < TimeSpan.FromSeconds(1)) continue;
                     float dx = a.X - b.X, dy = a.Y - b.Y;
                     if (dx * dx + dy * dy > a.Radius * a.Radius) continue;
                     a.Mass += b.Mass;

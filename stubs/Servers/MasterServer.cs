@@ -93,10 +93,14 @@ namespace Servers
             return Accounts.Values.FirstOrDefault(a => a.Cid == cid);
         }
 
+        /// <summary>Menus that have connected so far.</summary>
+        public int Connections;
+
         public void Connected(Peer peer)
         {
             lock (Sync)
             {
+                Connections++;
                 peers.Add(peer);
                 peer.Send(RoomList());
             }
@@ -109,6 +113,13 @@ namespace Servers
                 peers.Remove(peer);
                 logged.Remove(peer);
             }
+        }
+
+        /// <summary>The room list again to every menu but the one given.</summary>
+        public void PushRooms(Peer except = null)
+        {
+            lock (Sync)
+                foreach (Peer p in peers) if (p != except) p.Send(RoomList());
         }
 
         /// <summary>A server message (a notice or a ban) to every menu.</summary>
@@ -147,7 +158,7 @@ namespace Servers
                             Frame response = new Frame(2);
                             WriteRoom(response, room);
                             peer.Send(response);
-                            foreach (Peer p in peers) if (p != peer) p.Send(RoomList());
+                            PushRooms(peer);
                             break;
                         }
                     case 4: Register(peer, m.Str(), m.Str(), m.Str(), m); break;

@@ -3,6 +3,7 @@ using System;
 using System.IO;
 using System.Net.WebSockets;
 using System.Threading;
+using System.Threading.Channels;
 using System.Threading.Tasks;
 
 namespace Servers
@@ -11,25 +12,37 @@ namespace Servers
     {
         readonly WebSocket socket;
         readonly SemaphoreSlim sendLock = new SemaphoreSlim(1, 1);
+        readonly Channel<byte[]> outbox = Channel.CreateUnbounded<byte[]>();
 
-        public Peer(WebSocket socket) { this.socket = socket; }
+        public Peer(WebSocket socket)
+        {
+            this.socket = socket;
+            Task.Run(SendAll);
+        }
 
         public bool Open { get { return socket.State == WebSocketState.Open; } }
 
         public void Send(Frame frame) { Send(frame.ToArray()); }
 
-        public void Send(byte[] data)
+        /// <summary>Queued: messages leave in the order they were sent.</summary>
+        public void Send(byte[] data) { outbox.Writer.TryWrite(data); }
+
+        async Task SendAll()
         {
-            Task.Run(async () =>
+            while (await outbox.Reader.WaitToReadAsync())
             {
-                await sendLock.WaitAsync();
-                try
+                byte[] data;
+                while (outbox.Reader.TryRead(out data))
                 {
-                    if (Open) await socket.SendAsync(new ArraySegment<byte>(data), WebSocketMessageType.Binary, true, CancellationToken.None);
+                    await sendLock.WaitAsync();
+                    try
+                    {
+                        if (Open) await socket.SendAsync(new ArraySegment<byte>(data), WebSocketMessageType.Binary, true, CancellationToken.None);
+                    }
+                    catch (Exception) { }
+                    finally { sendLock.Release(); }
                 }
-                catch (Exception) { }
-                finally { sendLock.Release(); }
-            });
+            }
         }
 
         public void Close()

@@ -10,6 +10,7 @@ using System.Threading.Tasks;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Http;
+using Microsoft.Extensions.Hosting;
 using Microsoft.Extensions.Logging;
 
 namespace Servers
@@ -66,6 +67,9 @@ namespace Servers
 
         public void Stop() { app.StopAsync().Wait(); }
 
+        /// <summary>Returns when the process is asked to stop (a signal, or Stop).</summary>
+        public void WaitForShutdown() { app.WaitForShutdownAsync().Wait(); }
+
         /// <summary>An operator's line; returns what to print.</summary>
         public string Command(string line)
         {
@@ -81,6 +85,11 @@ namespace Servers
                     lock (Master.Sync)
                         return string.Join("\n", Master.Rooms.Select(r => r.Number + " " + r.Name + " type " + r.Type + (r.Password.Length > 0 ? " (password)" : "")
                             + ": " + string.Join(", ", r.Game.Players.Select(p => p.Id + " " + p.Name))));
+                case "room":
+                    if (w.Length < 3) return "room NAME TYPE [PASSWORD]";
+                    lock (Master.Sync) Master.AddRoom(w[1], w.Length > 3 ? w[3] : "", int.Parse(w[2]));
+                    Master.PushRooms();
+                    return "added";
                 case "message":
                     Master.Broadcast(line.Substring(w[0].Length).Trim(), 0);
                     return "sent";
@@ -88,7 +97,7 @@ namespace Servers
                     if (room == null || w.Length < 3) return "kick ROOM PLAYER REASON";
                     return room.Game.Kick(int.Parse(w[2]), rest) ? "kicked" : "no such player";
                 default:
-                    return "rooms | message TEXT | kick ROOM PLAYER REASON";
+                    return "rooms | room NAME TYPE [PASSWORD] | message TEXT | kick ROOM PLAYER REASON";
             }
         }
     }
@@ -102,14 +111,13 @@ namespace Servers
             int game = args.Length > 2 ? int.Parse(args[2]) : 9000;
             StandInServers servers = StandInServers.Start(http, master, game);
             Console.WriteLine("HTTP on 127.0.0.1:" + http + ", master server on " + master + ", game rooms on " + game);
-            string line;
-            while ((line = Console.ReadLine()) != null)
+            new System.Threading.Thread(() =>
             {
-                if (line.Trim() == "quit") break;
-                Console.WriteLine(servers.Command(line));
-            }
-            if (line == null) System.Threading.Thread.Sleep(System.Threading.Timeout.Infinite);
-            servers.Stop();
+                string line;
+                while ((line = Console.ReadLine()) != null && line.Trim() != "quit") Console.WriteLine(servers.Command(line));
+                if (line != null) servers.Stop();
+            }) { IsBackground = true }.Start();
+            servers.WaitForShutdown();
         }
     }
 }

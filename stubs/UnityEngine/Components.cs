@@ -185,3 +185,29 @@ namespace UnityEngine
         public static void EndScrollView() { }
     }
 }
+
+namespace UnityEngine
+{
+    /// <summary>
+    /// The animator, reduced to what the scripts rely on: a clip of clipLength seconds that plays each time the object
+    /// is shown and then calls its animation event, the method eventFunction of the object's scripts.
+    /// </summary>
+    public class Animator : MonoBehaviour
+    {
+        public float clipLength = 1f;
+        public string eventFunction;
+
+        void OnEnable()
+        {
+            if (!string.IsNullOrEmpty(eventFunction)) Invoke("EndOfClip", clipLength);
+        }
+
+        void OnDisable() { CancelInvoke("EndOfClip"); }
+
+        void EndOfClip()
+        {
+            foreach (MonoBehaviour script in GetComponents<MonoBehaviour>())
+                if (script != this) Engine.Send(script, eventFunction);
+        }
+    }
+}

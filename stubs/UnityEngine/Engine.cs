@@ -19,6 +19,7 @@ namespace UnityEngine
         static readonly ConcurrentQueue<Action> mainThread = new ConcurrentQueue<Action>();
         static readonly Dictionary<(Type, string), MethodInfo> messageCache = new Dictionary<(Type, string), MethodInfo>();
         static bool inFrame, building;
+        static int session;
         static int pendingScene = -1;
         static AsyncOperation pendingLoad;
         internal static bool buildingAsset;
@@ -47,8 +48,28 @@ namespace UnityEngine
             return objects.Where(o => !o.isAsset && !o.destroyed).ToList();
         }
 
-        /// <summary>Runs an action on the main thread at the start of the next frame.</summary>
-        public static void Post(Action action) { mainThread.Enqueue(action); }
+        /// <summary>A new start of the program: every object is destroyed, kept ones too, and nothing is left pending.</summary>
+        public static void Reset()
+        {
+            session++;
+            foreach (GameObject go in objects.Where(o => o.transform.parent == null).ToList()) DestroyNow(go);
+            objects.Clear();
+            invokes.Clear();
+            coroutines.Clear();
+            destroyQueue.Clear();
+            Action ignored;
+            while (mainThread.TryDequeue(out ignored)) { }
+            pendingScene = -1;
+            CurrentScene = -1;
+            Exceptions.Clear();
+        }
+
+        /// <summary>Runs an action on the main thread at the start of the next frame, unless the program starts anew first.</summary>
+        public static void Post(Action action)
+        {
+            int posted = session;
+            mainThread.Enqueue(() => { if (posted == session) action(); });
+        }
 
         // ---------------- messages ----------------
 
@@ -225,8 +246,9 @@ namespace UnityEngine
             Time.deltaTime = deltaTime;
             Time.time += deltaTime;
 
+            // What is posted while these run waits for the next frame.
             Action action;
-            while (mainThread.TryDequeue(out action))
+            for (int pending = mainThread.Count; pending > 0 && mainThread.TryDequeue(out action); pending--)
             {
                 try { action(); } catch (Exception e) { LogException(e); }
             }
@@ -419,7 +441,8 @@ namespace UnityEngine
 
         /// <summary>
         /// Gives every serialized field of the new scripts what a saved scene would hold: a game script type refers to
-        /// the existing one in scope (the scene, or the prefab's own tree), else a new child carrying it; an engine
+        /// the existing one in scope (the scene, or the prefab's own tree) that no other field of the same script
+        /// holds, else a new child carrying it; an engine
         /// component always to a new child of its own; a GameObject to a new child; Sprite, Texture, AudioClip and
         /// Material to blank placeholders; strings to "", lists, arrays and serializable classes to new empty ones.
         /// </summary>
@@ -432,17 +455,19 @@ namespace UnityEngine
                 foreach (Component c in go.components.ToList())
                 {
                     if (IsEngineType(c.GetType())) continue;
+                    List<object> taken = SerializedFields(c.GetType()).Select(f => f.GetValue(c)).Where(v => v != null).ToList();
                     foreach (FieldInfo f in SerializedFields(c.GetType()))
                     {
                         if (f.GetValue(c) != null) continue;
-                        object value = NewValue(f, go, pool, added);
+                        object value = NewValue(f, go, pool, added, taken);
                         if (value != null) f.SetValue(c, value);
+                        taken.Add(value);
                     }
                 }
             }
         }
 
-        static object NewValue(FieldInfo f, GameObject owner, List<GameObject> pool, List<GameObject> added)
+        static object NewValue(FieldInfo f, GameObject owner, List<GameObject> pool, List<GameObject> added, List<object> taken)
         {
             Type t = f.FieldType;
             if (t == typeof(string)) return "";
@@ -454,7 +479,7 @@ namespace UnityEngine
                     foreach (GameObject go in pool)
                     {
                         Component existing = go.GetComponent(t);
-                        if (existing != null) return existing;
+                        if (existing != null && !taken.Contains(existing)) return existing;
                     }
                 GameObject child = NewChild(f.Name, owner, pool, added);
                 return typeof(Transform).IsAssignableFrom(t) ? child.transform : child.AddComponent(t);
@@ -542,7 +567,18 @@ namespace UnityEngine
         {
             for (Type t = from.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component); t = t.BaseType)
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    if (IsSerialized(f)) f.SetValue(to, CopyValue(f.GetValue(from), map));
+                    if (IsSerialized(f) && Copies(f.FieldType)) f.SetValue(to, CopyValue(f.GetValue(from), map));
+        }
+
+        /// <summary>
+        /// What a saved object holds: values, strings, objects, lists and arrays, serializable classes; not events or
+        /// delegates, which a copy gets new.
+        /// </summary>
+        static bool Copies(Type t)
+        {
+            if (t.IsValueType || t == typeof(string) || typeof(Object).IsAssignableFrom(t) || t.IsArray) return true;
+            if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return true;
+            return t.Assembly != typeof(object).Assembly && t.GetCustomAttribute<SerializableAttribute>() != null;
         }
 
         static object CopyValue(object value, Dictionary<Object, Object> map)

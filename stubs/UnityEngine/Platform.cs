@@ -259,6 +259,12 @@ namespace UnityEngine
         }
 
         public static void UnloadAsset(Object asset) { }
+
+        /// <summary>Every object of that type in the scene, active or not.</summary>
+        public static T[] FindObjectsOfTypeAll<T>() where T : Object
+        {
+            return Engine.SceneObjects().SelectMany(go => go.GetComponents<T>()).ToArray();
+        }
     }
 
     /// <summary>A real HTTP GET, through the address setting; done when the answer or the error is in.</summary>
