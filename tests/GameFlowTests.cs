@@ -57,6 +57,7 @@ public class GameFlowTests
         Client.Do("press roomPasswordWindow/join");
         Assert.True(Client.Until(() => Engine.CurrentScene == 1));
         Assert.True(Client.Until(() => Engine.CurrentScene == 0 && Client.Find<MasterServerClient>() != null, 15f));
+        Assert.Equal(4, Client.Servers.Master.Rooms.First(r => r.Name == "locked").Game.Refused);
 
         Assert.True(Client.Until(() => Object.FindObjectsOfType<RoomButtonBehaviour>().Any(b => b.title.text == "locked")));
         Client.Do("press locked");
@@ -64,6 +65,33 @@ public class GameFlowTests
         Client.Do("press roomPasswordWindow/join");
         Assert.True(Client.Until(() => GameManager.GM.IsLocalPlayerReady()));
         Assert.Equal("locked", GameManager.GM.CurrentRoom.name);
+    }
+
+    [Fact]
+    public void AnEmptyRoomListKeepsConnectingAndReconnectsAfterTenSecondsOfTheEnginesClock()
+    {
+        MasterServer master = Client.Servers.Master;
+        System.Collections.Generic.List<RoomInfo> rooms;
+        lock (master.Sync)
+        {
+            rooms = master.Rooms.ToList();
+            master.Rooms.Clear();
+        }
+        try
+        {
+            int before = master.Connections;
+            Client.Start(false);
+            Assert.True(Client.Until(() => master.Connections == before + 1 && GameManager.GM.IsLogged));
+
+            Engine.RunFor(9f);
+            Assert.Equal(before + 1, master.Connections);
+            Assert.True(Client.Until(() => master.Connections == before + 2, 5f));
+            Assert.True(Client.Find<MasterServerClient>().connectingMessage.activeSelf);
+        }
+        finally
+        {
+            lock (master.Sync) master.Rooms.AddRange(rooms);
+        }
     }
 
     [Fact]
@@ -232,5 +260,10 @@ public class GameFlowTests
 
         Assert.True(Client.Until(() => Engine.CurrentScene == 0 && Client.Find<MasterServerClient>() != null));
         Assert.True(Client.Until(() => Object.FindObjectsOfType<UnityEngine.UI.Text>().Any(t => t.text.Contains("too fast"))));
+
+        Client.Until(() => Client.Find<MasterServerClient>().modeScreen.activeSelf);
+        Client.Play("StartFFAMode");
+        Client.Servers.Command("drop " + room.Number + " " + GameManager.GM.LocalPlayer.Id);
+        Assert.True(Client.Until(() => Engine.CurrentScene == 0 && Client.Find<MasterServerClient>() != null));
     }
 }

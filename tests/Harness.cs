@@ -45,8 +45,8 @@ public static class Client
         return port;
     }
 
-    /// <summary>A new start on a new device; returns once the room list is shown.</summary>
-    public static void Start()
+    /// <summary>A new start on a new device; returns once the room list is shown, when asked to wait for it.</summary>
+    public static void Start(bool waitForRooms = true)
     {
         StandInServers s = Servers;
         StubSettings.DataFolder = Path.Combine(Path.GetTempPath(), "client-" + Guid.NewGuid().ToString("N"));
@@ -54,7 +54,7 @@ public static class Client
         Engine.Reset();
         Scenes.Register();
         UnityEngine.SceneManagement.SceneManager.LoadScene(0);
-        Until(() => UnityEngine.Object.FindObjectsOfType<RoomButtonBehaviour>().Length > 0 && GameManager.GM.IsLogged);
+        if (waitForRooms) Until(() => UnityEngine.Object.FindObjectsOfType<RoomButtonBehaviour>().Length > 0 && GameManager.GM.IsLogged);
     }
 
     /// <summary>A typed line of the start.</summary>

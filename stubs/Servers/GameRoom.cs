@@ -64,6 +64,9 @@ namespace Servers
 
         public int PlayerCount { get { lock (sync) return players.Count; } }
 
+        /// <summary>Handshakes refused for a wrong password.</summary>
+        public int Refused;
+
         public void Join(Peer peer)
         {
             lock (sync)
@@ -116,6 +119,7 @@ namespace Servers
             string horn = m.Str();
             if (info.Password.Length > 0 && password != info.Password)
             {
+                Refused++;
                 Console.WriteLine("room " + info.Name + ": wrong password from " + name);
                 peer.Close();
                 return;
@@ -189,6 +193,18 @@ namespace Servers
                 Player p;
                 if (!players.TryGetValue(playerId, out p)) return false;
                 p.Peer.Send(new Frame(2).Int(p.Id).Str(reason));
+                return true;
+            }
+        }
+
+        /// <summary>The operator drops a player's link, as a failing network would.</summary>
+        public bool Drop(int playerId)
+        {
+            lock (sync)
+            {
+                Player p;
+                if (!players.TryGetValue(playerId, out p)) return false;
+                p.Peer.Close();
                 return true;
             }
         }

@@ -96,8 +96,11 @@ namespace Servers
                 case "kick":
                     if (room == null || w.Length < 3) return "kick ROOM PLAYER REASON";
                     return room.Game.Kick(int.Parse(w[2]), rest) ? "kicked" : "no such player";
+                case "drop":
+                    if (room == null || w.Length < 3) return "drop ROOM PLAYER";
+                    return room.Game.Drop(int.Parse(w[2])) ? "dropped" : "no such player";
                 default:
-                    return "rooms | room NAME TYPE [PASSWORD] | message TEXT | kick ROOM PLAYER REASON";
+                    return "rooms | room NAME TYPE [PASSWORD] | message TEXT | kick ROOM PLAYER REASON | drop ROOM PLAYER";
             }
         }
     }
