@@ -108,6 +108,16 @@ public static class Scenes
             image.transform.SetParent(root.transform);
             Set(root.AddComponent<SingleAchievementScript>(), "achievementImage", image.GetComponent<Image>());
         }));
+        ShopWindow shop = canvas.GetComponentInChildren<ShopWindow>();
+        foreach (string slot in new[] { "regular", "special", "skinRegular", "premiumSkin", "specialSkin", "randomSkin" })
+            Set(shop, slot + "ShopItemPrefab", Prefab(slot + "ShopItem", typeof(ShopItem)));
+        Set(shop, "lockedShopItemPrefab", Prefab("LockedShopItem", typeof(LockedShopItem)));
+        Set(shop, "skinShopItemPrefab", Prefab("SkinShopItem", typeof(SkinShopItem)));
+        Set(shop, "getSkinShopItemPrefab", Prefab("GetSkinShopItem", typeof(GetSkinShopItem)));
+        Set(shop, "rewardAdShopItemPrefab", Prefab("RewardAdShopItem", typeof(RewardAdItem)));
+        Set(shop, "bonusShopItemPrefab", Prefab("BonusShopItem", typeof(BonusShopItem)));
+        Set(shop, "loginShopItemPrefab", Prefab("LoginShopItem", typeof(LoginRewardItem)));
+        Set(shop, "premiumHornPrefab", Prefab("PremiumHorn", typeof(PremiumHorn)));
         PromotionPopup promotion = canvas.GetComponentInChildren<PromotionPopup>();
         promotion.descriptionTexts = promotion.headlineTexts = new[] { "" };
         promotion.imagesOfStuffWeAreWorkingOn = new[] { new Sprite() };
