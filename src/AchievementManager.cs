@@ -67,7 +67,7 @@ public class AchievementManager
         serverNames.Add(Type.YU_DONT_HAVE_A_LIFE, "gorliwy");
 
         descriptions = new Dictionary<Type, string>();
-        descriptions.Add(Type.EAT_LIKE_A_SIR, GameManager.GM.language.GetLockit("#achiev_still_feels_good"));
+        descriptions.Add(Type.EAT_LIKE_A_SIR, GameManager.GM.language.GetLockit("#achiev_desc_eat_like_a_sir"));
         descriptions.Add(Type.FIVE_THOUSAND_SERIOUSLY, GameManager.GM.language.GetLockit("#achiev_desc_5000"));
         descriptions.Add(Type.SPLIT_GENIUS, GameManager.GM.language.GetLockit("#achiev_desc_split_genius"));
         descriptions.Add(Type.WAITING_FOR_SOMEONE_TO_BEAT_ME, GameManager.GM.language.GetLockit("#achiev_desc_waiting_for_someone_to_beat_me"));

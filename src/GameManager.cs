@@ -156,6 +156,7 @@ public class GameManager : MonoBehaviour {
 
                     instance.ads.Init();
                     instance.language.Init();
+                    ProfilesManager.Init();
 
                     instance.AddInternetConnectionChangeListener();
 
@@ -205,6 +206,7 @@ public class GameManager : MonoBehaviour {
 
             ads.Init();
             language.Init();
+            ProfilesManager.Init();
 
             AddInternetConnectionChangeListener();
 

@@ -170,12 +170,12 @@ public class MyPlayerSettings {
     }
 
     public bool IsGuestAccount() {
-        string guestEmail = "Guest_" + SystemInfo.deviceUniqueIdentifier + "@guest.example";
+        string guestEmail = "Guest_" + SystemInfo.deviceUniqueIdentifier + "@guests.example";
         return accountEmail == guestEmail;
     }
 
     public void SetGuestAccount() {
-        accountEmail = "Guest_" + SystemInfo.deviceUniqueIdentifier + "@guest.example";
+        accountEmail = "Guest_" + SystemInfo.deviceUniqueIdentifier + "@guests.example";
         accountPassword = SystemInfo.deviceUniqueIdentifier;
         Save();
     }

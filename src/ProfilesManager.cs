@@ -3,8 +3,7 @@ using UnityEngine;
 
 /// <summary>
 /// The player's profile: the item, achievement and statistics managers, and what is kept on the
-/// device (client id, name, skin). Created on first use, after GameManager has loaded the
-/// language, since the managers' Init reads lockits.
+/// device (client id, name, skin).
 /// </summary>
 public static class ProfilesManager
 {
@@ -24,7 +23,11 @@ public static class ProfilesManager
     public static bool isNewPlayer;
     public static bool bothDevicesReward;
 
-    static ProfilesManager()
+    /// <summary>
+    /// Creates and fills the managers, then reads the profile kept on the device; GameManager calls
+    /// it once its language is loaded.
+    /// </summary>
+    public static void Init()
     {
         items = new ItemManager();
         achievements = new AchievementManager();

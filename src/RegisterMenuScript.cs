@@ -45,7 +45,7 @@ public class RegisterMenuScript : MonoBehaviour
                 GameManager.GM.playerSettings.Save();
 
                 string oldPassword = SystemInfo.deviceUniqueIdentifier;
-                string oldEmail = "Guest_"+oldPassword+"@game.example";
+                string oldEmail = "Guest_"+oldPassword+"@guests.example";
                 masterServerClient.ChangeInfo(oldEmail, oldPassword, email, password);
                 Logger.LogWarning("Register | E-mail: " + email);
             }

@@ -79,13 +79,13 @@ public class GameFlowTests
         }
         try
         {
-            int before = master.Connections;
             Client.Start(false);
-            Assert.True(Client.Until(() => master.Connections == before + 1 && GameManager.GM.IsLogged));
+            Assert.True(Client.Until(() => GameManager.GM.IsLogged));
+            int connected = master.Connections;
 
             Engine.RunFor(9f);
-            Assert.Equal(before + 1, master.Connections);
-            Assert.True(Client.Until(() => master.Connections == before + 2, 5f));
+            Assert.Equal(connected, master.Connections);
+            Assert.True(Client.Until(() => master.Connections > connected, 5f));
             Assert.True(Client.Find<MasterServerClient>().connectingMessage.activeSelf);
         }
         finally

@@ -46,10 +46,15 @@ public static class Client
     }
 
     /// <summary>A new start on a new device; returns once the room list is shown, when asked to wait for it.</summary>
-    public static void Start(bool waitForRooms = true)
+    public static void Start(bool waitForRooms = true, bool sameDevice = false)
     {
         StandInServers s = Servers;
-        StubSettings.DataFolder = Path.Combine(Path.GetTempPath(), "client-" + Guid.NewGuid().ToString("N"));
+        if (!sameDevice)
+        {
+            string device = Guid.NewGuid().ToString("N");
+            StubSettings.DataFolder = Path.Combine(Path.GetTempPath(), "client-" + device);
+            SystemInfo.deviceUniqueIdentifier = device;
+        }
         PlayerPrefs.Reload();
         Engine.Reset();
         Scenes.Register();

@@ -63,7 +63,6 @@ namespace BestHTTP.WebSocket
         readonly Uri uri;
         readonly ClientWebSocket socket = new ClientWebSocket();
         readonly CancellationTokenSource cancel = new CancellationTokenSource();
-        readonly SemaphoreSlim sendLock = new SemaphoreSlim(1, 1);
         readonly System.Threading.Channels.Channel<byte[]> outbox = System.Threading.Channels.Channel.CreateUnbounded<byte[]>();
         volatile bool open;
         int finished;
@@ -158,6 +157,7 @@ namespace BestHTTP.WebSocket
             if (open) outbox.Writer.TryWrite((byte[])data.Clone());
         }
 
+        /// <summary>Sends what is queued in order; after a Close, what was queued before it still leaves, then the closing handshake.</summary>
         async Task SendAll()
         {
             while (await outbox.Reader.WaitToReadAsync())
@@ -165,15 +165,22 @@ namespace BestHTTP.WebSocket
                 byte[] data;
                 while (outbox.Reader.TryRead(out data))
                 {
-                    await sendLock.WaitAsync();
-                    try { if (open) await socket.SendAsync(new ArraySegment<byte>(data), WebSocketMessageType.Binary, true, cancel.Token); }
+                    try { await socket.SendAsync(new ArraySegment<byte>(data), WebSocketMessageType.Binary, true, cancel.Token); }
                     catch (Exception) { }
-                    finally { sendLock.Release(); }
                 }
+            }
+            try
+            {
+                await socket.CloseOutputAsync(WebSocketCloseStatus.NormalClosure, "Bye!", CancellationToken.None);
+            }
+            catch (Exception)
+            {
+                cancel.Cancel();
+                Closed(1000, "Bye!");
             }
         }
 
-        /// <summary>Starts the closing handshake; OnClosed follows when it is done.</summary>
+        /// <summary>Starts the closing handshake once the queued messages are sent; OnClosed follows when it is done.</summary>
         public void Close()
         {
             if (!open)
@@ -182,20 +189,7 @@ namespace BestHTTP.WebSocket
                 return;
             }
             open = false;
-            Task.Run(async () =>
-            {
-                await sendLock.WaitAsync();
-                try
-                {
-                    await socket.CloseOutputAsync(WebSocketCloseStatus.NormalClosure, "Bye!", CancellationToken.None);
-                }
-                catch (Exception)
-                {
-                    cancel.Cancel();
-                    Closed(1000, "Bye!");
-                }
-                finally { sendLock.Release(); }
-            });
+            outbox.Writer.TryComplete();
         }
     }
 }

@@ -202,13 +202,10 @@ namespace Servers
             string oldEmail = m.Str(), platform = m.Str();
 
             Account account;
-            if (Accounts.TryGetValue(email, out account))
+            if (Accounts.ContainsKey(email))
             {
-                if (account.Password != password)
-                {
-                    peer.Send(new Frame(8).Byte(0).Str("Account exists: log in"));
-                    return;
-                }
+                peer.Send(new Frame(8).Byte(0).Str("Account exists: log in"));
+                return;
             }
             else
             {

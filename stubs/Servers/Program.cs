@@ -96,11 +96,15 @@ namespace Servers
                 case "kick":
                     if (room == null || w.Length < 3) return "kick ROOM PLAYER REASON";
                     return room.Game.Kick(int.Parse(w[2]), rest) ? "kicked" : "no such player";
+                case "stat":
+                    if (room == null || w.Length < 5) return "stat ROOM PLAYER NAME VALUE";
+                    room.Game.Send(int.Parse(w[2]), new Frame(21).Str(w[3]).Float(float.Parse(w[4], System.Globalization.CultureInfo.InvariantCulture)));
+                    return "sent";
                 case "drop":
                     if (room == null || w.Length < 3) return "drop ROOM PLAYER";
                     return room.Game.Drop(int.Parse(w[2])) ? "dropped" : "no such player";
                 default:
-                    return "rooms | room NAME TYPE [PASSWORD] | message TEXT | kick ROOM PLAYER REASON | drop ROOM PLAYER";
+                    return "rooms | room NAME TYPE [PASSWORD] | message TEXT | kick ROOM PLAYER REASON | drop ROOM PLAYER | stat ROOM PLAYER NAME VALUE";
             }
         }
     }
