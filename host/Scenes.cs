@@ -91,24 +91,41 @@ public static class Scenes
         new GameObject("EventSystem", typeof(EventSystem));
         GameObject canvas = new GameObject("Canvas", typeof(Canvas));
         Child(canvas, Menu);
-        Set(canvas.GetComponentInChildren<MasterServerClient>(), "roomButton",
+        Set(In<MasterServerClient>(canvas), "roomButton",
             Prefab("RoomButton", typeof(Image), typeof(Button), typeof(RoomButtonBehaviour)));
         Set(manager.GetComponent<SoundManager>(), "sounds", Many<AudioClip>(manager, Enum.GetValues(typeof(SoundManager.Sound)).Length));
         Set(manager.GetComponent<SoundManager>(), "musicTracks", Many<AudioClip>(manager, Enum.GetValues(typeof(SoundManager.Music)).Length));
-        List<ShopTab> tabs = Many<ShopTab>(canvas.GetComponentInChildren<ShopWindow>().gameObject, 6);
+        List<ShopTab> tabs = Many<ShopTab>(In<ShopWindow>(canvas).gameObject, 6);
         tabs.ForEach(tab => tab.gameObject.AddComponent<Image>());
-        Set(canvas.GetComponentInChildren<ShopWindow>(), "tabs", tabs);
-        Set(canvas.GetComponentInChildren<ShopWindow>(), "itemsScrollViews",
-            Many<ShopItemScrollView>(canvas.GetComponentInChildren<ShopWindow>().gameObject, 6).Select(v => v.gameObject).ToList());
-        Set(canvas.GetComponentInChildren<HowToMenu>(), "tutorialImages", Many<Image>(canvas.GetComponentInChildren<HowToMenu>().gameObject, 3).ToArray());
-        Set(canvas.GetComponentInChildren<AwesomeStatisticsScroll>(), "statisticColumnPrefab", Prefab("StatisticColumn", typeof(StatisticColumn)));
-        Set(canvas.GetComponentInChildren<AchievementsHandler>(), "singleAchievementPrefab", Engine.Prefab("SingleAchievement", root =>
+        Set(In<ShopWindow>(canvas), "tabs", tabs);
+        Set(In<ShopWindow>(canvas), "itemsScrollViews",
+            Many<ShopItemScrollView>(In<ShopWindow>(canvas).gameObject, 6).Select(v => v.gameObject).ToList());
+        Set(In<HowToMenu>(canvas), "tutorialImages", Many<Image>(In<HowToMenu>(canvas).gameObject, 3).ToArray());
+        Set(In<AwesomeStatisticsScroll>(canvas), "statisticColumnPrefab", Prefab("StatisticColumn", typeof(StatisticColumn)));
+        Set(In<AchievementsHandler>(canvas), "singleAchievementPrefab", Engine.Prefab("SingleAchievement", root =>
         {
             GameObject image = new GameObject("achievementImage", typeof(Image), typeof(Button));
             image.transform.SetParent(root.transform);
             Set(root.AddComponent<SingleAchievementScript>(), "achievementImage", image.GetComponent<Image>());
         }));
-        ShopWindow shop = canvas.GetComponentInChildren<ShopWindow>();
+        In<AwesomeStatisticsScroll>(canvas).transform.SetParent(In<AccountPanel>(canvas).transform);
+        In<AchievementsHandler>(canvas).transform.SetParent(In<AccountPanel>(canvas).transform);
+        // The menu's panels, which Navigation shows one at a time; each script sits on its panel.
+        Navigation navigation = In<Navigation>(canvas);
+        MasterServerClient menu = In<MasterServerClient>(canvas);
+        navigation.mainMenu = menu.menuPanel = Child<RectTransform>(canvas, "mainMenu").gameObject;
+        navigation.shop = In<ShopWindow>(canvas).gameObject;
+        navigation.stats = In<AccountPanel>(canvas).gameObject;
+        navigation.moreSettings = In<MoreSettingsPanel>(canvas).gameObject;
+        navigation.tutorial = In<HowToMenu>(canvas).gameObject;
+        navigation.loginWindow = In<LoginMenuScript>(canvas).gameObject;
+        navigation.registerWindow = In<RegisterMenuScript>(canvas).gameObject;
+        navigation.changeWindow = In<ChangeDetailsScript>(canvas).gameObject;
+        foreach (GameObject panel in new[] { navigation.shop, navigation.stats, navigation.moreSettings, navigation.tutorial,
+            navigation.loginWindow, navigation.registerWindow, navigation.changeWindow })
+            panel.SetActive(false);
+
+        ShopWindow shop = In<ShopWindow>(canvas);
         foreach (string slot in new[] { "regular", "special", "skinRegular", "premiumSkin", "specialSkin", "randomSkin" })
             Set(shop, slot + "ShopItemPrefab", Prefab(slot + "ShopItem", typeof(ShopItem)));
         Set(shop, "lockedShopItemPrefab", Prefab("LockedShopItem", typeof(LockedShopItem)));
@@ -118,15 +135,15 @@ public static class Scenes
         Set(shop, "bonusShopItemPrefab", Prefab("BonusShopItem", typeof(BonusShopItem)));
         Set(shop, "loginShopItemPrefab", Prefab("LoginShopItem", typeof(LoginRewardItem)));
         Set(shop, "premiumHornPrefab", Prefab("PremiumHorn", typeof(PremiumHorn)));
-        PromotionPopup promotion = canvas.GetComponentInChildren<PromotionPopup>();
+        PromotionPopup promotion = In<PromotionPopup>(canvas);
         promotion.descriptionTexts = promotion.headlineTexts = new[] { "" };
         promotion.imagesOfStuffWeAreWorkingOn = new[] { new Sprite() };
         // Windows and popups the scene keeps hidden until the code shows them.
         foreach (Type hidden in new[] { typeof(PromotionPopup), typeof(RateUsPopup), typeof(RateQuestionPopup), typeof(RateQuestionDescription),
             typeof(MessageWindow), typeof(MessageFromServerWindow), typeof(BuyResponseWindow), typeof(JoinRoomByPort) })
             canvas.GetComponentsInChildren<MonoBehaviour>().First(b => b.GetType() == hidden).gameObject.SetActive(false);
-        canvas.GetComponentInChildren<DemoDotScript>().gameObject.AddComponent<MeshRenderer>();
-        canvas.GetComponentInChildren<DemoDotScript>().gameObject.AddComponent<BallMaterialFitToScene>();
+        In<DemoDotScript>(canvas).gameObject.AddComponent<MeshRenderer>();
+        In<DemoDotScript>(canvas).gameObject.AddComponent<BallMaterialFitToScene>();
     }
 
     /// <summary>
@@ -195,6 +212,9 @@ public static class Scenes
             go.transform.SetParent(parent.transform);
         }
     }
+
+    /// <summary>The script in the tree, hidden or not.</summary>
+    static T In<T>(GameObject root) { return root.GetComponentsInChildren<T>(true)[0]; }
 
     static T Child<T>(GameObject parent, string name) where T : Component
     {

@@ -20,7 +20,7 @@ public class AccountTests
 
     static bool LoggedInAs(string email)
     {
-        return GameManager.GM.IsLogged && GameManager.GM.playerSettings.accountEmail == email && Client.Find<AccountPanel>() != null;
+        return GameManager.GM.IsLogged && GameManager.GM.playerSettings.accountEmail == email;
     }
 
     [Fact]
@@ -30,11 +30,14 @@ public class AccountTests
         Client.Start();
         Assert.True(GameManager.GM.playerSettings.IsGuestAccount());
 
+        Client.Do("Navigation.OpenLoginWindow");
         Client.Do("LoginMenuScript.SetEmail ann@mail.example");
         Client.Do("LoginMenuScript.SetPassword secret");
         Client.Do("LoginMenuScript.Login");
-        Assert.True(Client.Until(() => LoggedInAs("ann@mail.example") && Client.Find<MoneyBar>() != null && ProfilesManager.items.GetCoins() == 10));
+        Assert.True(Client.Until(() => LoggedInAs("ann@mail.example") && ProfilesManager.items.GetCoins() == 10));
+        Client.Do("Navigation.GoToPlayerAccount");
         Assert.True(Client.Until(() => Object.FindObjectsOfType<Button>().Any(b => b.gameObject.name == "logoutButton")));
+        Assert.DoesNotContain(Object.FindObjectsOfType<Button>(), b => b.gameObject.name == "loginButton");
 
         Client.Do("LoginMenuScript.SetPassword wrong");
         Client.Do("LoginMenuScript.Login");
@@ -45,6 +48,7 @@ public class AccountTests
     public void TheGuestRegistersAsAnAccountAndDifferentPasswordsAreRefusedOnScreen()
     {
         Client.Start();
+        Client.Do("Navigation.OpenRegisterWindow");
         Client.Do("RegisterMenuScript.SetEmail bob@mail.example");
         Client.Do("RegisterMenuScript.SetPassword one");
         Client.Do("RegisterMenuScript.SetRepeatPassword two");
@@ -78,6 +82,7 @@ public class AccountTests
 
     static void LogIn(string email, string password)
     {
+        Client.Do("Navigation.OpenLoginWindow");
         Client.Do("LoginMenuScript.SetEmail " + email);
         Client.Do("LoginMenuScript.SetPassword " + password);
         Client.Do("LoginMenuScript.Login");
@@ -105,9 +110,12 @@ public class AccountTests
         account.Stats["EXP"] = 50;
         account.Achievements["pasibrzuch"] = 1.6e12f;
         Client.Start();
+        Client.Do("Navigation.OpenLoginWindow");
         Client.Do("LoginMenuScript.SetEmail fay@mail.example");
         Client.Do("LoginMenuScript.SetPassword pw");
         Client.Do("LoginMenuScript.Login");
+        Client.Until(() => LoggedInAs("fay@mail.example"));
+        Client.Do("Navigation.GoToPlayerAccount");
 
         Assert.True(Client.Until(() => Shows("FoodEaten") && Shows("42")));
         Assert.True(Shows("Level: 3") && Shows("Exp: 50/" + Config.GetMaxExp(3)));
