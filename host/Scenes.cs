@@ -28,8 +28,7 @@ public static class Scenes
     static readonly Type[] Game =
     {
         typeof(UIChat), typeof(MultiplayerController), typeof(PhysicsManager), typeof(InputController), typeof(UIPing),
-        typeof(UISummary), typeof(UIPopup), typeof(UIMenuInGame), typeof(MenuSettingsPanel), typeof(UISettings),
-        typeof(UIDimmingEffect), typeof(UIAchievementNotification), typeof(RespawnWindow), typeof(PowerupManager),
+        typeof(UIMenuInGame), typeof(MenuSettingsPanel), typeof(UISettings), typeof(UIDimmingEffect), typeof(PowerupManager),
         typeof(RadarObjectPool), typeof(ObjectAdminView), typeof(ObjectGrid), typeof(SnakesManager), typeof(Score),
         typeof(CustomTeam), typeof(YourTeam), typeof(CloadInv), typeof(GoalNotification), typeof(LevelUpNotification),
         typeof(SendAchievAndStatData), typeof(TabKey),
@@ -85,6 +84,13 @@ public static class Scenes
         Set(manager.GetComponentInChildren<ColorQuadPool>(), "colorQuadPrefab", Prefab("ColorQuad", typeof(MeshRenderer), typeof(ColorQuad)));
         Set(manager.GetComponentInChildren<SnakeFoodPool>(), "snakeFoodPrefab", Prefab("SnakeFood", typeof(MeshRenderer), typeof(SnakeFood)));
 
+        // The interface kept across scenes: popups, the game's summary with its respawn window, achievement notices.
+        GameObject ui = new GameObject("UI", typeof(Canvas), typeof(UIDontDestroyOnLoad));
+        Child(ui, typeof(UIPopup), typeof(UISummary), typeof(UIAchievementNotification), typeof(RespawnWindow));
+        UISummary summary = In<UISummary>(ui);
+        summary.SummaryContainer = Child<RectTransform>(summary.gameObject, "SummaryContainer").gameObject;
+        summary.SummaryContainer.SetActive(false);
+        In<RespawnWindow>(ui).gameObject.SetActive(false);
         new GameObject("NotificationManager", typeof(NotificationManager));
         new GameObject("PushwooshNotification", typeof(PushwooshNotification));
         new GameObject("Main Camera", typeof(Camera), typeof(MenuCamera));
@@ -98,8 +104,9 @@ public static class Scenes
         List<ShopTab> tabs = Many<ShopTab>(In<ShopWindow>(canvas).gameObject, 6);
         tabs.ForEach(tab => tab.gameObject.AddComponent<Image>());
         Set(In<ShopWindow>(canvas), "tabs", tabs);
+        // Each tab's list sits in a scroll view of its own, which the tab shows and hides.
         Set(In<ShopWindow>(canvas), "itemsScrollViews",
-            Many<ShopItemScrollView>(In<ShopWindow>(canvas).gameObject, 6).Select(v => v.gameObject).ToList());
+            Many<GameObject>(In<ShopWindow>(canvas).gameObject, 6).Select(view => Child<ShopItemScrollView>(view, "list").gameObject).ToList());
         Set(In<HowToMenu>(canvas), "tutorialImages", Many<Image>(In<HowToMenu>(canvas).gameObject, 3).ToArray());
         Set(In<AwesomeStatisticsScroll>(canvas), "statisticColumnPrefab", Prefab("StatisticColumn", typeof(StatisticColumn)));
         Set(In<AchievementsHandler>(canvas), "singleAchievementPrefab", Engine.Prefab("SingleAchievement", root =>

@@ -332,14 +332,13 @@ public class ShopWindow : MonoBehaviour {
     }
 
     /// <summary>
-    /// Always instantiated. It is only added to tab 5 when it has a SkinShopItem whose name lacks
-    /// "horn".
+    /// Always instantiated, and added to tab 5 when the prefab carries its GetSkinShopItem.
     /// </summary>
     private void AddGetSkinItemShop() {
         GameObject go = Instantiate(getSkinShopItemPrefab);
-		SkinShopItem itemSlot = go.GetComponent<SkinShopItem>();
+		GetSkinShopItem itemSlot = go.GetComponent<GetSkinShopItem>();
 
-        if (itemSlot != null && !itemSlot.SkinName.Contains("horn")) {
+        if (itemSlot != null) {
             tabs[5].AddItemToScrollView(go);
         }
     }

@@ -56,6 +56,9 @@ public static class Client
             SystemInfo.deviceUniqueIdentifier = device;
         }
         PlayerPrefs.Reload();
+        // A new program has no store connection yet.
+        foreach (string field in new[] { "iapStoreController", "iapStoreExtensionProvider" })
+            typeof(IAPManager).GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
         Engine.Reset();
         Scenes.Register();
         UnityEngine.SceneManagement.SceneManager.LoadScene(0);

@@ -176,6 +176,7 @@ namespace UnityEngine.Purchasing
                 {
                     if (!PaidProducts.Contains(product.definition.id))
                     {
+                        Debug.Log("Store: the payment for " + product.definition.id + " was declined");
                         listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined);
                         return;
                     }
