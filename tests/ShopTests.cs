@@ -132,7 +132,7 @@ public class ShopTests
     }
 
     [Fact]
-    public void RemovingAdsStopsTheInterstitialAndIsRestored()
+    public void RemovingAdsIsBoughtAndRestored()
     {
         Client.Start();
         UnityPurchasing.PaidProducts.Add("remove_ads");
@@ -226,5 +226,54 @@ public class ShopTests
         Client.Start(true, true);
         Assert.True(Client.Until(() => GameManager.GM.goToRating && !NotificationManager.instance.reward));
         Assert.True(Pushwoosh.Instance.Registered);
+    }
+
+    [Fact]
+    public void AnInterstitialFollowsAGameOverAfterTenMinutesOfPlay()
+    {
+        Client.Start();
+        Client.Play("StartFFAMode");
+        AdColony.MakeAdReady(AdsManager.INTERSTITIAL_ZONE);
+        // The game began ten minutes ago.
+        GameManager.GM.timeInGame = Time.time - 600f;
+
+        using (RawPlayer bob = new RawPlayer(GameManager.GM.CurrentRoom.IP, "Bob", 400f))
+            Assert.True(Client.Until(() =>
+            {
+                if (GameManager.GM.LocalPlayer.Dots.Count > 0)
+                {
+                    Vector2 me = GameManager.GM.LocalPlayer.CenterOfMass();
+                    bob.Steer(me.x, me.y);
+                }
+                return Client.Find<UISummary>().SummaryContainer.activeInHierarchy;
+            }, 20f));
+
+        Assert.False(AdColony.IsVideoAvailable(AdsManager.INTERSTITIAL_ZONE));
+    }
+
+    [Fact]
+    public void ThePromotionTheRatingQuestionAndTheBothDevicesRewardAnswer()
+    {
+        Client.Start();
+        Client.Do("PromotionPopup.ShowThisPopup");
+        Assert.True(Client.Find<PromotionPopup>() != null);
+        Client.Do("key Escape");
+        Client.Wait(0.1f);
+        Assert.Null(Client.Find<PromotionPopup>());
+
+        PlayerPrefs.SetInt("RATE_COUNTER", GameManager.MAX_RATE_COUNTER - 1);
+        PlayerPrefs.Save();
+        Guest().OnWeb = true;
+        Client.Start(true, true);
+        Assert.True(Client.Find<RateQuestionPopup>() != null);
+        Client.Do("RateQuestionPopup.NoButton");
+        Client.Do("RateQuestionDescription.SetOpinion more modes");
+        Client.Do("RateQuestionDescription.SendButton");
+        Assert.Contains(Analytics.gua.Hits, h => h.Contains("OpinionPost: more modes"));
+
+        Client.Do("Navigation.GoToShop");
+        Client.Until(() => Shows("Get reward"));
+        Client.Do("press Get reward");
+        Assert.True(Client.Until(() => ProfilesManager.items.GetCoins() == 600));
     }
 }
