@@ -99,8 +99,8 @@ public static class Scenes
         Child(canvas, Menu);
         Set(In<MasterServerClient>(canvas), "roomButton",
             Prefab("RoomButton", typeof(Image), typeof(Button), typeof(RoomButtonBehaviour)));
-        Set(manager.GetComponent<SoundManager>(), "sounds", Many<AudioClip>(manager, Enum.GetValues(typeof(SoundManager.Sound)).Length));
-        Set(manager.GetComponent<SoundManager>(), "musicTracks", Many<AudioClip>(manager, Enum.GetValues(typeof(SoundManager.Music)).Length));
+        Set(manager.GetComponent<SoundManager>(), "sounds", Clips(typeof(SoundManager.Sound)));
+        Set(manager.GetComponent<SoundManager>(), "musicTracks", Clips(typeof(SoundManager.Music)));
         List<ShopTab> tabs = Many<ShopTab>(In<ShopWindow>(canvas).gameObject, 6);
         tabs.ForEach(tab => tab.gameObject.AddComponent<Image>());
         Set(In<ShopWindow>(canvas), "tabs", tabs);
@@ -131,6 +131,12 @@ public static class Scenes
         foreach (GameObject panel in new[] { navigation.shop, navigation.stats, navigation.moreSettings, navigation.tutorial,
             navigation.loginWindow, navigation.registerWindow, navigation.changeWindow })
             panel.SetActive(false);
+
+        DotPanel dots = In<DotPanel>(canvas);
+        Set(dots, "dotPanel", Many<Text>(dots.gameObject, 1));
+        Set(dots, "listButtonUse", Many<Button>(dots.gameObject, 1));
+        Set(dots, "listButtonBuyIt", Many<Button>(dots.gameObject, 1));
+        Set(dots, "namePremiumItem", new List<string> { ItemManager.SKIN_CATEGORY_PARAM });
 
         ShopWindow shop = In<ShopWindow>(canvas);
         foreach (string slot in new[] { "regular", "special", "skinRegular", "premiumSkin", "specialSkin", "randomSkin" })
@@ -205,6 +211,8 @@ public static class Scenes
         Set(controller, "leaderboardPanel", ffa.gameObject);
         // The dimming's fade animation ends with its event.
         canvas.GetComponentInChildren<UIDimmingEffect>().gameObject.AddComponent<Animator>().eventFunction = "OnFadeComplete";
+        // The in-game settings, shown from the in-game menu.
+        canvas.GetComponentInChildren<MenuSettingsPanel>().gameObject.SetActive(false);
         // Shown only while a powerup's effect runs.
         Child(canvas, typeof(ProgressBar));
         canvas.GetComponentInChildren<ProgressBar>().gameObject.SetActive(false);
@@ -218,6 +226,12 @@ public static class Scenes
             GameObject go = new GameObject(script.Name, script);
             go.transform.SetParent(parent.transform);
         }
+    }
+
+    /// <summary>A blank clip for each sound the game names, named after it.</summary>
+    static List<AudioClip> Clips(Type names)
+    {
+        return Enum.GetNames(names).Select(n => new AudioClip { name = n }).ToList();
     }
 
     /// <summary>The script in the tree, hidden or not.</summary>
