@@ -209,6 +209,35 @@ public static class Scenes
         Leaderboard ffa = Child<Leaderboard>(canvas, "leaderboardPanel");
         ffa.playerLabel = Many<Text>(ffa.gameObject, 11);
         Set(controller, "leaderboardPanel", ffa.gameObject);
+        TeamLeaderboard teams = Child<TeamLeaderboard>(canvas, "teamLeaderboardPanel");
+        teams.teamsTexts = Many<Text>(teams.gameObject, 3);
+        teams.teamsPlayersTexts = Many<Text>(teams.gameObject, 3);
+        Set(controller, "teamLeaderboardPanel", teams.gameObject);
+        SnakeLeaderboard snakes = Child<SnakeLeaderboard>(canvas, "snakeLeaderboard");
+        snakes.playerLabel = Many<Text>(snakes.gameObject, 11);
+        Set(controller, "snakeLeaderboard", snakes.gameObject);
+        SoccerLeaderboard soccer = Child<SoccerLeaderboard>(canvas, "soccerLeaderboard");
+        soccer.shooters = Many<Text>(soccer.gameObject, 5);
+        Set(controller, "soccerLeaderboard", soccer);
+        PayloadLeaderboard payload = Child<PayloadLeaderboard>(canvas, "payloadLeaderboard");
+        payload.shooters = Many<Text>(payload.gameObject, 5);
+        Set(controller, "payloadLeaderboard", payload);
+        CTFLeaderboard ctf = Child<CTFLeaderboard>(canvas, "ctfLeaderboard");
+        ctf.shooters = Many<Text>(ctf.gameObject, 5);
+        Set(controller, "ctfLeaderboard", ctf);
+        DominationLeaderboard paint = Child<DominationLeaderboard>(canvas, "dominationLeaderboard");
+        paint.zoneTexts = Many<Text>(paint.gameObject, 3);
+        Set(controller, "dominationLeaderboard", paint);
+        DiepLeaderboard diep = Child<DiepLeaderboard>(canvas, "diepLeaderboard");
+        diep.playerLabel = Many<Text>(diep.gameObject, 11);
+        Set(controller, "diepLeaderboard", diep);
+        ObjectGrid grid = canvas.GetComponentInChildren<ObjectGrid>();
+        foreach (string half in new[] { "leftGrid", "rightGrid" })
+        {
+            GameObject part = Child<MeshRenderer>(grid.gameObject, half).gameObject;
+            Set(grid, half, part);
+            part.SetActive(false);
+        }
         // The dimming's fade animation ends with its event.
         canvas.GetComponentInChildren<UIDimmingEffect>().gameObject.AddComponent<Animator>().eventFunction = "OnFadeComplete";
         // The in-game settings, shown from the in-game menu.

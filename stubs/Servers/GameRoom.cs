@@ -13,7 +13,7 @@ namespace Servers
         public int Id, Color, Team, Level = 1;
         public string Name, Secret, Avatar, Horn;
         public float TargetX, TargetY;
-        public int Party = -1;
+        public int Party = -1, Powerup = -1;
         public readonly HashSet<int> InvitedTo = new HashSet<int>();
         public readonly HashSet<int> AskedToJoin = new HashSet<int>();
         public readonly Dictionary<string, float> Stats = new Dictionary<string, float>();
@@ -48,7 +48,10 @@ namespace Servers
         readonly Dictionary<int, Party> parties = new Dictionary<int, Party>();
         readonly Random random = new Random();
         readonly bool[] food;
+        /// <summary>The layers after the food: blue, red and gray tiles in paint, snake food in slither.</summary>
+        readonly bool[][] layers;
         readonly int blocks;
+        readonly Dictionary<int, List<float[]>> trails = new Dictionary<int, List<float[]>>();
         int nextPlayer = 1, nextParty = 1, uid;
         Timer timer;
 
@@ -60,6 +63,36 @@ namespace Servers
             food = new bool[info.SizeX * info.SizeY];
             blocks = info.Type == 3 ? 4 : info.Type == 4 ? 2 : 1;
             for (int i = 0; i < food.Length / 8; i++) food[random.Next(food.Length)] = true;
+            layers = new bool[blocks - 1][];
+            for (int l = 0; l < layers.Length; l++)
+            {
+                layers[l] = new bool[food.Length];
+                for (int i = 0; i < food.Length / 32; i++) layers[l][random.Next(food.Length)] = true;
+            }
+            float cx = info.SizeX / 2f, cy = info.SizeY / 2f;
+            if (info.Type == 2)
+            {
+                AddDot(-1, 6, cx, cy, 30f);
+                AddDot(-1, 7, 2f, cy, 40f);
+                AddDot(-1, 7, info.SizeX - 2f, cy, 40f);
+            }
+            else if (info.Type == 5 || info.Type == 7)
+            {
+                AddDot(-1, 6, info.SizeX / 4f, cy, 30f);
+                AddDot(-2, 6, info.SizeX * 3 / 4f, cy, 30f);
+            }
+        }
+
+        /// <summary>The areas the room's type scores in: three paint zones, or the two bomb targets of payload.</summary>
+        Frame Zones()
+        {
+            int w = info.SizeX, h = info.SizeY;
+            int[][] zones = info.Type == 3
+                ? new[] { new[] { 0, 0, w / 3 - 1, h - 1 }, new[] { w / 3, 0, 2 * w / 3 - 1, h - 1 }, new[] { 2 * w / 3, 0, w - 1, h - 1 } }
+                : new[] { new[] { 0, h / 3, 8, 2 * h / 3 }, new[] { w - 9, h / 3, w - 1, 2 * h / 3 } };
+            Frame f = new Frame(33).Int(zones.Length);
+            foreach (int[] z in zones) f.Int(z[0]).Int(z[1]).Int(z[2]).Int(z[3]);
+            return f;
         }
 
         public int PlayerCount { get { lock (sync) return players.Count; } }
@@ -102,6 +135,19 @@ namespace Servers
                     case 10: Feed(p, m.Float(), m.Float()); break;
                     case 11: Broadcast(new Frame(11).Str(p.Name + ": " + m.Str())); break;
                     case 12: p.Peer.Send(new Frame(12).Str(m.Str()).Float(m.Float())); break;
+                    case 13:
+                        {
+                            int banned = m.Int();
+                            string reason = m.Str();
+                            Console.WriteLine("room " + info.Name + ": " + p.Name + " bans " + banned + ": " + reason);
+                            Send(banned, new Frame(2).Int(banned).Str("Banned: " + reason));
+                            break;
+                        }
+                    case 16:
+                        // The held powerup takes effect; with none held, the player's horn sounds.
+                        Broadcast(new Frame(17).Int(p.Id).Int(p.Powerup).Float(p.Powerup >= 0 ? 10f : 0f));
+                        p.Powerup = -1;
+                        break;
                     case 21: StoreStat(p, m.Str(), m.Float()); break;
                     case 22: StoreAchievement(p, m.Str()); break;
                     case 28: CreateParty(p, m.Str()); break;
@@ -150,6 +196,8 @@ namespace Servers
                 foreach (int member in party.Members) teams.Int(member);
             }
             peer.Send(teams);
+            // The zones come first: the paint tiles in the food are counted by zone.
+            if (info.Type == 3 || info.Type == 5) peer.Send(Zones());
             peer.Send(FoodFrame());
             foreach (Player o in players.Values) o.Peer.Send(Joined(p, ""));
             players.Add(p.Id, p);
@@ -167,7 +215,11 @@ namespace Servers
             int blockBytes = (food.Length + 7) / 8;
             byte[] bytes = new byte[blockBytes * blocks];
             for (int k = 0; k < food.Length; k++)
+            {
                 if (food[k]) bytes[k / 8] |= (byte)(0x80 >> (k % 8));
+                for (int l = 0; l < layers.Length; l++)
+                    if (layers[l][k]) bytes[(l + 1) * blockBytes + k / 8] |= (byte)(0x80 >> (k % 8));
+            }
             return new Frame(6).Int(bytes.Length).Bytes(bytes);
         }
 
@@ -209,6 +261,19 @@ namespace Servers
             }
         }
 
+        /// <summary>The operator hands a powerup to a player, who holds it until using it.</summary>
+        public bool GivePowerup(int playerId, int type)
+        {
+            lock (sync)
+            {
+                Player p;
+                if (!players.TryGetValue(playerId, out p)) return false;
+                p.Powerup = type;
+                p.Peer.Send(new Frame(15).Int(type));
+                return true;
+            }
+        }
+
         public IEnumerable<Player> Players { get { lock (sync) return players.Values.ToList(); } }
 
         public void Send(int playerId, Frame frame)
@@ -218,6 +283,11 @@ namespace Servers
                 Player p;
                 if (players.TryGetValue(playerId, out p)) p.Peer.Send(frame);
             }
+        }
+
+        public void BroadcastFrame(Frame frame)
+        {
+            lock (sync) Broadcast(frame);
         }
 
         public void Broadcast(Frame frame)
@@ -312,6 +382,8 @@ namespace Servers
                     Broadcast(eaten);
                 }
 
+                if (info.Type == 4) Broadcast(Snakes());
+
                 Frame sync = new Frame(23).Int(uid++).Int(dots.Count);
                 foreach (Dot d in dots.Values)
                     sync.Int(d.Id).Int(d.Owner).Float(d.X).Float(d.Y).Float(d.DirX).Float(d.DirY).Float(d.Mass).Int(d.Removed ? -1 : d.Type);
@@ -319,6 +391,26 @@ namespace Servers
                 foreach (Dot d in dots.Values) d.Synced = true;
                 foreach (int id in dots.Values.Where(d => d.Removed).Select(d => d.Id).ToList()) dots.Remove(id);
             }
+        }
+
+        /// <summary>Each player's snake: its first cell as the head, and a tail along the path the head took.</summary>
+        Frame Snakes()
+        {
+            List<Dot> heads = players.Keys.Select(id => dots.Values.FirstOrDefault(d => d.Owner == id && d.Type == 0 && !d.Removed && d.Synced))
+                .Where(d => d != null).ToList();
+            Frame f = new Frame(34).Int(heads.Count);
+            foreach (Dot head in heads)
+            {
+                List<float[]> trail;
+                if (!trails.TryGetValue(head.Id, out trail)) trails[head.Id] = trail = new List<float[]>();
+                if (trail.Count == 0 || Math.Abs(trail[0][0] - head.X) + Math.Abs(trail[0][1] - head.Y) > 1f) trail.Insert(0, new[] { head.X, head.Y });
+                while (trail.Count < 3) trail.Add(new[] { head.X - trail.Count, head.Y });
+                int length = Math.Min(trail.Count, 3 + (int)(head.Mass / 10f));
+                if (trail.Count > length) trail.RemoveRange(length, trail.Count - length);
+                f.Int(0).Int(head.Id).Float(head.Mass).Float(7f).Int(trail.Count);
+                foreach (float[] n in trail) f.Float(n[0]).Float(n[1]).Float(n[0] - 0.5f).Float(n[1]).Float(n[0] + 0.5f).Float(n[1]);
+            }
+            return f;
         }
 
         void EatFood(Dot d, List<int> eatenCells, List<int> eaterDots, List<int> newCells)

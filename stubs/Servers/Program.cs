@@ -100,11 +100,24 @@ namespace Servers
                     if (room == null || w.Length < 5) return "stat ROOM PLAYER NAME VALUE";
                     room.Game.Send(int.Parse(w[2]), new Frame(21).Str(w[3]).Float(float.Parse(w[4], System.Globalization.CultureInfo.InvariantCulture)));
                     return "sent";
+                case "goal":
+                    if (room == null || w.Length < 4) return "goal ROOM PLAYER TEAM";
+                    room.Game.BroadcastFrame(new Frame(26).Int(int.Parse(w[2])).Int(int.Parse(w[3])));
+                    return "sent";
+                case "powerup":
+                    if (room == null || w.Length < 4) return "powerup ROOM PLAYER TYPE";
+                    return room.Game.GivePowerup(int.Parse(w[2]), int.Parse(w[3])) ? "given" : "no such player";
+                case "effect":
+                case "doteffect":
+                    if (room == null || w.Length < 5) return w[0] + " ROOM " + (w[0] == "effect" ? "PLAYER" : "DOT") + " POWERUP SECONDS";
+                    room.Game.BroadcastFrame(new Frame(w[0] == "effect" ? 17 : 18).Int(int.Parse(w[2])).Int(int.Parse(w[3]))
+                        .Float(float.Parse(w[4], System.Globalization.CultureInfo.InvariantCulture)));
+                    return "sent";
                 case "drop":
                     if (room == null || w.Length < 3) return "drop ROOM PLAYER";
                     return room.Game.Drop(int.Parse(w[2])) ? "dropped" : "no such player";
                 default:
-                    return "rooms | room NAME TYPE [PASSWORD] | message TEXT | kick ROOM PLAYER REASON | drop ROOM PLAYER | stat ROOM PLAYER NAME VALUE";
+                    return "rooms | room NAME TYPE [PASSWORD] | message TEXT | kick ROOM PLAYER REASON | drop ROOM PLAYER | stat ROOM PLAYER NAME VALUE | goal ROOM PLAYER TEAM | powerup ROOM PLAYER TYPE | effect ROOM PLAYER POWERUP SECONDS | doteffect ROOM DOT POWERUP SECONDS";
             }
         }
     }
