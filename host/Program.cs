@@ -12,7 +12,7 @@ using UnityEngine.UI;
 /// The start: loads scene 0 and runs the player loop in real time, taking typed lines as the
 /// person's hands. Lines: "Type.Method args" (a public method of an active script, as a button or
 /// field would call it), "press NAME" (a button, by name or shown text), "type NAME TEXT" (an input field), "key NAME", "joystick X Y",
-/// "touch X Y", "release", "focus true|false" (the app gains or loses focus), "wait SECONDS", "screen", "world" (the cells and the camera), "quit".
+/// "touch X Y", "release", "focus true|false" (the app gains or loses focus), "gui LABEL" (an IMGUI button), "guitype N TEXT" (the N-th IMGUI field), "wait SECONDS", "screen", "world" (the cells and the camera), "quit".
 /// </summary>
 public static class Program
 {
@@ -84,6 +84,8 @@ public static class Program
                     Input.Touches.Add(new Touch { position = new Vector2(Number(words[1]), Number(words[2])), phase = TouchPhase.Moved });
                     return 0f;
                 case "release": Input.Touches.Clear(); return 0f;
+                case "gui": GUI.Click(line.Substring(4).Trim()); return 0f;
+                case "guitype": GUI.Type(int.Parse(words[1]), line.Substring(line.IndexOf(words[1]) + words[1].Length).Trim()); return 0f;
                 case "focus": Engine.SendAll("OnApplicationFocus", bool.Parse(words[1])); return 0f;
                 case "press": Press(Named(line.Substring(6).Trim())); return 0f;
                 case "type": Named(words[1]).GetComponent<InputField>().Type(line.Substring(line.IndexOf(words[1]) + words[1].Length).Trim()); return 0f;

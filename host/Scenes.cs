@@ -231,6 +231,12 @@ public static class Scenes
         DiepLeaderboard diep = Child<DiepLeaderboard>(canvas, "diepLeaderboard");
         diep.playerLabel = Many<Text>(diep.gameObject, 11);
         Set(controller, "diepLeaderboard", diep);
+        // The radar shows with the radar setting and item (UISettings).
+        Set(canvas.GetComponentInChildren<UISettings>(), "radar", canvas.GetComponentInChildren<RadarObjectPool>().gameObject);
+        CustomTeam parties = canvas.GetComponentInChildren<CustomTeam>();
+        parties.playerListButton = Prefab("PlayerListButton", typeof(PlayerListButton));
+        parties.playerJoinTeamButton = Prefab("PlayerJoinTeamButton", typeof(PlayerJoinTeamButon));
+        Set(canvas.GetComponentInChildren<YourTeam>(), "playerTeam", Prefab("PlayerInTeam", typeof(PlayerInTeam)));
         ObjectGrid grid = canvas.GetComponentInChildren<ObjectGrid>();
         foreach (string half in new[] { "leftGrid", "rightGrid" })
         {

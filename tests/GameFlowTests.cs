@@ -133,14 +133,14 @@ public class GameFlowTests
     {
         Client.Start();
         Client.Play("StartFFAMode");
-        using (RawPlayer bob = new RawPlayer(GameManager.GM.CurrentRoom.IP, "Bob", 20f))
+        using (RawPlayer bob = new RawPlayer(GameManager.GM.CurrentRoom.IP, "Bea", 20f))
         {
             Assert.True(Client.Until(() => bob.Cells.Length == 1 && GameManager.GM.MultiplayerController.GetActivePlayerList().Count == 2));
             Client.Wait(0.3f);
 
-            ObjectDot bobsCell = Object.FindObjectsOfType<ObjectDot>().First(d => d.Parent != null && d.Parent.Name == "Bob");
+            ObjectDot bobsCell = Object.FindObjectsOfType<ObjectDot>().First(d => d.Parent != null && d.Parent.Name == "Bea");
             Assert.InRange(Vector2.Distance(bobsCell.transform.position, new Vector2(bob.Cells[0][0], bob.Cells[0][1])), 0f, 2f);
-            Assert.Contains(Object.FindObjectsOfType<UnityEngine.UI.Text>(), t => t.text == "Bob (Lv 1)");
+            Assert.Contains(Object.FindObjectsOfType<UnityEngine.UI.Text>(), t => t.text == "Bea (Lv 1)");
             Vector2 local = GameManager.GM.LocalPlayer.CenterOfMass();
             Assert.InRange(Vector2.Distance(Camera.main.transform.position, local), 0f, 1f);
         }

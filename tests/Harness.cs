@@ -109,7 +109,13 @@ public class RawPlayer : IDisposable
         Send(new Frame(8).Byte(1).Float(mass));
     }
 
-    void Send(Frame f) { lock (socket) socket.SendAsync(new ArraySegment<byte>(f.ToArray()), WebSocketMessageType.Binary, true, CancellationToken.None).Wait(); }
+    /// <summary>Every message received, whole.</summary>
+    public readonly List<byte[]> Frames = new List<byte[]>();
+
+    /// <summary>The received messages of that id, to read from the start of their body.</summary>
+    public Message[] Of(int id) { lock (sync) return Frames.Select(f => new Message(f)).Where(m => m.Id == id).ToArray(); }
+
+    public void Send(Frame f) { lock (socket) socket.SendAsync(new ArraySegment<byte>(f.ToArray()), WebSocketMessageType.Binary, true, CancellationToken.None).Wait(); }
 
     public void Steer(float x, float y) { Send(new Frame(4).Float(x).Float(y)); }
     public void Say(string text) { Send(new Frame(11).Str(text)); }
@@ -135,6 +141,7 @@ public class RawPlayer : IDisposable
                 Message m = new Message(data.ToArray());
                 lock (sync)
                 {
+                    Frames.Add(data.ToArray());
                     if (m.Id == 1) { m.Str(); int id = m.Int(); if (m.Str() == secret) Id = id; }
                     else if (m.Id == 11) Chat.Add(m.Str());
                     else if (m.Id == 23)

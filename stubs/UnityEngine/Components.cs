@@ -174,13 +174,38 @@ namespace UnityEngine
         public void Stop() { isPlaying = false; }
     }
 
-    /// <summary>Immediate-mode GUI: no one clicks or types here, so buttons are not pressed and fields keep their text.</summary>
+    /// <summary>
+    /// Immediate-mode GUI: draws nothing; a button returns true once after the host clicks its label, and the n-th
+    /// text field of a frame takes what the host typed for it.
+    /// </summary>
     public static class GUI
     {
+        static string pendingClick;
+        static readonly Dictionary<int, string> pendingText = new Dictionary<int, string>();
+        static int field;
+
+        public static void Click(string label) { pendingClick = label; }
+        public static void Type(int fieldIndex, string text) { pendingText[fieldIndex] = text; }
+        internal static void BeginFrame() { field = 0; }
+
         public static void Box(Rect position, string text) { }
         public static void Label(Rect position, string text) { }
-        public static bool Button(Rect position, string text) { return false; }
-        public static string TextField(Rect position, string text, int maxLength) { return text; }
+
+        public static bool Button(Rect position, string text)
+        {
+            if (text != pendingClick) return false;
+            pendingClick = null;
+            return true;
+        }
+
+        public static string TextField(Rect position, string text, int maxLength)
+        {
+            string typed;
+            if (!pendingText.TryGetValue(field++, out typed)) return text;
+            pendingText.Remove(field - 1);
+            return typed.Length > maxLength ? typed.Substring(0, maxLength) : typed;
+        }
+
         public static Vector2 BeginScrollView(Rect position, Vector2 scrollPosition, Rect viewRect) { return scrollPosition; }
         public static void EndScrollView() { }
     }

@@ -278,6 +278,7 @@ namespace UnityEngine
             }
 
             foreach (MonoBehaviour b in Behaviours(true)) if (b.isActiveAndEnabled) Send(b, "LateUpdate");
+            GUI.BeginFrame();
             foreach (MonoBehaviour b in Behaviours(true)) if (b.isActiveAndEnabled) Send(b, "OnGUI");
 
             EndOfFrame();
@@ -442,7 +443,7 @@ namespace UnityEngine
         /// <summary>
         /// Gives every serialized field of the new scripts what a saved scene would hold: a game script type refers to
         /// the existing one in scope (the scene, or the prefab's own tree) that no other field of the same script
-        /// holds, else a new child carrying it; an engine
+        /// holds, else a new child carrying it (in a prefab, nothing); an engine
         /// component always to a new child of its own; a GameObject to a new child; Sprite, Texture, AudioClip and
         /// Material to blank placeholders; strings to "", lists, arrays and serializable classes to new empty ones.
         /// </summary>
@@ -476,11 +477,15 @@ namespace UnityEngine
             if (typeof(Component).IsAssignableFrom(t))
             {
                 if (!IsEngineType(t))
+                {
                     foreach (GameObject go in pool)
                     {
                         Component existing = go.GetComponent(t);
                         if (existing != null && !taken.Contains(existing)) return existing;
                     }
+                    // A prefab cannot refer to the scene's scripts: those stay empty until the code sets them.
+                    if (owner.isAsset) return null;
+                }
                 GameObject child = NewChild(f.Name, owner, pool, added);
                 return typeof(Transform).IsAssignableFrom(t) ? child.transform : child.AddComponent(t);
             }
