@@ -231,6 +231,8 @@ public static class Scenes
         DiepLeaderboard diep = Child<DiepLeaderboard>(canvas, "diepLeaderboard");
         diep.playerLabel = Many<Text>(diep.gameObject, 11);
         Set(controller, "diepLeaderboard", diep);
+        canvas.GetComponentInChildren<PowerupManager>().particleEffects =
+            Enumerable.Range(0, 6).Select(i => Prefab("ParticleEffect" + i, typeof(ParticleSystem))).ToArray();
         // The radar shows with the radar setting and item (UISettings).
         Set(canvas.GetComponentInChildren<UISettings>(), "radar", canvas.GetComponentInChildren<RadarObjectPool>().gameObject);
         CustomTeam parties = canvas.GetComponentInChildren<CustomTeam>();

@@ -11,6 +11,18 @@ public class ModeTests
 {
     static bool Shows(string text) { return Object.FindObjectsOfType<Text>().Any(t => t.text.Contains(text)); }
 
+    /// <summary>The other player's bigger cell follows the local player's until the local cells are eaten.</summary>
+    static bool EatenBy(RawPlayer bob)
+    {
+        return Client.Until(() =>
+        {
+            if (GameManager.GM.LocalPlayer.Dots.Count == 0) return true;
+            Vector2 me = GameManager.GM.LocalPlayer.CenterOfMass();
+            bob.Steer(me.x, me.y);
+            return false;
+        }, 20f);
+    }
+
     static RoomInfo MyRoom() { return Client.Servers.Master.Rooms.First(r => r.Game.Players.Any(p => p.Secret == ProfilesManager.cid)); }
 
     [Fact]
@@ -199,5 +211,51 @@ public class ModeTests
 
             Assert.True(Client.Until(() => bob.Of(2).Any(m => { m.Int(); return m.Str() == "Banned: spam"; })));
         }
+    }
+
+    [Fact]
+    public void EffectsReachTheirPlayerWithItsProgressBarAndTheirCellWithParticles()
+    {
+        Client.Start();
+        Client.Play("StartFFAMode");
+        int me = GameManager.GM.LocalPlayer.Id;
+
+        Client.Servers.Command("effect " + MyRoom().Number + " " + me + " 0 5");
+        Assert.True(Client.Until(() => GameManager.GM.LocalPlayer.ActivePowerupEffect == PowerupManager.PowerupType.BOOST));
+        Assert.True(Resources.FindObjectsOfTypeAll<ProgressBar>()[0].gameObject.activeSelf);
+
+        ObjectDot cell = GameManager.GM.LocalPlayer.Dots.First();
+        Client.Servers.Command("doteffect " + MyRoom().Number + " " + cell.Id + " 4 5");
+        Assert.True(Client.Until(() => cell.GetComponentsInChildren<ParticleSystem>().Any(p => p.isPlaying)));
+    }
+
+    [Fact]
+    public void ADeadSnakeIsWatchedForThreeSecondsBeforeTheSummary()
+    {
+        Client.Start();
+        Client.Play("StartSlitherMode");
+        using (RawPlayer bob = new RawPlayer(GameManager.GM.CurrentRoom.IP, "Bob", 400f))
+        {
+            Assert.True(EatenBy(bob));
+            float died = Time.time;
+            Assert.True(Client.Until(() => Client.Find<UISummary>().SummaryContainer.activeInHierarchy));
+            Assert.True(Time.time - died >= GameManager.TIME_AFTER_SNAKE_DEATH - 0.1f);
+        }
+    }
+
+    [Fact]
+    public void ATeamRoomRespawnsFromItsSummary()
+    {
+        Client.Start();
+        Client.Play("StartTeamMode");
+        using (RawPlayer bob = new RawPlayer(GameManager.GM.CurrentRoom.IP, "Bob", 400f))
+        {
+            Assert.True(EatenBy(bob));
+            Assert.True(Client.Until(() => Client.Find<UISummary>().SummaryContainer.activeInHierarchy));
+        }
+        Client.Do("press ButtonContinue");
+        Client.Do("press defaultRespawnButton");
+
+        Assert.True(Client.Until(() => GameManager.GM.IsLocalPlayerReady()));
     }
 }
