@@ -206,31 +206,14 @@ public static class Scenes
         Set(canvas.GetComponentInChildren<SnakesManager>(), "snakePrefab", Prefab("Snake", typeof(Snake)));
         Set(canvas.GetComponentInChildren<RadarObjectPool>(), "radarDotPrefab", Prefab("RadarDot", typeof(RadarBlipScript)));
         MultiplayerController controller = canvas.GetComponentInChildren<MultiplayerController>();
-        Leaderboard ffa = Child<Leaderboard>(canvas, "leaderboardPanel");
-        ffa.playerLabel = Many<Text>(ffa.gameObject, 11);
-        Set(controller, "leaderboardPanel", ffa.gameObject);
-        TeamLeaderboard teams = Child<TeamLeaderboard>(canvas, "teamLeaderboardPanel");
-        teams.teamsTexts = Many<Text>(teams.gameObject, 3);
-        teams.teamsPlayersTexts = Many<Text>(teams.gameObject, 3);
-        Set(controller, "teamLeaderboardPanel", teams.gameObject);
-        SnakeLeaderboard snakes = Child<SnakeLeaderboard>(canvas, "snakeLeaderboard");
-        snakes.playerLabel = Many<Text>(snakes.gameObject, 11);
-        Set(controller, "snakeLeaderboard", snakes.gameObject);
-        SoccerLeaderboard soccer = Child<SoccerLeaderboard>(canvas, "soccerLeaderboard");
-        soccer.shooters = Many<Text>(soccer.gameObject, 5);
-        Set(controller, "soccerLeaderboard", soccer);
-        PayloadLeaderboard payload = Child<PayloadLeaderboard>(canvas, "payloadLeaderboard");
-        payload.shooters = Many<Text>(payload.gameObject, 5);
-        Set(controller, "payloadLeaderboard", payload);
-        CTFLeaderboard ctf = Child<CTFLeaderboard>(canvas, "ctfLeaderboard");
-        ctf.shooters = Many<Text>(ctf.gameObject, 5);
-        Set(controller, "ctfLeaderboard", ctf);
-        DominationLeaderboard paint = Child<DominationLeaderboard>(canvas, "dominationLeaderboard");
-        paint.zoneTexts = Many<Text>(paint.gameObject, 3);
-        Set(controller, "dominationLeaderboard", paint);
-        DiepLeaderboard diep = Child<DiepLeaderboard>(canvas, "diepLeaderboard");
-        diep.playerLabel = Many<Text>(diep.gameObject, 11);
-        Set(controller, "diepLeaderboard", diep);
+        Board(canvas, controller, "leaderboardPanel", typeof(Leaderboard), 11);
+        Board(canvas, controller, "teamLeaderboardPanel", typeof(TeamLeaderboard), 3);
+        Board(canvas, controller, "snakeLeaderboard", typeof(SnakeLeaderboard), 11);
+        Board(canvas, controller, "soccerLeaderboard", typeof(SoccerLeaderboard), 5);
+        Board(canvas, controller, "payloadLeaderboard", typeof(PayloadLeaderboard), 5);
+        Board(canvas, controller, "ctfLeaderboard", typeof(CTFLeaderboard), 5);
+        Board(canvas, controller, "dominationLeaderboard", typeof(DominationLeaderboard), 3);
+        Board(canvas, controller, "diepLeaderboard", typeof(DiepLeaderboard), 11);
         canvas.GetComponentInChildren<PowerupManager>().particleEffects =
             Enumerable.Range(0, 6).Select(i => Prefab("ParticleEffect" + i, typeof(ParticleSystem))).ToArray();
         // The radar shows with the radar setting and item (UISettings).
@@ -253,6 +236,21 @@ public static class Scenes
         // Shown only while a powerup's effect runs.
         Child(canvas, typeof(ProgressBar));
         canvas.GetComponentInChildren<ProgressBar>().gameObject.SetActive(false);
+    }
+
+    /// <summary>
+    /// A mode's leaderboard on a panel of its own, each list of labels it has filled, handed to the controller's field
+    /// of that name (the panel or the script, as the field holds).
+    /// </summary>
+    static void Board(GameObject canvas, MultiplayerController controller, string field, Type board, int labels)
+    {
+        GameObject panel = new GameObject(field, board);
+        panel.transform.SetParent(canvas.transform);
+        Component script = panel.GetComponent(board);
+        foreach (FieldInfo list in board.GetFields(BindingFlags.Instance | BindingFlags.Public).Where(f => f.FieldType == typeof(List<Text>)))
+            list.SetValue(script, Many<Text>(panel, labels));
+        FieldInfo target = typeof(MultiplayerController).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic);
+        target.SetValue(controller, target.FieldType == typeof(GameObject) ? (object)panel : script);
     }
 
     /// <summary>One child of the parent for each script, named after it.</summary>

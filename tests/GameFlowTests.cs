@@ -227,15 +227,7 @@ public class GameFlowTests
         Client.Play("StartFFAMode");
         using (RawPlayer bob = new RawPlayer(GameManager.GM.CurrentRoom.IP, "Bob", 400f))
         {
-            Assert.True(Client.Until(() =>
-            {
-                if (GameManager.GM.LocalPlayer.Dots.Count > 0)
-                {
-                    Vector2 me = GameManager.GM.LocalPlayer.CenterOfMass();
-                    bob.Steer(me.x, me.y);
-                }
-                return Client.Find<UISummary>().SummaryContainer.activeInHierarchy;
-            }, 20f));
+            Assert.True(Client.Chased(bob, Client.SummaryShown));
             int localId = GameManager.GM.LocalPlayer.Id;
 
             Client.Do("press ButtonContinue");

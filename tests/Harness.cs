@@ -88,6 +88,31 @@ public static class Client
     }
 
     public static T Find<T>() where T : UnityEngine.Object { return UnityEngine.Object.FindObjectOfType<T>(); }
+
+    /// <summary>Another player's bigger cell chases the local cells until the condition holds.</summary>
+    public static bool Chased(RawPlayer other, Func<bool> condition)
+    {
+        return Until(() =>
+        {
+            if (GameManager.GM.LocalPlayer.Dots.Count > 0)
+            {
+                Vector2 me = GameManager.GM.LocalPlayer.CenterOfMass();
+                other.Steer(me.x, me.y);
+            }
+            return condition();
+        }, 20f);
+    }
+
+    public static bool SummaryShown() { return Find<UISummary>() != null && Find<UISummary>().SummaryContainer.activeInHierarchy; }
+
+    /// <summary>Logs in again with the saved account, as the login window does, to hear what the server now holds.</summary>
+    public static void LogInAgain()
+    {
+        Do("Navigation.OpenLoginWindow");
+        Do("LoginMenuScript.SetEmail " + GameManager.GM.playerSettings.accountEmail);
+        Do("LoginMenuScript.SetPassword " + GameManager.GM.playerSettings.accountPassword);
+        Do("LoginMenuScript.Login");
+    }
 }
 
 /// <summary>A second player in a room, speaking the game protocol over its own websocket.</summary>

@@ -11,18 +11,6 @@ public class ModeTests
 {
     static bool Shows(string text) { return Object.FindObjectsOfType<Text>().Any(t => t.text.Contains(text)); }
 
-    /// <summary>The other player's bigger cell follows the local player's until the local cells are eaten.</summary>
-    static bool EatenBy(RawPlayer bob)
-    {
-        return Client.Until(() =>
-        {
-            if (GameManager.GM.LocalPlayer.Dots.Count == 0) return true;
-            Vector2 me = GameManager.GM.LocalPlayer.CenterOfMass();
-            bob.Steer(me.x, me.y);
-            return false;
-        }, 20f);
-    }
-
     static RoomInfo MyRoom() { return Client.Servers.Master.Rooms.First(r => r.Game.Players.Any(p => p.Secret == ProfilesManager.cid)); }
 
     [Fact]
@@ -236,9 +224,9 @@ public class ModeTests
         Client.Play("StartSlitherMode");
         using (RawPlayer bob = new RawPlayer(GameManager.GM.CurrentRoom.IP, "Bob", 400f))
         {
-            Assert.True(EatenBy(bob));
+            Assert.True(Client.Chased(bob, () => GameManager.GM.LocalPlayer.Dots.Count == 0));
             float died = Time.time;
-            Assert.True(Client.Until(() => Client.Find<UISummary>().SummaryContainer.activeInHierarchy));
+            Assert.True(Client.Until(Client.SummaryShown));
             Assert.True(Time.time - died >= GameManager.TIME_AFTER_SNAKE_DEATH - 0.1f);
         }
     }
@@ -250,8 +238,8 @@ public class ModeTests
         Client.Play("StartTeamMode");
         using (RawPlayer bob = new RawPlayer(GameManager.GM.CurrentRoom.IP, "Bob", 400f))
         {
-            Assert.True(EatenBy(bob));
-            Assert.True(Client.Until(() => Client.Find<UISummary>().SummaryContainer.activeInHierarchy));
+            Assert.True(Client.Chased(bob, () => GameManager.GM.LocalPlayer.Dots.Count == 0));
+            Assert.True(Client.Until(Client.SummaryShown));
         }
         Client.Do("press ButtonContinue");
         Client.Do("press defaultRespawnButton");

@@ -119,10 +119,7 @@ public class SettingsTests
         lock (Client.Servers.Master.Sync) guest = Client.Servers.Master.Accounts[GameManager.GM.playerSettings.accountEmail];
         guest.Items["horn_siren_coins"] = System.DateTime.MaxValue;
         guest.Items["skin_tiger"] = System.DateTime.MaxValue;
-        Client.Do("Navigation.OpenLoginWindow");
-        Client.Do("LoginMenuScript.SetEmail " + GameManager.GM.playerSettings.accountEmail);
-        Client.Do("LoginMenuScript.SetPassword " + GameManager.GM.playerSettings.accountPassword);
-        Client.Do("LoginMenuScript.Login");
+        Client.LogInAgain();
         Client.Until(() => ProfilesManager.items.IsPurchased("skin_tiger"));
 
         Client.Do("CustomDotGUI.ClickButtonShow");

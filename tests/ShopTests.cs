@@ -74,10 +74,7 @@ public class ShopTests
         Client.Start();
         Guest().Items["2xfood"] = DateTime.UtcNow.AddSeconds(100);
         Guest().Items["skin_tiger"] = DateTime.MaxValue;
-        Client.Do("Navigation.OpenLoginWindow");
-        Client.Do("LoginMenuScript.SetEmail " + GameManager.GM.playerSettings.accountEmail);
-        Client.Do("LoginMenuScript.SetPassword " + GameManager.GM.playerSettings.accountPassword);
-        Client.Do("LoginMenuScript.Login");
+        Client.LogInAgain();
         Client.Until(() => ProfilesManager.items.IsPurchased("skin_tiger"));
         Client.Do("Navigation.GoToShop");
         Client.Do("Navigation.GoToTabInShop My Stuff");
@@ -176,15 +173,7 @@ public class ShopTests
         Client.Play("StartFFAMode");
         using (RawPlayer bob = new RawPlayer(GameManager.GM.CurrentRoom.IP, "Bob", 400f))
         {
-            Assert.True(Client.Until(() =>
-            {
-                if (GameManager.GM.LocalPlayer.Dots.Count > 0)
-                {
-                    Vector2 me = GameManager.GM.LocalPlayer.CenterOfMass();
-                    bob.Steer(me.x, me.y);
-                }
-                return Client.Find<UISummary>().SummaryContainer.activeInHierarchy;
-            }, 20f));
+            Assert.True(Client.Chased(bob, Client.SummaryShown));
         }
         AdColony.MakeAdReady(AdsManager.SPECIAL_REWARDED_ZONE);
         Client.Do("press ButtonContinue");
@@ -238,15 +227,7 @@ public class ShopTests
         GameManager.GM.timeInGame = Time.time - 600f;
 
         using (RawPlayer bob = new RawPlayer(GameManager.GM.CurrentRoom.IP, "Bob", 400f))
-            Assert.True(Client.Until(() =>
-            {
-                if (GameManager.GM.LocalPlayer.Dots.Count > 0)
-                {
-                    Vector2 me = GameManager.GM.LocalPlayer.CenterOfMass();
-                    bob.Steer(me.x, me.y);
-                }
-                return Client.Find<UISummary>().SummaryContainer.activeInHierarchy;
-            }, 20f));
+            Assert.True(Client.Chased(bob, Client.SummaryShown));
 
         Assert.False(AdColony.IsVideoAvailable(AdsManager.INTERSTITIAL_ZONE));
     }
