@@ -157,6 +157,25 @@ public class AccountTests
     }
 
     [Fact]
+    public void ATimedAchievementIsUnlockedWhileThePlayerIsSplitIntoManyCells()
+    {
+        Client.Start();
+        Account account;
+        lock (Master.Sync) account = Master.Accounts[GameManager.GM.playerSettings.accountEmail];
+        GameManager.GM.isPremiumRespawn = true;
+        GameManager.GM.premiumMass = 1000f;
+        Client.Play("StartFFAMode");
+
+        for (int i = 0; i < 4; i++)
+        {
+            Client.Do("press splitButtonHandler");
+            Client.Wait(0.3f);
+        }
+
+        Assert.True(Client.Until(() => account.Achievements.ContainsKey("rozczłonkowany")));
+    }
+
+    [Fact]
     public void AnAchievementUnlockedTwiceIsKeptAndSentOnce()
     {
         Client.Start();

@@ -156,6 +156,7 @@ public class ModeTests
             }
             Client.Wait(0.5f);
             Assert.Equal(3, bob.Of(17).Length);
+            Assert.Contains("default", AudioSource.Played);
         }
     }
 

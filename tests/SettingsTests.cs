@@ -124,6 +124,8 @@ public class SettingsTests
 
         Client.Do("CustomDotGUI.ClickButtonShow");
         Client.Do("CustomDotGUI.NextClick");
+        Client.Do("CustomDotGUI.PlayCLick");
+        Assert.Equal("siren", AudioSource.Played.Last());
         Client.Do("CustomDotGUI.UsesClick");
         Client.Do("DotPanel.NextCLick 0");
         Client.Do("DotPanel.NextCLick 0");
