@@ -30,7 +30,7 @@ public class GameFlowTests
         RoomButtonBehaviour[] buttons = Object.FindObjectsOfType<RoomButtonBehaviour>();
         Assert.Equal(Client.Servers.Master.Rooms.Count(r => MasterServerCommand.GetActiveRoomTypes().Contains((MasterServerCommand.RoomType)r.Type)), buttons.Length);
         Assert.Contains(buttons, b => b.title.text == RoomOf(2).Name && b.type.text == "SOCCER");
-        Assert.True(Client.Find<MasterServerClient>().modeScreen.activeSelf);
+        Assert.True(Client.Until(() => Client.Find<MasterServerClient>().modeScreen.activeSelf));
     }
 
     [Fact]

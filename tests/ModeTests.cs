@@ -21,7 +21,7 @@ public class ModeTests
 
         Assert.Equal(MasterServerCommand.RoomType.MINI_TEAMS, GameManager.GM.CurrentRoom.type);
         Assert.True(Client.Until(() => Client.Find<TeamLeaderboard>() != null && Shows("Red team")));
-        Assert.Null(Client.Find<Leaderboard>() as DiepLeaderboard ?? (Client.Find<Leaderboard>() != null && Client.Find<Leaderboard>().gameObject.name == "leaderboardPanel" ? Client.Find<Leaderboard>() : null));
+        Assert.False(Resources.FindObjectsOfTypeAll<Leaderboard>().First(l => l.gameObject.name == "leaderboardPanel").gameObject.activeSelf);
     }
 
     [Fact]

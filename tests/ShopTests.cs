@@ -246,7 +246,7 @@ public class ShopTests
         PlayerPrefs.Save();
         Guest().OnWeb = true;
         Client.Start(true, true);
-        Assert.True(Client.Find<RateQuestionPopup>() != null);
+        Assert.True(Client.Until(() => Client.Find<RateQuestionPopup>() != null));
         Client.Do("RateQuestionPopup.NoButton");
         Client.Do("RateQuestionDescription.SetOpinion more modes");
         Client.Do("RateQuestionDescription.SendButton");
