@@ -127,8 +127,7 @@ public class AccountTests
     public void InTheGameStatisticsAndAnAchievementGoToTheServerAndLevelAndCoinsComeBack()
     {
         Client.Start();
-        Account account;
-        lock (Master.Sync) account = Master.Accounts[GameManager.GM.playerSettings.accountEmail];
+        Account account = Client.Account();
         GameManager.GM.isPremiumRespawn = true;
         GameManager.GM.premiumMass = 1400f;
         Client.Play("StartFFAMode");
@@ -160,8 +159,7 @@ public class AccountTests
     public void ATimedAchievementIsUnlockedWhileThePlayerIsSplitIntoManyCells()
     {
         Client.Start();
-        Account account;
-        lock (Master.Sync) account = Master.Accounts[GameManager.GM.playerSettings.accountEmail];
+        Account account = Client.Account();
         GameManager.GM.isPremiumRespawn = true;
         GameManager.GM.premiumMass = 1000f;
         Client.Play("StartFFAMode");

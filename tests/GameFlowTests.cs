@@ -18,8 +18,7 @@ public class GameFlowTests
         Assert.True(GameManager.GM.serverDatabase.IsInitialized());
         Assert.Equal("127.0.0.1", ProfilesManager.ip);
         Assert.StartsWith("Guest_", GameManager.GM.playerSettings.accountEmail);
-        lock (Client.Servers.Master.Sync)
-            Assert.Equal(ProfilesManager.cid, Client.Servers.Master.Accounts[GameManager.GM.playerSettings.accountEmail].Cid);
+        Assert.Equal(ProfilesManager.cid, Client.Account().Cid);
     }
 
     [Fact]

@@ -103,6 +103,12 @@ public static class Client
         }, 20f);
     }
 
+    /// <summary>The stand-in master server's account the client is saved under.</summary>
+    public static Account Account()
+    {
+        lock (Servers.Master.Sync) return Servers.Master.Accounts[GameManager.GM.playerSettings.accountEmail];
+    }
+
     public static bool SummaryShown() { return Find<UISummary>() != null && Find<UISummary>().SummaryContainer.activeInHierarchy; }
 
     /// <summary>Logs in again with the saved account, as the login window does, to hear what the server now holds.</summary>

@@ -167,8 +167,7 @@ public class ModeTests
         Client.Play("StartFFAMode");
         Assert.Null(Client.Find<RadarObjectPool>());
 
-        Account guest;
-        lock (Client.Servers.Master.Sync) guest = Client.Servers.Master.Accounts[GameManager.GM.playerSettings.accountEmail];
+        Account guest = Client.Account();
         guest.Items["radar"] = System.DateTime.MaxValue;
         Client.Do("UIMenuInGame.OnButtonBackToMenu");
         Client.Until(() => Engine.CurrentScene == 0 && ProfilesManager.items.IsPurchased("radar"));

@@ -115,8 +115,7 @@ public class SettingsTests
     public void AChosenHornAndSkinAreSavedSentAndShownOnTheOwnCell()
     {
         Client.Start();
-        Account guest;
-        lock (Client.Servers.Master.Sync) guest = Client.Servers.Master.Accounts[GameManager.GM.playerSettings.accountEmail];
+        Account guest = Client.Account();
         guest.Items["horn_siren_coins"] = System.DateTime.MaxValue;
         guest.Items["skin_tiger"] = System.DateTime.MaxValue;
         Client.LogInAgain();

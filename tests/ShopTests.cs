@@ -12,11 +12,6 @@ using Xunit;
 /// </summary>
 public class ShopTests
 {
-    static Account Guest()
-    {
-        lock (Client.Servers.Master.Sync) return Client.Servers.Master.Accounts[GameManager.GM.playerSettings.accountEmail];
-    }
-
     static bool Shows(string text) { return UnityEngine.Object.FindObjectsOfType<Text>().Any(t => t.text.Contains(text)); }
 
     static ShopTab Tab(string name) { return Client.Find<ShopWindow>().GetShopTabByName(name); }
@@ -57,7 +52,7 @@ public class ShopTests
     public void ARandomPremiumSkinIsDrawn()
     {
         Client.Start();
-        Guest().Coins = 600;
+        Client.Account().Coins = 600;
         Client.Do("Navigation.GoToShop");
         Client.Do("Navigation.GoToTabInShop Skins");
         Client.Until(() => Shows("Draw premium skin"));
@@ -72,8 +67,8 @@ public class ShopTests
     public void MyStuffCountsBonusesDownAndUsesAndCancelsASkin()
     {
         Client.Start();
-        Guest().Items["2xfood"] = DateTime.UtcNow.AddSeconds(100);
-        Guest().Items["skin_tiger"] = DateTime.MaxValue;
+        Client.Account().Items["2xfood"] = DateTime.UtcNow.AddSeconds(100);
+        Client.Account().Items["skin_tiger"] = DateTime.MaxValue;
         Client.LogInAgain();
         Client.Until(() => ProfilesManager.items.IsPurchased("skin_tiger"));
         Client.Do("Navigation.GoToShop");
@@ -244,7 +239,7 @@ public class ShopTests
 
         PlayerPrefs.SetInt("RATE_COUNTER", GameManager.MAX_RATE_COUNTER - 1);
         PlayerPrefs.Save();
-        Guest().OnWeb = true;
+        Client.Account().OnWeb = true;
         Client.Start(true, true);
         Assert.True(Client.Until(() => Client.Find<RateQuestionPopup>() != null));
         Client.Do("RateQuestionPopup.NoButton");
