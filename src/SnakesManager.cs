@@ -18,8 +18,6 @@ public class SnakesManager : MonoBehaviour
     public void UpdateSnake(SnakeData data)
     {
         Snake snake = GetSnake(data.headDotId);
-        snake.Mass = data.mass;
-        snake.Velocity = data.velocity;
 
         switch (data.type)
         {
@@ -33,6 +31,9 @@ public class SnakesManager : MonoBehaviour
                 snake.InsertFirstNodeToTail(data.headDotId, data.firstNode);
                 break;
         }
+        // After Create, whose Clear zeroes them.
+        snake.Mass = data.mass;
+        snake.Velocity = data.velocity;
     }
 
     public void UpdateLocalSnake(int headDotId)

@@ -103,7 +103,8 @@ public class ModeTests
 
         Assert.True(Client.Until(() => GameManager.GM.LocalSnake != null));
         Assert.True(Object.FindObjectsOfType<SnakeFood>().Length > 0);
-        Assert.True(Client.Until(() => Shows("1. Ann")));
+        // The mass the server sends, not the 0 of a snake just built.
+        Assert.True(Client.Until(() => Object.FindObjectsOfType<Text>().Any(t => System.Text.RegularExpressions.Regex.IsMatch(t.text, @"^1\. Ann: [1-9]"))));
     }
 
     [Fact]
@@ -144,7 +145,7 @@ public class ModeTests
         {
             Client.Until(() => bob.Id != -1);
             Client.Servers.Command("powerup " + MyRoom().Number + " " + GameManager.GM.LocalPlayer.Id + " 3");
-            Assert.True(Client.Until(() => Client.Find<Powerup>() != null));
+            Assert.True(Client.Until(() => Client.Find<Powerup>() != null && Client.Find<Powerup>().powerupName.text == "Powerup shield"));
 
             Client.Do("press powerupButtonHandler");
             Assert.True(Client.Until(() => GameManager.GM.LocalPlayer.ActivePowerupEffect == PowerupManager.PowerupType.SHIELD));
