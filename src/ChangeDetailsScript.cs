@@ -75,6 +75,8 @@ public class ChangeDetailsScript : MonoBehaviour
             GameManager.GM.playerSettings.accountPassword,
             newEmail,
             GameManager.GM.playerSettings.accountPassword);
+        GameManager.GM.playerSettings.accountEmail = newEmail;
+        GameManager.GM.playerSettings.Save();
     }
 
     public void ChangePassword()
@@ -91,5 +93,7 @@ public class ChangeDetailsScript : MonoBehaviour
             oldPassword,
             GameManager.GM.playerSettings.accountEmail,
             newPassword);
+        GameManager.GM.playerSettings.accountPassword = newPassword;
+        GameManager.GM.playerSettings.Save();
     }
 }

@@ -73,7 +73,6 @@ public class AccountTests
         Client.Do("ChangeDetailsScript.ChangePassword");
         Assert.True(Client.Until(() => account.Password == "new"));
 
-        LogIn("cid@mail.example", "new");
         Client.Do("ChangeDetailsScript.SetOldEmail cid@mail.example");
         Client.Do("ChangeDetailsScript.SetNewEmail dan@mail.example");
         Client.Do("ChangeDetailsScript.ChangeEmail");
@@ -153,6 +152,9 @@ public class AccountTests
 
         Client.Do("UIMenuInGame.OnButtonBackToMenu");
         Assert.True(Client.Until(() => account.Stats.ContainsKey("CellsEaten") && account.Stats["CellsEaten"] >= 1));
+        // The menu's new login has brought what the server keeps.
+        Client.Wait(1f);
+        Assert.True(Shows("Level: 4") && ProfilesManager.items.GetCoins() == 777);
     }
 
     [Fact]

@@ -285,6 +285,21 @@ namespace Servers
             }
         }
 
+        /// <summary>The operator's reward: sent to the player and kept in its account, COINS as its coins, else as a statistic.</summary>
+        public bool Award(int playerId, string name, float value)
+        {
+            lock (sync)
+            {
+                Player p;
+                if (!players.TryGetValue(playerId, out p)) return false;
+                p.Peer.Send(new Frame(21).Str(name).Float(value));
+                Account account = master.FindByCid(p.Secret);
+                if (name != "COINS") StoreStat(p, name, value);
+                else if (account != null) account.Coins = (int)value;
+                return true;
+            }
+        }
+
         public void BroadcastFrame(Frame frame)
         {
             lock (sync) Broadcast(frame);

@@ -98,8 +98,7 @@ namespace Servers
                     return room.Game.Kick(int.Parse(w[2]), rest) ? "kicked" : "no such player";
                 case "stat":
                     if (room == null || w.Length < 5) return "stat ROOM PLAYER NAME VALUE";
-                    room.Game.Send(int.Parse(w[2]), new Frame(21).Str(w[3]).Float(float.Parse(w[4], System.Globalization.CultureInfo.InvariantCulture)));
-                    return "sent";
+                    return room.Game.Award(int.Parse(w[2]), w[3], float.Parse(w[4], System.Globalization.CultureInfo.InvariantCulture)) ? "given" : "no such player";
                 case "goal":
                     if (room == null || w.Length < 4) return "goal ROOM PLAYER TEAM";
                     room.Game.BroadcastFrame(new Frame(26).Int(int.Parse(w[2])).Int(int.Parse(w[3])));
