@@ -24,6 +24,7 @@ public static class Program
     {
         foreach (string pair in (Environment.GetEnvironmentVariable("STUB_ADDRESSES") == null ? DefaultAddresses : "").Split(',', StringSplitOptions.RemoveEmptyEntries))
             StubSettings.Addresses[pair.Split('=')[0]] = pair.Split('=')[1];
+        Scenes.AdminBuild = args.Contains("admin");
         Scenes.Register();
         UnityEngine.SceneManagement.SceneManager.LoadScene(0);
 

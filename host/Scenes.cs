@@ -62,6 +62,9 @@ public static class Scenes
         { typeof(FollowAnotherObject), new[] { typeof(ObjectDot) } },
     };
 
+    /// <summary>The admin's build keeps GameManager.AdminView as the scripts set it.</summary>
+    public static bool AdminBuild;
+
     public static void Register()
     {
         foreach (KeyValuePair<Type, Type[]> pair in Companions) Engine.Companions[pair.Key] = pair.Value;
@@ -75,7 +78,7 @@ public static class Scenes
         // Kept across scenes by their own Awake: GameManager with its network parts and pools.
         GameObject manager = new GameObject("GameManager", typeof(GameManager), typeof(EventBack), typeof(IAPManager), typeof(SoundManager));
         // The player's build: the camera follows the local player, not the admin's board view.
-        manager.GetComponent<GameManager>().AdminView = false;
+        if (!AdminBuild) manager.GetComponent<GameManager>().AdminView = false;
         Child(manager, typeof(ClientToServer), typeof(ClientToMasterServer), typeof(Commands), typeof(ObjectDotPool),
             typeof(NewFoodPool), typeof(ColorQuadPool), typeof(SnakeFoodPool));
         Set(manager.GetComponent<SoundManager>(), "soundPlayerPrefab", Prefab("SoundPlayer", typeof(AudioSource), typeof(SoundPlayer)));
@@ -107,7 +110,10 @@ public static class Scenes
         // Each tab's list sits in a scroll view of its own, which the tab shows and hides.
         Set(In<ShopWindow>(canvas), "itemsScrollViews",
             Many<GameObject>(In<ShopWindow>(canvas).gameObject, 6).Select(view => Child<ShopItemScrollView>(view, "list").gameObject).ToList());
-        Set(In<HowToMenu>(canvas), "tutorialImages", Many<Image>(In<HowToMenu>(canvas).gameObject, 3).ToArray());
+        List<Image> pages = Many<Image>(In<HowToMenu>(canvas).gameObject, 3);
+        Set(In<HowToMenu>(canvas), "tutorialImages", pages.ToArray());
+        // HowToMenu shows the first page; the others start hidden.
+        pages.Skip(1).ToList().ForEach(page => page.gameObject.SetActive(false));
         Set(In<AwesomeStatisticsScroll>(canvas), "statisticColumnPrefab", Prefab("StatisticColumn", typeof(StatisticColumn)));
         Set(In<AchievementsHandler>(canvas), "singleAchievementPrefab", Engine.Prefab("SingleAchievement", root =>
         {
@@ -231,6 +237,14 @@ public static class Scenes
         }
         // The dimming's fade animation ends with its event.
         canvas.GetComponentInChildren<UIDimmingEffect>().gameObject.AddComponent<Animator>().eventFunction = "OnFadeComplete";
+        // One ping text, which UIPing writes, and one FPS text, which both settings panels show and hide.
+        Text ping = Child<Text>(canvas, "pingText"), fps = Child<Text>(canvas, "fpsText");
+        canvas.GetComponentInChildren<UIPing>().textPing = ping;
+        foreach (MonoBehaviour settings in new MonoBehaviour[] { canvas.GetComponentInChildren<UISettings>(), canvas.GetComponentInChildren<MenuSettingsPanel>() })
+        {
+            Set(settings, "pingText", ping);
+            Set(settings, "fpsText", fps);
+        }
         // The in-game settings, shown from the in-game menu.
         canvas.GetComponentInChildren<MenuSettingsPanel>().gameObject.SetActive(false);
         // Shown only while a powerup's effect runs.

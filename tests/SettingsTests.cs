@@ -28,7 +28,11 @@ public class SettingsTests
         Assert.True(settings.useRightHand);
 
         Client.Play("StartFFAMode");
-        Assert.DoesNotContain(Object.FindObjectsOfType<Text>(), t => t.gameObject.name == "fpsText" || t.gameObject.name == "pingText");
+        Assert.DoesNotContain(Object.FindObjectsOfType<Text>(), t => t.gameObject.name == "fpsText");
+        Text ping = Client.Find<UIPing>().textPing;
+        Assert.False(ping.gameObject.activeSelf);
+        Client.Do("MenuSettingsPanel.SetPingToogle true");
+        Assert.True(ping.gameObject.activeSelf);
         Assert.False(Resources.FindObjectsOfTypeAll<UltimateJoystick>()[0].gameObject.activeSelf);
         Assert.All(Resources.FindObjectsOfTypeAll<UltimateButton>(), b => Assert.Equal(UltimateButton.Anchor.LEFT, b.anchor));
     }
@@ -104,11 +108,12 @@ public class SettingsTests
         Client.Start();
         Client.Do("Navigation.GoToTutorialFromSettings");
         Image[] pages = Client.Find<HowToMenu>().tutorialImages;
+        Assert.Equal(new[] { pages[0] }, pages.Where(p => p.gameObject.activeSelf));
 
         Client.Do("HowToMenu.SwitchToNextTutorial");
-        Assert.True(pages[1].gameObject.activeSelf && !pages[0].gameObject.activeSelf);
+        Assert.Equal(new[] { pages[1] }, pages.Where(p => p.gameObject.activeSelf));
         Client.Do("HowToMenu.SwitchToPrevTutorial");
-        Assert.True(pages[0].gameObject.activeSelf && !pages[1].gameObject.activeSelf);
+        Assert.Equal(new[] { pages[0] }, pages.Where(p => p.gameObject.activeSelf));
     }
 
     [Fact]
