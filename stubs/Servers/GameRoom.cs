@@ -293,9 +293,12 @@ namespace Servers
                 Player p;
                 if (!players.TryGetValue(playerId, out p)) return false;
                 p.Peer.Send(new Frame(21).Str(name).Float(value));
-                Account account = master.FindByCid(p.Secret);
                 if (name != "COINS") StoreStat(p, name, value);
-                else if (account != null) account.Coins = (int)value;
+                else
+                {
+                    Account account = master.FindByCid(p.Secret);
+                    if (account != null) account.Coins = (int)value;
+                }
                 return true;
             }
         }
