@@ -149,6 +149,8 @@ public class ModeTests
 
             Client.Do("press powerupButtonHandler");
             Assert.True(Client.Until(() => GameManager.GM.LocalPlayer.ActivePowerupEffect == PowerupManager.PowerupType.SHIELD));
+            // A sound plays only on a free sound player: the button's tick and the shield's sound end first.
+            Client.Wait(1f);
 
             for (int i = 0; i < 4; i++)
             {
