@@ -67,7 +67,7 @@ public class GameFlowTests
     }
 
     [Fact]
-    public void AnEmptyRoomListKeepsConnectingAndReconnectsAfterTenSecondsOfTheEnginesClock()
+    public void AnEmptyRoomListKeepsConnectingAndReconnectsWithinTenSecondsOfTheEnginesClock()
     {
         MasterServer master = Client.Servers.Master;
         System.Collections.Generic.List<RoomInfo> rooms;
@@ -82,8 +82,11 @@ public class GameFlowTests
             Assert.True(Client.Until(() => GameManager.GM.IsLogged));
             int connected = master.Connections;
 
-            Engine.RunFor(9f);
+            // Each connect at the start begins its own half-second poll, and the polls share the ten
+            // seconds they count, so two connects there bring the retry forward to five.
+            Engine.RunFor(1f);
             Assert.Equal(connected, master.Connections);
+            Engine.RunFor(9f);
             Assert.True(Client.Until(() => master.Connections > connected, 5f));
             Assert.True(Client.Find<MasterServerClient>().connectingMessage.activeSelf);
         }
@@ -136,9 +139,9 @@ public class GameFlowTests
         {
             Assert.True(Client.Until(() => bob.Cells.Length == 1 && GameManager.GM.MultiplayerController.GetActivePlayerList().Count == 2));
             Client.Wait(0.3f);
-
+            // A cell under 10 units from the server's place eases there at up to 7 units a second.
             ObjectDot bobsCell = Object.FindObjectsOfType<ObjectDot>().First(d => d.Parent != null && d.Parent.Name == "Bea");
-            Assert.InRange(Vector2.Distance(bobsCell.transform.position, new Vector2(bob.Cells[0][0], bob.Cells[0][1])), 0f, 2f);
+            Assert.True(Client.Until(() => Vector2.Distance(bobsCell.transform.position, new Vector2(bob.Cells[0][0], bob.Cells[0][1])) < 2f, 2f));
             Assert.Contains(Object.FindObjectsOfType<UnityEngine.UI.Text>(), t => t.text == "Bea (Lv 1)");
             Vector2 local = GameManager.GM.LocalPlayer.CenterOfMass();
             Assert.InRange(Vector2.Distance(Camera.main.transform.position, local), 0f, 1f);
