@@ -237,9 +237,10 @@ public static class Scenes
         }
         // The dimming's fade animation ends with its event.
         canvas.GetComponentInChildren<UIDimmingEffect>().gameObject.AddComponent<Animator>().eventFunction = "OnFadeComplete";
-        // One ping text, which UIPing writes, and one FPS text, which both settings panels show and hide.
+        // One ping text, which UIPing writes, and one FPS text, which FpsText writes; both settings panels show and hide them.
         Text ping = Child<Text>(canvas, "pingText"), fps = Child<Text>(canvas, "fpsText");
         canvas.GetComponentInChildren<UIPing>().textPing = ping;
+        fps.gameObject.AddComponent<FpsText>();
         foreach (MonoBehaviour settings in new MonoBehaviour[] { canvas.GetComponentInChildren<UISettings>(), canvas.GetComponentInChildren<MenuSettingsPanel>() })
         {
             Set(settings, "pingText", ping);

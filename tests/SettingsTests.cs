@@ -28,7 +28,11 @@ public class SettingsTests
         Assert.True(settings.useRightHand);
 
         Client.Play("StartFFAMode");
-        Assert.DoesNotContain(Object.FindObjectsOfType<Text>(), t => t.gameObject.name == "fpsText");
+        Text fps = Resources.FindObjectsOfTypeAll<Text>().Single(t => t.gameObject.name == "fpsText");
+        Assert.False(fps.gameObject.activeSelf);
+        Client.Do("MenuSettingsPanel.SetFPSToogle true");
+        Client.Wait(1f);
+        Assert.Equal("50 FPS", fps.text);
         Text ping = Client.Find<UIPing>().textPing;
         Assert.False(ping.gameObject.activeSelf);
         Client.Do("MenuSettingsPanel.SetPingToogle true");
