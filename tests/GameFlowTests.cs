@@ -212,13 +212,14 @@ public class GameFlowTests
     {
         Client.Start();
         GameManager.GM.isPremiumRespawn = true;
-        GameManager.GM.premiumMass = 60f;
+        GameManager.GM.premiumMass = 200f;
         Client.Play("StartFFAMode");
-        using (RawPlayer bob = new RawPlayer(GameManager.GM.CurrentRoom.IP, "Bob", 300f))
+        // Neither cell is 1.25 times the other, so neither eats the other where they meet.
+        using (RawPlayer bob = new RawPlayer(GameManager.GM.CurrentRoom.IP, "Bob", 230f))
         {
             Leaderboard board = Client.Find<Leaderboard>();
             Assert.True(Client.Until(() => board.playerLabel[1].text.StartsWith("2. Ann")));
-            Assert.StartsWith("1. Bob: 3", board.playerLabel[0].text);
+            Assert.StartsWith("1. Bob: 2", board.playerLabel[0].text);
         }
     }
 

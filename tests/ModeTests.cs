@@ -157,6 +157,8 @@ public class ModeTests
                 Client.Do("press powerupButtonHandler");
                 Engine.Step(0.02f);
             }
+            // The shield and two horns reach Bob; no third horn follows.
+            Assert.True(Client.Until(() => bob.Of(17).Length >= 3));
             Client.Wait(0.5f);
             Assert.Equal(3, bob.Of(17).Length);
             Assert.Contains("default", AudioSource.Played);
