@@ -66,7 +66,8 @@ public class ClientToServer : MonoBehaviour
 
     /// <summary>
     /// Unlike Close, this drops the socket reference at once, so a new Connect can create a socket
-    /// right away. closeRequest stays true until a close or error callback, or Clear, resets it.
+    /// right away. closeRequest stays true until a close or error callback, Clear or a new socket
+    /// resets it.
     /// </summary>
     public void ForceClose()
     {
@@ -110,6 +111,7 @@ public class ClientToServer : MonoBehaviour
         }
 
         webSocket = new WebSocket(new Uri(ip));
+        closeRequest = false;
 
         if (HTTPManager.Proxy != null)
             webSocket.InternalRequest.Proxy = new HTTPProxy(HTTPManager.Proxy.Address, HTTPManager.Proxy.Credentials, false);
@@ -148,7 +150,7 @@ public class ClientToServer : MonoBehaviour
 
     void OnWebSocketBinaryMessageReceived(WebSocket ws, byte[] message)
     {
-        if (closeRequest)
+        if (closeRequest || ws != webSocket)
         {
             return;
         }
@@ -171,6 +173,12 @@ public class ClientToServer : MonoBehaviour
 
     void OnWebSocketClosed(WebSocket ws, UInt16 code, string message)
     {
+        // A socket dropped by ForceClose may report after a new one is held; that one is kept.
+        if (webSocket != null && ws != webSocket)
+        {
+            return;
+        }
+
         closeRequest = false;
         webSocket = null;
         multiplayerControllerScript = null;
@@ -195,6 +203,11 @@ public class ClientToServer : MonoBehaviour
     /// </summary>
     void OnWebSocketError(WebSocket ws, Exception ex)
     {
+        if (webSocket != null && ws != webSocket)
+        {
+            return;
+        }
+
         closeRequest = false;
         errorMessage = string.Empty;
 

@@ -70,11 +70,11 @@ public class Config {
     public static string wpAppUrl = "https://www.microsoft.com/store/apps/YOUR_WINDOWS_APP_ID";
 
     /// <summary>
-    /// Returns 8 characters, each picked by a random byte modulo 62.
+    /// Returns length characters, each picked by a random byte modulo 62.
     /// </summary>
     public static string GetSecretKey(int length = 10) {
         const string chars = "ABCDEFGHIJKLMNOPQRSTUVWXYZabcdefghijklmnopqrstuvwxyz0123456789";
-        var stringChars = new char[8];
+        var stringChars = new char[length];
         var randomBytes = new byte[stringChars.Length];
         using (var random = new RNGCryptoServiceProvider()) {
             random.GetBytes(randomBytes);

@@ -22,9 +22,8 @@ public class DataRemote : MonoBehaviour
     public static void SaveProfile(string CID, string dataUser, Action<string> callback)
     {
         string urlAPI = "https://gateway.game.example/db/gateway.php";
-        // CID and profile are concatenated without URL encoding, so their characters reach the
-        // query as is.
-        string query = "?e=save&cid=" + CID + "&profile=" + dataUser;
+        // CID and profile are URL encoded, so '&', '=', '+' and spaces reach the server as data.
+        string query = "?e=save&cid=" + Uri.EscapeDataString(CID) + "&profile=" + Uri.EscapeDataString(dataUser);
         instanceDataRemote.GetDataRemote(urlAPI, query, callback);
     }
 

@@ -61,7 +61,7 @@ using UnityEngine.UI;
         /// <summary>
         /// The skin list is built only on the first call, and later calls reuse it. Both branches
         /// then move curentConter to the profile's current skin. If the skin is empty or not found,
-        /// the index stops at 0 or runs one past the last index.
+        /// the index stays at 0.
         /// </summary>
         public void Init()
         {
@@ -70,8 +70,7 @@ using UnityEngine.UI;
             {
             DownloadAllSkins();
             List<SkinPremiumCustom> customs = DotPanel.dorListSprite[ItemCustom.Avatar];
-            // With an empty skin list this stores -1, and the later lookups by index in NextCLick
-            // and BackClick would fail.
+            // With an empty skin list this stores -1, and NextCLick and BackClick do nothing.
             DotPanel.couter.Add(ItemCustom.Avatar, customs.Count - 1);
             DotPanel.curentConter.Add(ItemCustom.Avatar, 0);
             for (int k = 0; k <= DotPanel.couter[DotPanel.ItemCustom.Avatar]; k++)
@@ -101,6 +100,8 @@ using UnityEngine.UI;
                     }
                     DotPanel.curentConter[DotPanel.ItemCustom.Avatar]++;
                 }
+                if (DotPanel.curentConter[DotPanel.ItemCustom.Avatar] > DotPanel.couter[DotPanel.ItemCustom.Avatar])
+                    DotPanel.curentConter[DotPanel.ItemCustom.Avatar] = 0;
             }
 
         }
@@ -112,6 +113,7 @@ using UnityEngine.UI;
         public void NextCLick(int item)
         {
             ItemCustom itemCustom1 = (ItemCustom)item;
+            if (couter[itemCustom1] < 0) return;
             if (curentConter[itemCustom1] == 0 && couter[itemCustom1] > 0)
             {
                 curentConter[itemCustom1]++;
@@ -143,6 +145,7 @@ using UnityEngine.UI;
     public void BackClick(int item)
         {
         ItemCustom itemCustom1 = (ItemCustom) item;
+        if (couter[itemCustom1] < 0) return;
         if (curentConter[itemCustom1] == 0)
         {
             curentConter[itemCustom1] = couter[itemCustom1];

@@ -75,7 +75,11 @@ public class ExperienceBar : MonoBehaviour
 	public void SetPlayerBonuses()
 	{
 		// Bonuses fill icon slots in order exp, food, mass; extra bonuses beyond the slot count
-		// are dropped.
+		// are dropped. Every slot is hidden first, so one left from an earlier call is not kept.
+		foreach(Image image in bonuses)
+		{
+			image.gameObject.SetActive (false);
+		}
 		List<StashItem> playerBonuses = ProfilesManager.items.GetPlayerItems ("exp");
 		playerBonuses.AddRange (ProfilesManager.items.GetPlayerItems ("food"));
 		playerBonuses.AddRange (ProfilesManager.items.GetPlayerItems ("mass"));
@@ -84,7 +88,7 @@ public class ExperienceBar : MonoBehaviour
 			if (i >= bonuses.Count)
 				break;
 
-			// Expired bonuses leave their slot unchanged and hidden.
+			// Expired bonuses leave their slot hidden.
 			if (playerBonuses [i].timeToEnd > 0) 
 			{
 				bonuses [i].sprite = GetBonusSprite (playerBonuses[i]);

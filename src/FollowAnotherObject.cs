@@ -153,11 +153,14 @@ public class FollowAnotherObject : MonoBehaviour {
     }
 
     /// <summary>
-    /// Stops any running tween on this object, so an unfinished earlier popup is neither moved nor
-    /// destroyed by its callback.
+    /// Stops any running tween on this object, so an unfinished earlier popup is no longer moved;
+    /// its callback will not come, so it is destroyed here.
     /// </summary>
     public void ShowPoints(float mass) {
         iTween.Stop(this.gameObject);
+        if (pointsText != null) {
+            Destroy(pointsText.gameObject);
+        }
 
         GameObject pointsObject = Instantiate(textGameobjectForBall, Vector3.zero,
                 Quaternion.identity) as GameObject;

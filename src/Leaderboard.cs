@@ -133,7 +133,7 @@ public class Leaderboard : MonoBehaviour
     private void AddLeaderBoardTime()
     {
         int index = GameManager.GM.MultiplayerController.GetPlayerListSortByMass().IndexOf(GameManager.GM.LocalPlayer);
-        if (index < MAX_PLAYERS_ON_LEADERBOARD)
+        if (index >= 0 && index < MAX_PLAYERS_ON_LEADERBOARD)
         {
             // This ticks once a second, so 300 is five minutes in the top ten; the count is static
             // and outlives this component.

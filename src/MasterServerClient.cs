@@ -194,7 +194,10 @@ public class MasterServerClient : MonoBehaviour
 		// live at a time.
 		GameManager.GM.clientToMasterServer.Close();
 		GameManager.GM.clientToMasterServer.Connect(this, useSSL);
-        // Polls every half second until a room list arrives or the 10 second retry kicks in.
+        // Polls every half second until a room list arrives or the 10 second retry kicks in; a
+        // poll already running is replaced, so its seconds are not counted twice.
+        CancelInvoke("UpdateButtonsPositions");
+        updateButtonsTime = 0f;
         InvokeRepeating("UpdateButtonsPositions", 0f, 0.5f);
 	}
 
@@ -406,11 +409,11 @@ public class MasterServerClient : MonoBehaviour
         // it is under its own limit; the first one in list order wins.
         foreach (var room in roomList)
         {
-            if (room.type == MasterServerCommand.RoomType.MINI_FFA && roomType == MasterServerCommand.RoomType.FFA && room.players <= Config.maxPlayersInSmallFFARoom)
+            if (room.type == MasterServerCommand.RoomType.MINI_FFA && roomType == MasterServerCommand.RoomType.FFA && room.players < Config.maxPlayersInSmallFFARoom)
             {
                 return room;
             }
-            else if (room.type == MasterServerCommand.RoomType.MINI_TEAMS && roomType == MasterServerCommand.RoomType.TEAMS && room.players <= Config.maxPlayersInSmallTeamsRoom)
+            else if (room.type == MasterServerCommand.RoomType.MINI_TEAMS && roomType == MasterServerCommand.RoomType.TEAMS && room.players < Config.maxPlayersInSmallTeamsRoom)
             {
                 return room;
             }
@@ -419,8 +422,8 @@ public class MasterServerClient : MonoBehaviour
 		List<Room> avaliableRooms = new List<Room>();
 	    foreach (Room room in roomList)
 		{
-            // The limit test uses <=, so a room already at the limit still counts as available.
-            if (!room.password && room.players <= maxPlayers && room.type == roomType)
+            // A room already at the limit is full and not available.
+            if (!room.password && room.players < maxPlayers && room.type == roomType)
 		    {
 				avaliableRooms.Add(room);
 			}
@@ -1105,8 +1108,7 @@ public class MasterServerClient : MonoBehaviour
 		{
 			string msg = pingIndex.ToString();
 			// Each ping gets a fresh key from the rising counter, so Add never meets a duplicate
-			// key while pingIndex keeps rising; entries are never removed here, so the dictionary
-			// grows by two per second while connected.
+			// key while pingIndex keeps rising; ReceivePing removes the entry of each reply.
 			pingStartTime.Add(msg, Time.time);
 			pingIndex++;
 			// The previous measured ping is reported with each new ping; it stays 0 until the
@@ -1128,6 +1130,7 @@ public class MasterServerClient : MonoBehaviour
 			// 60.
 			float ping = (Time.time - startPingTime) * 0.5f;
 			lastPing = Mathf.Round(ping * 1000);
+			pingStartTime.Remove(msg);
 		}
 	}
 

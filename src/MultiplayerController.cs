@@ -672,7 +672,7 @@ public class MultiplayerController : MonoBehaviour {
 		NewClientPlayer[] newPlayerList = (NewClientPlayer[])data["players"];
 		foreach (NewClientPlayer newClientPlayer in newPlayerList) {
 			AddNewPlayer(newClientPlayer.id, newClientPlayer.name, newClientPlayer.color, newClientPlayer.team, newClientPlayer.avatar, newClientPlayer.level, newClientPlayer.horn);
-			if (GameManager.GM.LocalPlayer.Id != newClientPlayer .id && customTeam != null)
+			if ((GameManager.GM.LocalPlayer == null || GameManager.GM.LocalPlayer.Id != newClientPlayer .id) && customTeam != null)
 				customTeam.AddPlayer(newClientPlayer .id, newClientPlayer .name);
 		}
 		Logger.Log("PlayerList: " + newPlayerList.Length);
@@ -1076,7 +1076,7 @@ public class MultiplayerController : MonoBehaviour {
 			AddNewPlayer(playerId, playerName, color, teamId, skin, level, horn);
 		}
 
-		if (GameManager.GM.LocalPlayer.Id != playerId)
+		if (GameManager.GM.LocalPlayer == null || GameManager.GM.LocalPlayer.Id != playerId)
 			customTeam.AddPlayer (playerId, playerName);
 		Logger.Log("[PlayerJoined] Player " + playerId + " (" + playerName + ")");
 	}
@@ -1089,7 +1089,7 @@ public class MultiplayerController : MonoBehaviour {
 		int playerId = (int)data["playerID"];
 		string reason = (string)data["reason"];
 
-		if (playerId == GameManager.GM.LocalPlayer.Id) {
+		if (GameManager.GM.LocalPlayer != null && playerId == GameManager.GM.LocalPlayer.Id) {
 			GameManager.GM.clientToServer.PlayerLeavedReason = "Player " + playerId + " leaved! | Reason: " + reason;
 		}
 
@@ -1107,7 +1107,7 @@ public class MultiplayerController : MonoBehaviour {
 			}
 			// When the local player leaves, the connection is closed and the reason stored above
 			// is kept for it.
-			if (playerDot.Id == GameManager.GM.LocalPlayer.Id) {
+			if (playerDot == GameManager.GM.LocalPlayer) {
 				GameManager.GM.LocalPlayer.Respawned = false;
 				GameManager.GM.clientToServer.Close();
 			}

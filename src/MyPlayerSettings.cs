@@ -15,8 +15,8 @@ public class MyPlayerSettings {
     public string horn = "default";
 
     /// <summary>
-    /// With no saved JSON, old single keys are moved over first, then a random mode is chosen and
-    /// the result saved, so later starts always take the JSON path.
+    /// With no saved JSON, a random mode is chosen, then old single keys are moved over it and the
+    /// result saved, so later starts always take the JSON path.
     /// </summary>
     public void Init() {
         if (PlayerPrefs.HasKey("PLAYER_SETTINGS")) {
@@ -25,8 +25,8 @@ public class MyPlayerSettings {
             DeserializeSettings(jsonObj);
             Logger.LogWarning("Deserialize Player Settings");
         } else {
-            Convert();
             globalDropdownValue = GetRandomMode();
+            Convert();
             Save();
         }
     }

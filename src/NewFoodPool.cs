@@ -72,7 +72,9 @@ public class NewFoodPool : MonoBehaviour {
 		// objects.
 		EnlargePool(foodIds.Count);
 
-		// All food is hidden first, as the bitmap is a full snapshot, not a change list.
+		// All food is hidden first, as the bitmap is a full snapshot, not a change list; food still
+		// flying to a cell ends its flight here, so its object can be reused.
+		StopAllCoroutines();
 		for (int i = 0; i < foodPool.Count; i++) {
 			foodPool[i].gameObject.SetActive(false);
 		}
@@ -137,6 +139,8 @@ public class NewFoodPool : MonoBehaviour {
 			var dot = player.gameObject;
 			dot.gameObject.SetActive(true);
 			StartCoroutine(FlyTheFood(dot, foodObj, foodID));
+			// Eaten food leaves the map at once, so new food given the same index keeps its entry.
+			activeFoods.Remove(foodID);
 		}
 	}
 	
@@ -156,7 +160,6 @@ public class NewFoodPool : MonoBehaviour {
 		}
 
 		food.gameObject.SetActive(false);
-		activeFoods.Remove(foodID);
 	}
 
 	public void SetNewFoods(int[] newFoods) {

@@ -77,6 +77,7 @@ public class ObjectAdminView : MonoBehaviour
             if (GUI.Button(new Rect(0, 25 * nextButtonId, 130, 20), entry.Value.Name))
             {
                 trackedPlayerDot = entry.Value;
+                banPlayerID = entry.Value.Id;
             }
             nextButtonId++;
         }
@@ -127,8 +128,8 @@ public class ObjectAdminView : MonoBehaviour
     }
 
     /// <summary>
-    /// Returns -1 on text that is not a number, which validation treats as invalid; a typed -1 is
-    /// rejected too. Other parse errors, such as overflow, are not caught here.
+    /// Returns -1 on text that is not a number, which validation treats as invalid; a typed negative
+    /// number is rejected too. Other parse errors, such as overflow, are not caught here.
     /// </summary>
     private int GetBanTime()
     {
@@ -150,7 +151,7 @@ public class ObjectAdminView : MonoBehaviour
 			&& banReason != string.Empty 
 			&& banSignature != string.Empty 
 			&& banMagicString != string.Empty
-			&& GetBanTime() != -1;
+			&& GetBanTime() >= 0;
 	}
 
     private void SubmitBanForm()

@@ -10,8 +10,8 @@ public class ObjectDotUtils
 	//получение координат точек пересечения
 	public static List<Vector2> IntersectionPoints(ObjectDot dot1, ObjectDot dot2)
 	{
-		// The list stays empty when both centres coincide. IntersectionMass treats an empty list
-		// as one cell lying wholly inside the other.
+		// The list stays empty when both centres coincide or the circles do not cross.
+		// IntersectionMass treats an empty list as one cell lying wholly inside the other.
 		List<Vector2> points = new List<Vector2>();
 		float x1 = dot1.transform.position.x;
 		float y1 = dot1.transform.position.y;
@@ -24,6 +24,7 @@ public class ObjectDotUtils
 		{
 			float y = ((y2 * y2) - (y1 * y1) + (r1 * r1) - (r2 * r2)) / (2f * (y2 - y1));
 			float D = 4f * ((r1*r1) - ((y - y1) * (y - y1)));
+			if (D < 0) return points;
 			float x1_1 = x1 - Mathf.Sqrt(D) * 0.5f;
 			float x2_1 = x1 + Mathf.Sqrt(D) * 0.5f;
 			points.Add(new Vector2(x1_1, y));
@@ -34,6 +35,7 @@ public class ObjectDotUtils
 		{
 			float x = ((x2 * x2) - (x1 * x1) + (r1 * r1) - (r2 * r2)) / (2f * (x2 - x1));
 			float D = 4f * ((r1*r1) - ((x - x1) * (x - x1)));
+			if (D < 0) return points;
 			float y1_1 = y1 - Mathf.Sqrt(D) * 0.5f;
 			float y2_1 = y1 + Mathf.Sqrt(D) * 0.5f;
 			points.Add(new Vector2(x, y1_1));
@@ -57,6 +59,7 @@ public class ObjectDotUtils
 				float A = (slope * slope) + 1;
 				float B = -2 * (y1 - slope * yIntercept);
 				float C = (yIntercept * yIntercept) + (y1 * y1) - (r1 * r1);
+				if ((B * B) - 4 * A * C < 0) return points;
 				float D = ((-B) - Mathf.Sqrt((B * B) - 4 * A * C)) / (2 * A);
 				float E = ((-B) + Mathf.Sqrt((B * B) - 4 * A * C)) / (2 * A);
 
@@ -100,8 +103,8 @@ public class ObjectDotUtils
 		float distance = Vector2.Distance(dot1.transform.position, dot2.transform.position);
 		float r1 = GetRadius(dot1);
 		float r2 = GetRadius(dot2);
-		float a1 = Vector2.Angle(points[0] - (Vector2)dot1.transform.position, points[1] - (Vector2)dot1.transform.position);
-		float a2 = Vector2.Angle(points[0] - (Vector2)dot2.transform.position, points[1] - (Vector2)dot2.transform.position);
+		float a1 = Vector2.Angle(points[0] - (Vector2)dot1.transform.position, points[1] - (Vector2)dot1.transform.position) * Mathf.Deg2Rad;
+		float a2 = Vector2.Angle(points[0] - (Vector2)dot2.transform.position, points[1] - (Vector2)dot2.transform.position) * Mathf.Deg2Rad;
 		float S1 = r1 * r1 * 0.5f * (a1 - Mathf.Abs(Mathf.Sin(a1)));
 		float S2 = r2 * r2 * 0.5f * (a2 - Mathf.Abs(Mathf.Sin(a2)));
 		float S;

@@ -251,7 +251,7 @@ public class PlayerDot
         }
 
         // Only the local player gets the progress bar and ticking sound.
-        if (id == GameManager.GM.LocalPlayer.Id)
+        if (GameManager.GM.LocalPlayer != null && id == GameManager.GM.LocalPlayer.Id)
         {
             // The default enum value or SHIELD uses a shared progress bar, while FLAG keeps its
             // bar in flagprogressBar.

@@ -309,8 +309,8 @@ public class PowerupManager : MonoBehaviour {
     }
 
     /// <summary>
-    /// The second wait starts after the first, so total lifetime is timeToDeactivate +
-    /// timetoDestroy, e.g. 3 + 3.5 = 6.5 s. Null checks cover the object already being destroyed
+    /// Both times count from the start: emission stops at timeToDeactivate and the object is
+    /// destroyed at timetoDestroy, e.g. 3 and 3.5 s. Null checks cover the object already being destroyed
     /// with its dot.
     /// </summary>
     public static IEnumerator DestroyPowerupEffectGently(GameObject praticleSystemGameObject, float timeToDeactivate, float timetoDestroy)
@@ -321,7 +321,7 @@ public class PowerupManager : MonoBehaviour {
             praticleSystemGameObject.GetComponent<ParticleSystem>().Stop();
         }
 
-        yield return new WaitForSeconds(timetoDestroy);
+        yield return new WaitForSeconds(timetoDestroy - timeToDeactivate);
         if (praticleSystemGameObject != null)
         {
             Destroy(praticleSystemGameObject);

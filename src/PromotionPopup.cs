@@ -27,7 +27,8 @@ public class PromotionPopup : MonoBehaviour {
         promotionHeadline.text = headlineTexts[UnityEngine.Random.Range(0, headlineTexts.Length)];
 
         var coinsPack = IAPManager.iap.GetProduct("coins_pack_01");
-        string name = coinsPack.metadata.localizedTitle.Split(new char[] {'('})[0];
+        // Before the store has loaded, the coins pack is not there yet.
+        string name = coinsPack != null ? coinsPack.metadata.localizedTitle.Split(new char[] {'('})[0] : string.Empty;
 
         EventBack.BackBehaviour += DisableThisPopup;
     }

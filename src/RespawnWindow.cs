@@ -387,6 +387,9 @@ public class RespawnWindow : MonoBehaviour
             onHideWindowCallback = null;
         }
 
-        GameManager.GM.MultiplayerController.SendPlayerRespawn();
+        if (GameManager.GM.MultiplayerController != null)
+        {
+            GameManager.GM.MultiplayerController.SendPlayerRespawn();
+        }
     }
 }

@@ -50,6 +50,7 @@ public class RoomNickWindow : MonoBehaviour {
 	private void OnClickJoin() {
 		
 		// Rooms joined through this window always send an empty password.
+		GameManager.GM.SetPlayerName(nickInputField.text);
 		GameManager.GM.OpenRoom(roomData, string.Empty);
 		Hide();
 	}

@@ -60,6 +60,7 @@ public class RoomPasswordWindow : MonoBehaviour {
 	private void OnClickJoin() {
 	
 		// Sends whatever SetRoomPassword last stored, which may be left over from an earlier room.
+		GameManager.GM.SetPlayerName(nickInputField.text);
 		GameManager.GM.OpenRoom(roomData, GameManager.GM.RoomPassword);
 		Hide();
 	}

@@ -384,8 +384,10 @@ public class ShopItem : MonoBehaviour
     void MakeUnsold()
     {
         // Resets state that a previous MakeSold or MakeUnavailable may have left on this reused
-        // slot.
+        // slot, and the listeners of an earlier Make, so one click buys once.
         sold.SetActive(false);
+        buyButton.onClick.RemoveAllListeners();
+        slotButton.onClick.RemoveAllListeners();
         //Buy button reference attached the component of this object
         slotButton.enabled = true;
     }

@@ -57,9 +57,11 @@ public class ShopTab : MonoBehaviour
 
 	void OnDestroy()
 	{
-		// Any tab being destroyed resets the shared reference, so the next SwitchTab deactivates
-		// nothing.
-		lastSwitchedTab = null;
+		// Only the active tab being destroyed resets the shared reference, so the next SwitchTab
+		// still deactivates the active one.
+		if (lastSwitchedTab == this) {
+			lastSwitchedTab = null;
+		}
 	}
 
 	public void SetTabName(string shopTabName)
@@ -183,6 +185,8 @@ public class ShopTab : MonoBehaviour
 		}
 		set {
 			categoryScrollView = value;
+			// The script of the old view is found again on the new one.
+			categoryScript = null;
 			// A newly assigned view stays hidden until this tab is switched to.
 			SetCategoryVisibility(false);
 		}

@@ -352,6 +352,8 @@ public class ShopWindow : MonoBehaviour {
         if (rewarded != null) {
             itemSlot.Make(rewarded);
             tabs[0].AddItemToScrollView(go);
+        } else {
+            Destroy(go);
         }
     }
 
@@ -364,6 +366,8 @@ public class ShopWindow : MonoBehaviour {
         if (loggin != null) {
             itemSlot.Make(loggin);
             tabs[0].AddItemToScrollView(go);
+        } else {
+            Destroy(go);
         }
     }
 
@@ -387,6 +391,8 @@ public class ShopWindow : MonoBehaviour {
 
 				itemSlot.SetPremiumHorn(horn[i], item[i].price, CustomDotGUI.soundList[horn[i]].sound, wasSound, CustomDotGUI.yourSoundsHave, go);
 				tabs[4].AddItemToScrollView(go);
+			} else {
+				Destroy(go);
 			}
 		}
 	}
@@ -424,6 +430,8 @@ public class ShopWindow : MonoBehaviour {
         if (randomItemPremium != null) {
             randPremItemSlot.MakeRandomSkinFromItem(randomItemPremium, MasterServerCommand.SpecialEventType.RANDOM_PREMIUM_SKIN);
             tabs[2].AddItemToScrollView(randSkinPremiumSlot);
+        } else {
+            Destroy(randSkinPremiumSlot);
         }
         
         GameObject randSkinSpecialSlot = Instantiate(randomSkinShopItemPrefab);
@@ -434,6 +442,8 @@ public class ShopWindow : MonoBehaviour {
         if (randomItemSpecial != null) {
             randSpecItemSlot.MakeRandomSkinFromItem(randomItemSpecial, MasterServerCommand.SpecialEventType.RANDOM_SPECIAL_SKIN);
             tabs[2].AddItemToScrollView(randSkinSpecialSlot);
+        } else {
+            Destroy(randSkinSpecialSlot);
         }
 
         UnityEngine.Purchasing.Product premiumSkinProduct = IAPManager.iap.GetProduct("premium_skin");
@@ -447,6 +457,8 @@ public class ShopWindow : MonoBehaviour {
             if (premiumSkinProduct != null) {
                 itemSlot.MakePaidSkinFromProduct(premiumSkinProduct, premiumSkinsItems[i]);
                 tabs[2].AddItemToScrollView(go);
+            } else {
+                Destroy(go);
             }
         }
 
@@ -459,6 +471,8 @@ public class ShopWindow : MonoBehaviour {
             if (specialSkinProduct != null) {
                 itemSlot.MakePaidSkinFromProduct(specialSkinProduct, specialSkinsItems[i]);
                 tabs[2].AddItemToScrollView(go);
+            } else {
+                Destroy(go);
             }
         }
     }

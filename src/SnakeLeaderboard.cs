@@ -94,7 +94,7 @@ public class SnakeLeaderboard : MonoBehaviour
                     // row is left as it was.
                     if (localPlayerIndex > playerNumOnLeaderboard - 1)
                     {
-                        playerLabel[i].text = string.Format("{0}. {1}: {2}", localPlayerIndex + 1, GameManager.GM.LocalSnake.Head.Parent.Name, GameManager.GM.LocalSnake.Mass);
+                        playerLabel[i].text = string.Format("{0}. {1}: {2}", localPlayerIndex + 1, GameManager.GM.LocalSnake.Head.Parent.Name, (int)GameManager.GM.LocalSnake.Mass);
 
                         playerLabel[i].color = Color.red;
                         playerLabel[i].fontStyle = FontStyle.Bold;

@@ -82,6 +82,9 @@ public class TeamLeaderboard : MonoBehaviour
 
 			for (int i = 0; i <= TEAM_COUNTER; i++) {
 				playersInTeam[i].Clear();
+				// A team left with no players shows nothing; the others are rewritten below.
+				teamsTexts[i].text = string.Empty;
+				teamsPlayersTexts[i].text = string.Empty;
 			}
 
 			float sumMass = 0;
@@ -94,7 +97,7 @@ public class TeamLeaderboard : MonoBehaviour
 				sumMass += playerMass;
 
 				// Only teams with at least one player get an entry, so only their texts are
-				// rewritten this pass.
+				// filled this pass.
 				if (teamsScore.ContainsKey(player.TeamId) == true) {
 					teamsScore[player.TeamId] += playerMass;
 					teamPlayersCounter[player.TeamId]++;

@@ -114,9 +114,14 @@ public class UIChat : MonoBehaviour
 
     void AddMessage(string msg)
     {
-        // The key is the expiry time, 10 s ahead. Two messages added in the same frame share a
-        // key, so the later replaces the earlier.
-        dictionaryMessages[Time.time+10] = msg;
+        // The key is the expiry time, 10 s ahead. A message added in the same frame as another
+        // expires a hundredth of a second later, so both are kept in their order.
+        float expiry = Time.time + 10;
+        while (dictionaryMessages.ContainsKey(expiry))
+        {
+            expiry += 0.01f;
+        }
+        dictionaryMessages[expiry] = msg;
     }
 	
     void RemoveOldMessages()

@@ -189,7 +189,7 @@ public class YourTeam : MonoBehaviour
                     if (party.playerLeaderId == id)
                     {
                         if (party.PlayerList.Count > 1)
-                            party.playerLeaderId = party.PlayerList[j + 1].playerId;
+                            party.playerLeaderId = party.PlayerList[(j + 1) % party.PlayerList.Count].playerId;
                     }
 
                     party.PlayerList.RemoveAt(j);
@@ -234,15 +234,15 @@ public class YourTeam : MonoBehaviour
         }
       
      
-        // If the kicked member was leader, leadership passes to the next entry in the list before
-        // this one is removed.
+        // If the kicked member was leader, leadership passes to the next entry in the list (the
+        // first after the last) before this one is removed.
         for(int i = 0; i < party.PlayerList.Count; i++)
         {
           if(party.PlayerList[i].playerId == id)
             {
-                if(party.playerLeaderId == id)
+                if(party.playerLeaderId == id && party.PlayerList.Count > 1)
                 {
-                    party.playerLeaderId = party.PlayerList[i + 1].playerId;
+                    party.playerLeaderId = party.PlayerList[(i + 1) % party.PlayerList.Count].playerId;
                 }
                 if (TeamPlayer.TeamByPlayerId.ContainsKey(id))
                 {

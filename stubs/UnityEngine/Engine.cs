@@ -201,6 +201,8 @@ namespace UnityEngine
             return c;
         }
 
+        internal static void StopCoroutines(MonoBehaviour owner) { coroutines.RemoveAll(c => c.owner == owner); }
+
         /// <summary>Runs the coroutine until it waits for something that is not yet done.</summary>
         static void Advance(Coroutine c)
         {
