@@ -45,6 +45,28 @@ public class GameFlowTests
     }
 
     [Fact]
+    public void AModeButtonPassesOverARoomAlreadyAtItsPlayerLimit()
+    {
+        Client.Servers.Command("room full 2");
+        RoomInfo full = Client.Servers.Master.Rooms.Last();
+        RawPlayer[] players = Enumerable.Range(0, Config.maxPlayersInSoccerRoom)
+            .Select(i => new RawPlayer("127.0.0.1:" + Client.GamePort + "/room/" + full.Number, "P" + i, 15f)).ToArray();
+        try
+        {
+            Client.Until(() => full.Game.PlayerCount == Config.maxPlayersInSoccerRoom);
+            Client.Start();
+            Client.Play("StartSoccerMode");
+
+            Assert.Equal(MasterServerCommand.RoomType.SOCCER, GameManager.GM.CurrentRoom.type);
+            Assert.NotEqual("full", GameManager.GM.CurrentRoom.name);
+        }
+        finally
+        {
+            foreach (RawPlayer p in players) p.Dispose();
+        }
+    }
+
+    [Fact]
     public void ARoomWithAPasswordIsJoinedWithItAndAWrongOneEndsInTheMenu()
     {
         Client.Start();
@@ -61,9 +83,11 @@ public class GameFlowTests
         Assert.True(Client.Until(() => Object.FindObjectsOfType<RoomButtonBehaviour>().Any(b => b.title.text == "locked")));
         Client.Do("press locked");
         Client.Do("RoomPasswordWindow.SetRoomPassword pw");
+        Client.Do("type nickInputField Zed");
         Client.Do("press roomPasswordWindow/join");
         Assert.True(Client.Until(() => GameManager.GM.IsLocalPlayerReady()));
         Assert.Equal("locked", GameManager.GM.CurrentRoom.name);
+        Assert.Equal("Zed", GameManager.GM.LocalPlayer.Name);
     }
 
     [Fact]
@@ -82,11 +106,10 @@ public class GameFlowTests
             Assert.True(Client.Until(() => GameManager.GM.IsLogged));
             int connected = master.Connections;
 
-            // Each connect at the start begins its own half-second poll, and the polls share the ten
-            // seconds they count, so two connects there bring the retry forward to five.
-            Engine.RunFor(1f);
-            Assert.Equal(connected, master.Connections);
-            Engine.RunFor(9f);
+            // A connect at the start replaces the poll of the one before, so the retry waits the
+            // whole ten seconds.
+            Engine.RunFor(6f);
+            Assert.False(Client.Until(() => master.Connections > connected, 1.5f));
             Assert.True(Client.Until(() => master.Connections > connected, 5f));
             Assert.True(Client.Find<MasterServerClient>().connectingMessage.activeSelf);
         }
@@ -203,6 +226,12 @@ public class GameFlowTests
 
             Assert.True(Client.Until(() => bob.Chat.Contains("Ann: hello all")));
             Assert.True(Client.Until(() => Client.Find<UIChat>() == null && Object.FindObjectsOfType<UnityEngine.UI.Text>().Any(t => t.text.Contains("Ann: hello all"))));
+
+            // Two messages arriving in one frame are both shown.
+            bob.Say("one");
+            bob.Say("two");
+            System.Threading.Thread.Sleep(300);
+            Assert.True(Client.Until(() => Object.FindObjectsOfType<UnityEngine.UI.Text>().Any(t => t.text.Contains("Bob: one") && t.text.Contains("Bob: two"))));
             Assert.True(Client.Until(() => Object.FindObjectsOfType<UnityEngine.UI.Text>().Any(t => t.text.EndsWith(" ms"))));
         }
     }
@@ -260,5 +289,20 @@ public class GameFlowTests
         Client.Play("StartFFAMode");
         Client.Servers.Command("drop " + room.Number + " " + GameManager.GM.LocalPlayer.Id);
         Assert.True(Client.Until(() => Engine.CurrentScene == 0 && Client.Find<MasterServerClient>() != null));
+    }
+
+    [Fact]
+    public void ALinkOpenedRightAfterAForcedCloseIsKeptWhenTheOldOneReportsItsClose()
+    {
+        Client.Start();
+        Client.Play("StartFFAMode");
+        ClientToServer link = GameManager.GM.clientToServer;
+
+        link.ForceClose();
+        link.Connect(GameManager.GM.MultiplayerController, "ws://" + GameManager.GM.CurrentRoom.IP);
+        Client.Wait(1f);
+
+        Assert.Equal(1, Engine.CurrentScene);
+        Assert.True(link.IsConnected());
     }
 }

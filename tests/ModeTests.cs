@@ -21,6 +21,11 @@ public class ModeTests
 
         Assert.Equal(MasterServerCommand.RoomType.MINI_TEAMS, GameManager.GM.CurrentRoom.type);
         Assert.True(Client.Until(() => Client.Find<TeamLeaderboard>() != null && Shows("Red team")));
+        // A team whose only player leaves is no longer shown.
+        TeamLeaderboard board = Client.Find<TeamLeaderboard>();
+        using (RawPlayer bob = new RawPlayer(GameManager.GM.CurrentRoom.IP, "Bob", 15f))
+            Assert.True(Client.Until(() => board.teamsPlayersTexts.Any(t => t.text.Contains("Bob"))));
+        Assert.True(Client.Until(() => !board.teamsPlayersTexts.Any(t => t.text.Contains("Bob"))));
         Assert.False(Resources.FindObjectsOfTypeAll<Leaderboard>().First(l => l.gameObject.name == "leaderboardPanel").gameObject.activeSelf);
     }
 
@@ -188,21 +193,27 @@ public class ModeTests
         GameManager.GM.AdminView = true;
         Client.Play("StartFFAMode");
         using (RawPlayer bob = new RawPlayer(GameManager.GM.CurrentRoom.IP, "Bob", 15f))
+        using (RawPlayer carl = new RawPlayer(GameManager.GM.CurrentRoom.IP, "Carl", 15f))
         {
-            Client.Until(() => bob.Cells.Length == 1 && GameManager.GM.MultiplayerController.GetActivePlayerList().Count == 2);
+            Client.Until(() => bob.Cells.Length == 1 && GameManager.GM.MultiplayerController.GetActivePlayerList().Count == 3);
             Client.Wait(0.6f);
             Client.Do("gui Bob");
-            Client.Wait(0.2f);
+            Client.Wait(0.5f);
             Assert.InRange(Vector2.Distance(Camera.main.transform.position, new Vector2(bob.Cells[0][0], bob.Cells[0][1])), 0f, 2f);
 
             Client.Do("gui ban");
             Client.Do("guitype 0 spam");
             Client.Do("guitype 1 admin");
             Client.Do("guitype 2 magic");
+            Client.Do("guitype 3 -5");
+            Client.Do("gui submit");
+            // A negative time is refused; the form, kept open, bans the player chosen last.
+            Client.Do("gui Carl");
             Client.Do("guitype 3 0");
             Client.Do("gui submit");
 
-            Assert.True(Client.Until(() => bob.Of(2).Any(m => { m.Int(); return m.Str() == "Banned: spam"; })));
+            Assert.True(Client.Until(() => carl.Of(2).Any(m => { m.Int(); return m.Str() == "Banned: spam"; })));
+            Assert.Empty(bob.Of(2));
         }
     }
 

@@ -53,6 +53,13 @@ public class SettingsTests
         Assert.Equal(2, Object.FindObjectsOfType<Text>().Count(t => t.gameObject.name == "valueLabel" && t.text == "CTF"));
         Assert.True(Client.Until(() => GameManager.GM.CurrentRoom != null));
         Assert.Equal(MasterServerCommand.RoomType.CTF, GameManager.GM.CurrentRoom.type);
+
+        // A mode kept under the older single key, with no settings saved yet, is taken over.
+        PlayerPrefs.DeleteKey("PLAYER_SETTINGS");
+        PlayerPrefs.SetString("NEW_GLOBAL_DROPDOWN_VALUE", "FFA");
+        PlayerPrefs.Save();
+        Client.Start(true, true);
+        Assert.Equal("FFA", GameManager.GM.playerSettings.globalDropdownValue);
     }
 
     [Fact]
@@ -140,6 +147,13 @@ public class SettingsTests
         Client.Do("DotPanel.UsesClick 0");
         Assert.Equal("siren", GameManager.GM.playerSettings.horn);
         Assert.Equal("tiger", ProfilesManager.skin);
+
+        // A saved skin that the shop no longer lists starts the carousel at its first skin.
+        ProfilesManager.skin = "retired";
+        Client.Do("CustomDotGUI.ClickButtonShow");
+        Client.Do("DotPanel.NextCLick 0");
+        Assert.True(Shows(DotPanel.dorListSprite[DotPanel.ItemCustom.Avatar][1].name));
+        ProfilesManager.skin = "tiger";
 
         Client.Play("StartFFAMode");
         Assert.True(Client.Until(() => Client.Servers.Master.Rooms.SelectMany(r => r.Game.Players)

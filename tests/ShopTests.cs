@@ -230,7 +230,8 @@ public class ShopTests
     [Fact]
     public void ThePromotionTheRatingQuestionAndTheBothDevicesRewardAnswer()
     {
-        Client.Start();
+        // Shown before the store has loaded its products.
+        Client.Start(false);
         Client.Do("PromotionPopup.ShowThisPopup");
         Assert.True(Client.Find<PromotionPopup>() != null);
         Client.Do("key Escape");
