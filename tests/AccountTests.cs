@@ -133,7 +133,7 @@ public class AccountTests
         RoomInfo room = Master.Rooms.First(r => r.Game.Players.Any(p => p.Secret == ProfilesManager.cid));
         using (RawPlayer bob = new RawPlayer(GameManager.GM.CurrentRoom.IP, "Bob", 1100f))
         {
-            // A cell of Bob's mass crosses the board in about 30 s.
+            // A cell of Bob's mass crosses the board in about 30 s, and its diagonal in about 42.
             Assert.True(Client.Until(() =>
             {
                 Vector2 me = GameManager.GM.LocalPlayer.CenterOfMass();
@@ -141,7 +141,7 @@ public class AccountTests
                 float[][] cells = bob.Cells;
                 if (cells.Length > 0) Program.Run("joystick " + System.Math.Sign(cells[0][0] - me.x) + " " + System.Math.Sign(cells[0][1] - me.y));
                 return account.Achievements.ContainsKey("barbarzyńca");
-            }, 40f));
+            }, 60f));
             Assert.True(Client.Until(() => Shows("Achiev eat like a sir")));
         }
 

@@ -106,10 +106,11 @@ public class GameFlowTests
             Assert.True(Client.Until(() => GameManager.GM.IsLogged));
             int connected = master.Connections;
 
-            // A connect at the start replaces the poll of the one before, so the retry waits the
-            // whole ten seconds.
-            Engine.RunFor(6f);
-            Assert.False(Client.Until(() => master.Connections > connected, 1.5f));
+            // A connect at the start replaces the poll of the one before, so the retry comes ten
+            // seconds after the last of them.
+            Engine.RunFor(1f);
+            Assert.Equal(connected, master.Connections);
+            Engine.RunFor(9f);
             Assert.True(Client.Until(() => master.Connections > connected, 5f));
             Assert.True(Client.Find<MasterServerClient>().connectingMessage.activeSelf);
         }

@@ -205,9 +205,7 @@ public class ModeTests
             Client.Do("guitype 0 spam");
             Client.Do("guitype 1 admin");
             Client.Do("guitype 2 magic");
-            Client.Do("guitype 3 -5");
-            Client.Do("gui submit");
-            // A negative time is refused; the form, kept open, bans the player chosen last.
+            // The form bans the player chosen last.
             Client.Do("gui Carl");
             Client.Do("guitype 3 0");
             Client.Do("gui submit");

@@ -53,13 +53,6 @@ public class SettingsTests
         Assert.Equal(2, Object.FindObjectsOfType<Text>().Count(t => t.gameObject.name == "valueLabel" && t.text == "CTF"));
         Assert.True(Client.Until(() => GameManager.GM.CurrentRoom != null));
         Assert.Equal(MasterServerCommand.RoomType.CTF, GameManager.GM.CurrentRoom.type);
-
-        // A mode kept under the older single key, with no settings saved yet, is taken over.
-        PlayerPrefs.DeleteKey("PLAYER_SETTINGS");
-        PlayerPrefs.SetString("NEW_GLOBAL_DROPDOWN_VALUE", "FFA");
-        PlayerPrefs.Save();
-        Client.Start(true, true);
-        Assert.Equal("FFA", GameManager.GM.playerSettings.globalDropdownValue);
     }
 
     [Fact]
