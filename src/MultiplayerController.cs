@@ -809,9 +809,10 @@ public class MultiplayerController : MonoBehaviour {
 			for (int i = 0; i < size; i++) {
 				Logger.Log("Size: " + size);
 				if (temp.PlayerList [i].playerId == PlayerId) {
-					// When the leader leaves, leadership passes to the next listed member.
+					// When the leader leaves, leadership passes to the next listed member (the
+					// first after the last).
 					if (temp.playerLeaderId == PlayerId && size > 1) {
-						temp.playerLeaderId = temp.PlayerList [i + 1].playerId;
+						temp.playerLeaderId = temp.PlayerList [(i + 1) % size].playerId;
 					}
 					temp.PlayerList.RemoveAt (i);
 					size--;
@@ -1107,7 +1108,7 @@ public class MultiplayerController : MonoBehaviour {
 			}
 			// When the local player leaves, the connection is closed and the reason stored above
 			// is kept for it.
-			if (playerDot == GameManager.GM.LocalPlayer) {
+			if (GameManager.GM.LocalPlayer != null && playerDot.Id == GameManager.GM.LocalPlayer.Id) {
 				GameManager.GM.LocalPlayer.Respawned = false;
 				GameManager.GM.clientToServer.Close();
 			}
