@@ -176,7 +176,7 @@ public class ClientToMasterServer : MonoBehaviour
         }
         else
         {
-            GameManager.GM.events.Dispatch("event_master_server_selected");
+            GameManager.GM.events.Dispatch(GameManager.MASTER_SERVER_SELECTED);
         }
     }
 
@@ -194,7 +194,7 @@ public class ClientToMasterServer : MonoBehaviour
             Logger.LogWarning("Error from query! | Used default MasterServer adress: " + masterServerAdress);
 
             masterServerSelected = true;
-            GameManager.GM.events.Dispatch("event_master_server_selected");
+            GameManager.GM.events.Dispatch(GameManager.MASTER_SERVER_SELECTED);
         }
         else
         {
@@ -214,7 +214,7 @@ public class ClientToMasterServer : MonoBehaviour
             }
 
             masterServerSelected = true;
-            GameManager.GM.events.Dispatch("event_master_server_selected");
+            GameManager.GM.events.Dispatch(GameManager.MASTER_SERVER_SELECTED);
         }
     }
 
@@ -347,7 +347,7 @@ public class ClientToMasterServer : MonoBehaviour
         Logger.LogError(string.Format("[MasterServer] WebSocket Closed | Code: {0} Message: {1}", code, message));
 
         GameManager.GM.firstStart = true;
-        GameManager.GM.events.Dispatch("event_master_disconnect");
+        GameManager.GM.events.Dispatch(GameManager.DISCONNECT_MASTER_EVENT);
     }
 
     void OnWebSocketError(WebSocket ws, Exception ex)
@@ -381,7 +381,7 @@ public class ClientToMasterServer : MonoBehaviour
             }
         }
 
-        GameManager.GM.events.Dispatch("event_master_disconnect");
+        GameManager.GM.events.Dispatch(GameManager.DISCONNECT_MASTER_EVENT);
     }
 
     void OnWebSocketErrorDesc(WebSocket ws, string error)

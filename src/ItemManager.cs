@@ -135,7 +135,7 @@ public class ItemManager
 	public void SetCoins(int value)
 	{
 		coins = value;
-		GameManager.GM.events.Dispatch("event_coins_change");
+		GameManager.GM.events.Dispatch(GameManager.COINS_CHANGE);
 	}
 	
 	/// <summary>

@@ -36,8 +36,8 @@ public class JoinRoomByPort : MonoBehaviour
 	public void JoinRoomFromPort()
 	{
 		// Removing first keeps repeated joins from stacking duplicate handlers.
-		GameManager.GM.events.RemoveAll("event_master_disconnect");
-		GameManager.GM.events.Add("event_master_disconnect", OnDisconnectMasterServer);
+		GameManager.GM.events.RemoveAll(GameManager.DISCONNECT_MASTER_EVENT);
+		GameManager.GM.events.Add(GameManager.DISCONNECT_MASTER_EVENT, OnDisconnectMasterServer);
 		// The reconnect happens in OnDisconnectMasterServer, after the disconnect event fires, not
 		// here.
 		GameManager.GM.clientToMasterServer.Close ();

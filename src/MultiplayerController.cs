@@ -298,14 +298,14 @@ public class MultiplayerController : MonoBehaviour {
 	/// Removes the disconnect event.
 	/// </summary>
 	public void RemoveDisconnectEvent() {
-		GameManager.GM.events.Remove("event_disconnect", OnDisconnect);
+		GameManager.GM.events.Remove(GameManager.DISCONNECT_EVENT, OnDisconnect);
 	}
 
 	/// <summary>
 	/// Adds the disconnect event.
 	/// </summary>
 	public void AddDisconnectEvent() {
-		GameManager.GM.events.Add("event_disconnect", OnDisconnect);
+		GameManager.GM.events.Add(GameManager.DISCONNECT_EVENT, OnDisconnect);
 	}
 
 	/// <summary>

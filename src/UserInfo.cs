@@ -14,7 +14,7 @@ public class UserInfo : MonoBehaviour
 	{
         this.avatarUnavailable.gameObject.SetActive(false);
 
-        GameManager.GM.events.Add("event_player_account_logged_change", OnPlayerLoggedChange);
+        GameManager.GM.events.Add(GameManager.PLAYER_ACCOUNT_LOGGED_CHANGE, OnPlayerLoggedChange);
     }
 
     public void SetPlayerImage(Sprite playerImg)
