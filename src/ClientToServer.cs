@@ -157,10 +157,10 @@ public class ClientToServer : MonoBehaviour
 
         ClientCommand commandReceived = ClientCommand.Empty();
         commandReceived.FromBytes(message);
-        // Commands with Ids 3, 7 and 9 are consumed here and never reach the controller.
-        if (commandReceived.Id == 3
-            || commandReceived.Id == 7
-            || commandReceived.Id == 9)
+        // Commands with no body are consumed here and never reach the controller.
+        if (commandReceived.Id == (int)Net.Command.HANDSHAKE_OK
+            || commandReceived.Id == (int)Net.Command.CLIENT_QUIT
+            || commandReceived.Id == (int)Net.Command.RESPAWN)
         {
             return;
         }
@@ -194,7 +194,7 @@ public class ClientToServer : MonoBehaviour
         }
         else
         {
-            GameManager.GM.events.Dispatch("event_disconnect");
+            GameManager.GM.events.Dispatch(GameManager.DISCONNECT_EVENT);
         }
     }
 
@@ -228,7 +228,7 @@ public class ClientToServer : MonoBehaviour
             Logger.LogError(string.Format("[Server] WebSocket Error | An error occured: {0}", ex.Message));
         }
 
-        GameManager.GM.events.Dispatch("event_disconnect");
+        GameManager.GM.events.Dispatch(GameManager.DISCONNECT_EVENT);
     }
 
     void OnWebSocketErrorDesc(WebSocket ws, string error)

@@ -9,13 +9,13 @@ public class Commands : MonoBehaviour
     #region Commands Methods
 
     /// <summary>
-    /// Id 0 carries the protocol version alongside the player's name, secret, room password, avatar
-    /// and horn.
+    /// The handshake carries the protocol version alongside the player's name, secret, room
+    /// password, avatar and horn.
     /// </summary>
     public ClientCommand Handshake(string playerName, string secretKey, string roomPassword, string avatar, int protocolVersion, string hornName)
     {
         ClientCommand command = ClientCommand.Empty();
-        command.Id = 0;
+        command.Id = (int)Net.Command.HANDSHAKE;
 
         command.Data["name"] = playerName;
         command.Data["secret"] = secretKey;
@@ -33,7 +33,7 @@ public class Commands : MonoBehaviour
     public ClientCommand PlayerRespawn(bool premiumRespawn = false, bool coinsPayment = false, float mass = 0)
     {
         ClientCommand command = ClientCommand.Empty();
-        command.Id = 8;
+        command.Id = (int)Net.Command.PLAYER_RESPAWN;
 
         command.Data["premiumRespawn"] = premiumRespawn;
         command.Data["coinsPayment"] = coinsPayment;
@@ -45,7 +45,7 @@ public class Commands : MonoBehaviour
     public ClientCommand UpdatePlayerDots(Vector2 cursorWorldPosition)
     {
         ClientCommand command = ClientCommand.Empty();
-        command.Id = 4;
+        command.Id = (int)Net.Command.UPDATE_PLAYER_DOTS;
 
         command.Data["cursorWorldPosition"] = cursorWorldPosition;
 
@@ -59,7 +59,7 @@ public class Commands : MonoBehaviour
     public ClientCommand SplitPlayer(Vector2 direction)
     {
         ClientCommand command = ClientCommand.Empty();
-        command.Id = 5;
+        command.Id = (int)Net.Command.PLAYER_SPLIT;
 
         float[] arr = new float[2];
         arr[0] = direction.x;
@@ -73,7 +73,7 @@ public class Commands : MonoBehaviour
     public ClientCommand PlayerFeed(Vector2 direction)
     {
         ClientCommand command = ClientCommand.Empty();
-        command.Id = 10;
+        command.Id = (int)Net.Command.PLAYER_FEED;
 
         float[] arr = new float[2];
         arr[0] = direction.x;
@@ -87,7 +87,7 @@ public class Commands : MonoBehaviour
     public ClientCommand SendChatMessage(string msg)
     {
         ClientCommand command = ClientCommand.Empty();
-        command.Id = 11;
+        command.Id = (int)Net.Command.SEND_CHAT_MESSAGE;
 
         command.Data["msg"] = msg;
 
@@ -100,7 +100,7 @@ public class Commands : MonoBehaviour
     public ClientCommand SendPing(string msg, float lastCalculatedPing)
     {
         ClientCommand command = ClientCommand.Empty();
-        command.Id = 12;
+        command.Id = (int)Net.Command.SEND_PING;
 
         command.Data["msg"] = msg;
         command.Data["lastPing"] = lastCalculatedPing ;
@@ -111,7 +111,7 @@ public class Commands : MonoBehaviour
     public ClientCommand SendBan(int playerID, string reason, string signature, string magicString, int time)
     {
         ClientCommand command = ClientCommand.Empty();
-        command.Id = 13;
+        command.Id = (int)Net.Command.SEND_BAN;
 
         command.Data["playerID"] = playerID;
         command.Data["reason"] = reason;
@@ -125,7 +125,7 @@ public class Commands : MonoBehaviour
     public ClientCommand ActivatePowerup()
     {
         ClientCommand command = ClientCommand.Empty();
-        command.Id = 16;
+        command.Id = (int)Net.Command.ACTIVATE_POWERUP;
 
         return command;
     }
@@ -133,7 +133,7 @@ public class Commands : MonoBehaviour
     public ClientCommand AdvertStart()
     {
         ClientCommand command = ClientCommand.Empty();
-        command.Id = 19;
+        command.Id = (int)Net.Command.ADVERT_START;
 
         return command;
     }
@@ -141,7 +141,7 @@ public class Commands : MonoBehaviour
     public ClientCommand UpdateStat(string statName, float statValue)
     {
         ClientCommand command = ClientCommand.Empty();
-        command.Id = 21;
+        command.Id = (int)Net.Command.UPDATE_STAT;
 
         command.Data["name"] = statName;
         command.Data["value"] = statValue;
@@ -152,7 +152,7 @@ public class Commands : MonoBehaviour
     public ClientCommand AchGet(string achievName)
     {
         ClientCommand command = ClientCommand.Empty();
-        command.Id = 22;
+        command.Id = (int)Net.Command.ACH_GET;
 
         command.Data["name"] = achievName;
 
@@ -160,24 +160,24 @@ public class Commands : MonoBehaviour
     }
 
     /// <summary>
-    /// The team commands use Ids 28 to 32 with key spellings that differ in case from the others.
+    /// The team commands use key spellings that differ in case from the others.
     /// </summary>
     public ClientCommand CreateTeam(string team)
     {
         ClientCommand command = ClientCommand.Empty();
-        command.id = 28;
+        command.id = (int)Net.Command.CREATE_TEAM;
 
         command.data["Name"] = team;
 
         return command;
     }
 
-    public ClientCommand TeamInvite(int idGracza)
+    public ClientCommand TeamInvite(int playerId)
     {
         ClientCommand command = ClientCommand.Empty();
-        command.id = 29;
+        command.id = (int)Net.Command.INVITE_PLAYER;
 
-        command.Data["id_player"] = idGracza;
+        command.Data["id_player"] = playerId;
 
         return command;
     }
@@ -185,7 +185,7 @@ public class Commands : MonoBehaviour
     public ClientCommand TeamRequest(int id)
     {
         ClientCommand command = ClientCommand.Empty();
-        command.id = 30;
+        command.id = (int)Net.Command.REQUEST_JOIN;
 
         command.Data["TeamId"] = id;
 
@@ -195,7 +195,7 @@ public class Commands : MonoBehaviour
     public ClientCommand PlayerLeaveParty(int id)
     {
         ClientCommand command = ClientCommand.Empty();
-        command.id = 32;
+        command.id = (int)Net.Command.LEAVE_PARTY;
 
         command.Data["Player_id"] = id;
 

@@ -11,7 +11,7 @@ public class DataRemote : MonoBehaviour
     private static DataRemote instanceDataRemote;
     private void Awake()
     {
-        instanceDataRemote = (DataRemote)FindObjectOfType(typeof(DataRemote));
+        instanceDataRemote = FindObjectOfType<DataRemote>();
     }
     public static void GetIP(Action<string> callback)
     {

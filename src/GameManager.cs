@@ -122,7 +122,7 @@ public class GameManager : MonoBehaviour {
     public bool testServer;
     public bool AdminView = true;
     public bool AdminRespawn = true;
-    public static bool absolutelyHaram = false;
+    public static bool keepLastViewAfterDeath = false;
 
     /// <summary>
     /// Lazy accessor for callers that run before Awake; it finds the scene instance and repeats
@@ -244,7 +244,7 @@ public class GameManager : MonoBehaviour {
         StartCoroutine(LoadMenuScene());
     }
     
-    bool dupy = false;
+    bool openingRoom = false;
 
     /// <summary>
     /// Removes the disconnect handler before closing the connection, so the close is not treated as
@@ -269,14 +269,14 @@ public class GameManager : MonoBehaviour {
     }
 
     /// <summary>
-    /// dupy blocks a second OpenRoom until LoadMenuScene clears it, so double clicks load the game
-    /// scene only once.
+    /// openingRoom blocks a second OpenRoom until LoadMenuScene clears it, so double clicks load
+    /// the game scene only once.
     /// </summary>
     public void OpenRoom(Room room, string password) {
-        if (dupy) {
+        if (openingRoom) {
             return;
         }
-        dupy = true;
+        openingRoom = true;
         if (ProfilesManager.playerName != GM.PlayerName) {
             ProfilesManager.playerName = GM.PlayerName;
             ProfilesManager.SaveProfileInDevice();
@@ -364,7 +364,7 @@ public class GameManager : MonoBehaviour {
     }
 
     IEnumerator LoadMenuScene() {
-        dupy = false;
+        openingRoom = false;
         async = SceneManager.LoadSceneAsync(0);
         while (!async.isDone) {
             loadPercentage = async.progress;

@@ -107,11 +107,11 @@ public class MasterServerClient : MonoBehaviour
         updateAfterTransferItems = false;
 
         //настройка событий
-        GameManager.GM.events.Add("event_coins_change", OnCoinsChange);
-        GameManager.GM.events.Add("event_master_server_selected", OnMasterServerSelected);
-        GameManager.GM.events.Add("event_master_disconnect", OnMasterServerDisconnected);
-        GameManager.GM.events.Add("event_internet_connection_change", OnInternetConnectionChange);
-        GameManager.GM.events.Add("event_dropdown_change", OnDropDownListChange);
+        GameManager.GM.events.Add(GameManager.COINS_CHANGE, OnCoinsChange);
+        GameManager.GM.events.Add(GameManager.MASTER_SERVER_SELECTED, OnMasterServerSelected);
+        GameManager.GM.events.Add(GameManager.DISCONNECT_MASTER_EVENT, OnMasterServerDisconnected);
+        GameManager.GM.events.Add(GameManager.INTERNET_CONNECTION_CHANGE, OnInternetConnectionChange);
+        GameManager.GM.events.Add(GameManager.DROPDOWN_CHANGE, OnDropDownListChange);
 
 		//подключение
         OnInternetConnectionChange();
@@ -154,7 +154,7 @@ public class MasterServerClient : MonoBehaviour
             errorConnectingMessage.gameObject.SetActive(false);
             // The handler is added for one dispatch only, so each reconnect asks for the server
             // list and picks a master server once.
-            GameManager.GM.events.AddOnce("event_get_server_list", OnServerListLoaded);
+            GameManager.GM.events.AddOnce(GameManager.GET_SERVER_LIST, OnServerListLoaded);
             GameManager.GM.GetServerList();
         }
     }
@@ -287,11 +287,11 @@ public class MasterServerClient : MonoBehaviour
         // while the scene is torn down.
         if (GameManager.GM != null && GameManager.GM.events != null)
         {
-            GameManager.GM.events.Remove("event_coins_change", OnCoinsChange);
-            GameManager.GM.events.Remove("event_master_server_selected", OnMasterServerSelected);
-            GameManager.GM.events.Remove("event_master_disconnect", OnMasterServerDisconnected);
-            GameManager.GM.events.Remove("event_internet_connection_change", OnInternetConnectionChange);
-            GameManager.GM.events.Remove("event_dropdown_change", OnDropDownListChange);
+            GameManager.GM.events.Remove(GameManager.COINS_CHANGE, OnCoinsChange);
+            GameManager.GM.events.Remove(GameManager.MASTER_SERVER_SELECTED, OnMasterServerSelected);
+            GameManager.GM.events.Remove(GameManager.DISCONNECT_MASTER_EVENT, OnMasterServerDisconnected);
+            GameManager.GM.events.Remove(GameManager.INTERNET_CONNECTION_CHANGE, OnInternetConnectionChange);
+            GameManager.GM.events.Remove(GameManager.DROPDOWN_CHANGE, OnDropDownListChange);
         }
 
         Logger.Log("[OnDestroy] MasterServerClient");
@@ -681,8 +681,8 @@ public class MasterServerClient : MonoBehaviour
 
 	private void Message(Hashtable data)
 	{
-		string message = (string)data[("reason")];
-		int type = (int)data[("type")];
+		string message = (string)data["reason"];
+		int type = (int)data["type"];
 		messageFromServerWindow.Show(message, type);
 
 		Logger.Log("============================= PLAYER BANNED ============================");
@@ -995,8 +995,7 @@ public class MasterServerClient : MonoBehaviour
 
     private void CorrectCaretPosition(InputField inputField)
     {
-        GameObject gameObject = inputField.transform.FindChild("Text").gameObject;
-        Text text = gameObject.GetComponent<Text>();
+        Text text = inputField.transform.FindChild("Text").GetComponent<Text>();
         // Pivot at the top-left so the text grows from that corner.
         text.rectTransform.pivot = new Vector2(0, 1f);
     }

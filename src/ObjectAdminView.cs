@@ -144,7 +144,7 @@ public class ObjectAdminView : MonoBehaviour
         }
     }
 
-    private bool validationBanForm()
+    private bool IsBanFormValid()
 	{
 		// All text fields must be non-empty and the time must parse before anything is sent.
 		return banPlayerID != -1 
@@ -156,7 +156,7 @@ public class ObjectAdminView : MonoBehaviour
 
     private void SubmitBanForm()
     {
-        if(validationBanForm())
+        if(IsBanFormValid())
         {
             Logger.Log("SubmitBanForm:" + GetBanTime());
             // GetBanTime parses the text again here; the result matches the one validation

@@ -49,7 +49,7 @@ public class ObjectCamera : MonoBehaviour {
     void ViewPlayerLocal() {
         // The second condition keeps a slither camera on its last known view after the local
         // player stops being ready, until the game-over animation clears the flag.
-        if (GameManager.GM.IsLocalPlayerReady() || (GameManager.GM.CurrentRoom.type == MasterServerCommand.RoomType.SLITHER && !GameManager.GM.gameOver && GameManager.absolutelyHaram)) {
+        if (GameManager.GM.IsLocalPlayerReady() || (GameManager.GM.CurrentRoom.type == MasterServerCommand.RoomType.SLITHER && !GameManager.GM.gameOver && GameManager.keepLastViewAfterDeath)) {
             PlayerDot player = GameManager.GM.LocalPlayer;
 
             // Without a ready player in a slither room, the cached centre of mass is used, because
@@ -82,7 +82,7 @@ public class ObjectCamera : MonoBehaviour {
     }
 
     void OnAnimationComplete() {
-        GameManager.absolutelyHaram = false;
+        GameManager.keepLastViewAfterDeath = false;
     }
 
     void OnAnimationUpdate(float updatedValue) {

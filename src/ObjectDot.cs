@@ -237,7 +237,7 @@ public class ObjectDot : MonoBehaviour {
         if (GameManager.GM.LocalPlayer != null && parent != null && (parent.IsEmpty() || parent.AllDotsAreFood())) {
             if (playerId == GameManager.GM.LocalPlayer.Id && parent.Respawned) {
 
-            GameManager.absolutelyHaram = true;
+            GameManager.keepLastViewAfterDeath = true;
 
             // In a slither room, game over is delayed 3 s so the camera can keep its last view
             // meanwhile.

@@ -75,9 +75,7 @@ public class RoomPasswordWindow : MonoBehaviour {
     /// </summary>
     private void CorrectCaretPosition(InputField inputField)
     {
-        GameObject go = inputField.transform.FindChild("Text").gameObject;
-
-        Text txt = go.GetComponent<Text>();
+        Text txt = inputField.transform.FindChild("Text").GetComponent<Text>();
 
         txt.rectTransform.pivot = new Vector2(0, 1);
     }

@@ -379,9 +379,9 @@ public static class Serializer
         writer.Write((byte)0);
     }
 
-    public static void TeamRequest(ClientCommand comand, BinaryWriter writer)
+    public static void TeamRequest(ClientCommand command, BinaryWriter writer)
     {
-        writer.Write((int)comand.Data["TeamId"]);
+        writer.Write((int)command.Data["TeamId"]);
     }
 
     public static void PlayerLeaveParty(ClientCommand command, BinaryWriter writer)
@@ -501,20 +501,20 @@ public static class Serializer
 
     public static void TeamCreateReceived(ClientCommand command, BinaryReader reader)
     {
-        TeamPlayer teamPlayerinvitation = new TeamPlayer();
+        TeamPlayer createdTeam = new TeamPlayer();
 
-        teamPlayerinvitation.id = reader.ReadInt32();
-        teamPlayerinvitation.name = ReadNTString(reader);
-        teamPlayerinvitation.color = reader.ReadInt32();
-        teamPlayerinvitation.size = reader.ReadInt32();
+        createdTeam.id = reader.ReadInt32();
+        createdTeam.name = ReadNTString(reader);
+        createdTeam.color = reader.ReadInt32();
+        createdTeam.size = reader.ReadInt32();
         // Every int in this loop is read to stay aligned, but each one overwrites the last, so
         // only the final id is kept.
-        for (int j = 0; j < teamPlayerinvitation.size; j++)
+        for (int j = 0; j < createdTeam.size; j++)
         {
-            teamPlayerinvitation.playerLeaderId = reader.ReadInt32();
+            createdTeam.playerLeaderId = reader.ReadInt32();
         }
 
-        command.Data["team"] = teamPlayerinvitation;
+        command.Data["team"] = createdTeam;
     }
 
     public static void TeamList(ClientCommand command, BinaryReader reader)
@@ -573,17 +573,17 @@ public static class Serializer
         for (int i = 0; i < snakesCount; i++)
         {
             SnakeData snake = snakes[i] = new SnakeData();
-            int commandTypeInt = reader.ReadInt32();
-            snake.type = (SnakeData.SnakeCommandType)commandTypeInt;
+            snake.type = (SnakeData.SnakeCommandType)reader.ReadInt32();
             snake.headDotId = reader.ReadInt32();
             snake.mass = reader.ReadSingle();
             snake.velocity = reader.ReadSingle();
 
-            // The payload after the common fields depends on the command type: 0 carries a node
-            // list, 1 nothing, 2 a single node; any other value reads nothing more.
-            switch (commandTypeInt)
+            // The payload after the common fields depends on the command type: a refresh carries a
+            // node list, a removal nothing, an insert a single node; any other value reads nothing
+            // more.
+            switch (snake.type)
             {
-                case 0:
+                case SnakeData.SnakeCommandType.REFRESH:
                     int nodeCount = ReadCount(reader);
                     snake.nodes = new SnakeNode[nodeCount];
                     for (int j = 0; j < nodeCount; j++)
@@ -598,9 +598,9 @@ public static class Serializer
                         node.rightControlY = reader.ReadSingle();
                     }
                     break;
-                case 1:
+                case SnakeData.SnakeCommandType.REMOVE_LAST_NODE:
                     break;
-                case 2:
+                case SnakeData.SnakeCommandType.INSERT_FIRST_NODE:
                     snake.firstNode = new SnakeNode();
                     snake.firstNode.x = reader.ReadSingle();
                     snake.firstNode.y = reader.ReadSingle();
