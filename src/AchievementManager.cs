@@ -214,9 +214,9 @@ public class AchievementManager
     #region OtherAchieves
     /// <summary>
     /// Checks split count over 8, session time over 600 s, and growth from a lone start to at least
-    /// 10 active players. ResetCheckOAchieveAtTimeData must set the baseline first.
+    /// 10 active players. ResetTimedAchievementsData must set the baseline first.
     /// </summary>
-    public void CheckOAchieveAtTime()
+    public void CheckTimedAchievements()
     {
         if (GameManager.GM.LocalPlayer == null) { return; }
         if (GameManager.GM.LocalPlayer.Dots.Count > 8) { ProfilesManager.achievements.Unlock(Type.SPLIT_GENIUS); }
@@ -230,7 +230,7 @@ public class AchievementManager
         }
     }
 
-    public void ResetCheckOAchieveAtTimeData()
+    public void ResetTimedAchievementsData()
     {
         startTimeSession = Time.time;
         startPlayers = GameManager.GM.MultiplayerController.GetActivePlayerList().Count;

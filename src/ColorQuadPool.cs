@@ -158,7 +158,7 @@ public class ColorQuadPool : MonoBehaviour
     /// </summary>
     private void UpdateArea(byte[] area, Color color, int offset, int start, int end)
     {
-        int BIT_COUNT = 8;
+        const int BIT_COUNT = 8;
         int[] bits = new int[BIT_COUNT];
         List<int> converted = new List<int>();
         for (int i = start; i < end; i++)

@@ -10,44 +10,44 @@ public class FoodPool : MonoBehaviour {
 	private List<int> indexFoodList;
 	private Vector3 offsetPosition;
 	private int foodAmount = 128;
-	private Vector3 v = Vector3.zero;
+	private Vector3 cellPosition = Vector3.zero;
 
 
 	private void Awake() {
 		indexFoodList = new List<int>();
 		offsetPosition = new Vector3(0.5f,0.5f,1);
 		for (var i = 0; i < foodAmount; i++) {
-			GameObject solt = Instantiate(foodPrefab, Vector3.zero, Quaternion.identity) as GameObject;
-			solt.transform.parent = gameObject.transform;
-			solt.SetActive(false);
-			Material mat = solt.GetComponent<Renderer>().material;
+			GameObject foodObject = Instantiate(foodPrefab, Vector3.zero, Quaternion.identity) as GameObject;
+			foodObject.transform.parent = gameObject.transform;
+			foodObject.SetActive(false);
+			Material mat = foodObject.GetComponent<Renderer>().material;
 			mat.color = new Color(UnityEngine.Random.Range(0f, 1f), UnityEngine.Random.Range(0f, 1f), UnityEngine.Random.Range(0f, 1f));
-			ObjectFood ofd = solt.GetComponent<ObjectFood>();
-			foodPoolAll.Add (ofd);
+			ObjectFood food = foodObject.GetComponent<ObjectFood>();
+			foodPoolAll.Add (food);
 		}
 	}
 
 	private void EnlargeFoodPool(int count) {
 		// Rounds the needed count up to a power of two: 300 pieces gives 2^ceil(log2 300) = 512.
 		// The pool only grows, never shrinks.
-		int newFoodAmount = (int)Mathf.Pow(2, Mathf.Ceil(Mathf.Log((float)count, 2.0f)));
+		int newFoodAmount = (int)Mathf.Pow(2, Mathf.Ceil(Mathf.Log(count, 2.0f)));
 		if (newFoodAmount > foodAmount)
 		{
 			for (var i = foodAmount; i < newFoodAmount; i++) {
-				GameObject solt = Instantiate(foodPrefab, Vector3.zero, Quaternion.identity) as GameObject;
-				solt.transform.parent = gameObject.transform;
-				solt.SetActive(false);
-				Material mat = solt.GetComponent<Renderer>().material;
+				GameObject foodObject = Instantiate(foodPrefab, Vector3.zero, Quaternion.identity) as GameObject;
+				foodObject.transform.parent = gameObject.transform;
+				foodObject.SetActive(false);
+				Material mat = foodObject.GetComponent<Renderer>().material;
 				mat.color = new Color(UnityEngine.Random.Range(0f, 1f), UnityEngine.Random.Range(0f, 1f), UnityEngine.Random.Range(0f, 1f));
-				ObjectFood ofd = solt.GetComponent<ObjectFood>();
-				foodPoolAll.Add (ofd);
+				ObjectFood food = foodObject.GetComponent<ObjectFood>();
+				foodPoolAll.Add (food);
 			}
 			foodAmount = newFoodAmount;
 		}
 
 	}
 
-	private ObjectFood SetActiveObjectFoot(Vector3 position) {
+	private ObjectFood SetActiveObjectFood(Vector3 position) {
 		foreach (var objectFood in foodPoolAll) {
 			if (!objectFood.gameObject.activeSelf)
 			{
@@ -89,7 +89,7 @@ public class FoodPool : MonoBehaviour {
 
 	public void OnUpdateFoods(byte[] base64) {
 		List<int> foodPositions = ConvertBase64ToList (base64);
-		// Every piece is hidden first so SetActiveObjectFoot can hand them out again from the
+		// Every piece is hidden first so SetActiveObjectFood can hand them out again from the
 		// start of the pool.
 		foreach (var objectFood in foodPoolAll) {
 			objectFood.gameObject.SetActive(false);
@@ -106,14 +106,14 @@ public class FoodPool : MonoBehaviour {
 			i += 1;
 		}
 
-		// Must run before pieces are placed, or SetActiveObjectFoot would run out of inactive
+		// Must run before pieces are placed, or SetActiveObjectFood would run out of inactive
 		// pieces and return null.
 		EnlargeFoodPool (indexFoodList.Count);
 
 
 		foreach (int position in indexFoodList)
 		{
-			indexFoodDataArray.Add(position, SetActiveObjectFoot(PosToVector3(IndexToPos(position))));
+			indexFoodDataArray.Add(position, SetActiveObjectFood(PosToVector3(IndexToPos(position))));
 		}
 	}
 
@@ -123,23 +123,21 @@ public class FoodPool : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Reuses the shared field v, so the result is only valid until the next call.
+	/// Reuses the shared field cellPosition, so the result is only valid until the next call.
 	/// </summary>
 	private Vector3 PosToVector3(int[] pos) {
-		v.x = pos [0];
-		v.y = pos [1];
-		v.z = 0;
+		cellPosition.x = pos [0];
+		cellPosition.y = pos [1];
+		cellPosition.z = 0;
 		// Adds half a cell to centre the piece in its cell and sets z to 1.
-		return v + offsetPosition;
+		return cellPosition + offsetPosition;
 	}
 
 	public static List<int> ConvertBase64ToList(byte[] base64)
     {
         List<int> list = new List<int>();
 
-        byte[] bytes = base64;
-
-        foreach (byte b in bytes)
+        foreach (byte b in base64)
         {
             int[] bitArray = new int[8];
 

@@ -179,8 +179,8 @@ public class InputController : MonoBehaviour
 		this.followDirection = Vector2.zero;
 		this.firstTouch = false;
 		// Split and eject buttons are hidden in SLITHER rooms.
-		this.splitButton.gameObject.SetActive((GameManager.GM.CurrentRoom.type != MasterServerCommand.RoomType.SLITHER));
-		this.ejectButton.gameObject.SetActive((GameManager.GM.CurrentRoom.type != MasterServerCommand.RoomType.SLITHER));
+		this.splitButton.gameObject.SetActive(GameManager.GM.CurrentRoom.type != MasterServerCommand.RoomType.SLITHER);
+		this.ejectButton.gameObject.SetActive(GameManager.GM.CurrentRoom.type != MasterServerCommand.RoomType.SLITHER);
 	}
 	public void SwitchInputHand()
 	{
@@ -189,7 +189,7 @@ public class InputController : MonoBehaviour
 		// the joystick on the right and the buttons on the left.
 		this.joystick.anchor = (GameManager.GM.playerSettings.useRightHand ? UltimateJoystick.Anchor.RIGHT : UltimateJoystick.Anchor.LEFT);
 		this.joystick.UpdatePositioning();
-		this.splitButton.anchor = (this.ejectButton.anchor = (this.powerupButton.anchor = (GameManager.GM.playerSettings.useRightHand ? UltimateButton.Anchor.LEFT : UltimateButton.Anchor.RIGHT)));
+		this.splitButton.anchor = this.ejectButton.anchor = this.powerupButton.anchor = GameManager.GM.playerSettings.useRightHand ? UltimateButton.Anchor.LEFT : UltimateButton.Anchor.RIGHT;
 		this.splitButton.UpdatePositioning();
 		this.ejectButton.UpdatePositioning();
 		this.powerupButton.UpdatePositioning();

@@ -122,10 +122,10 @@ public class MultiplayerController : MonoBehaviour {
 		GameManager.GM.clientToServer.PlayerLeavedReason = string.Empty;
 		
 		// These are scheduled by method name. Renaming CheckInternetConnection or
-		// CheckOAchieveAtTime silently stops them, and the CancelInvoke names in OnDestroy must
+		// CheckTimedAchievements silently stops them, and the CancelInvoke names in OnDestroy must
 		// match.
 		InvokeRepeating("CheckInternetConnection", 1f, 3f);
-		InvokeRepeating("CheckOAchieveAtTime", 1f, 0.5f);
+		InvokeRepeating("CheckTimedAchievements", 1f, 0.5f);
 
 		GameManager.GM.gameOver = false;
 		trackedDirection = Vector2.zero;
@@ -258,7 +258,7 @@ public class MultiplayerController : MonoBehaviour {
 		}
 
 		CancelInvoke("CheckInternetConnection");
-		CancelInvoke("CheckOAchieveAtTime");
+		CancelInvoke("CheckTimedAchievements");
 		CancelInvoke("CheckTimeToEndForPlayerItems");
 
 		if (GameManager.GM != null) {
@@ -289,8 +289,8 @@ public class MultiplayerController : MonoBehaviour {
 		}
 	}
 
-	private void CheckOAchieveAtTime() {
-		ProfilesManager.achievements.CheckOAchieveAtTime();
+	private void CheckTimedAchievements() {
+		ProfilesManager.achievements.CheckTimedAchievements();
 	}
 
 	// PUBLICS
@@ -430,8 +430,8 @@ public class MultiplayerController : MonoBehaviour {
 		ctfLeaderboard.gameObject.SetActive(GameManager.GM.CurrentRoom.type == MasterServerCommand.RoomType.CTF);
 
 		// The scheme follows useEncryptedConnection, and the room IP is appended unchanged.
-		string encrypted_conn = (GameManager.GM.useEncryptedConnection ? "wss://" : "ws://");
-		string connection = encrypted_conn + GameManager.GM.CurrentRoom.IP;
+		string scheme = GameManager.GM.useEncryptedConnection ? "wss://" : "ws://";
+		string connection = scheme + GameManager.GM.CurrentRoom.IP;
 		GameManager.GM.clientToServer.Connect(this, connection);
 	}
 
@@ -473,7 +473,7 @@ public class MultiplayerController : MonoBehaviour {
 		GameManager.GM.isPremiumRespawn = false;
 		GameManager.GM.useCoinsPayment = false;
 		GameManager.GM.premiumMass = 0f;
-		ProfilesManager.achievements.ResetCheckOAchieveAtTimeData();
+		ProfilesManager.achievements.ResetTimedAchievementsData();
 	}
 	/// <summary>
 	/// This function sends information to the server about the position of the player's balls.
@@ -518,9 +518,9 @@ public class MultiplayerController : MonoBehaviour {
 		GameManager.GM.clientToServer.SendCommand(command);
 	}
 
-	public void TeamInvite(int idPLayer) {
+	public void TeamInvite(int playerId) {
 		Logger.Log ("==============Wysłaie Inv==================");
-		ClientCommand command = GameManager.GM.commands.TeamInvite(idPLayer);
+		ClientCommand command = GameManager.GM.commands.TeamInvite(playerId);
 		GameManager.GM.clientToServer.SendCommand(command);
 	}
 
@@ -559,86 +559,86 @@ public class MultiplayerController : MonoBehaviour {
 	private void ExecuteCommand(ClientCommand command) {
 		// Ids must match the server protocol. Unknown ids are logged and ignored.
 		switch (command.Id) {
-			case 23: {
+			case (int)Net.Command.SYNC_DOTS_NEW: {
 				NewSynchronizeDots(command.Data);
 				break;
 			}
-			case 24: {
+			case (int)Net.Command.ADD_FOOD_NEW: {
 				NewFoodEaten(command.Data);
 				break;
 			}
-			case 25: {
+			case (int)Net.Command.PLAYER_LIST_NEW: {
 				NewSetPlayerList(command.Data);
 				break;
 			}
-			case 26: {
+			case (int)Net.Command.GOAL: {
 				Goal(command.Data);
 				break;
 			}
-			case 27: {
+			case (int)Net.Command.TEAM_LIST: {
 				TeamList(command.Data);
 				break;
 			}
-			case 28:
+			case (int)Net.Command.TEAM_CREATE:
 				CreateTeam(command.data);
 				break;
-			case 29:
+			case (int)Net.Command.TEAM_INVITE:
 				Invited(command.data);
 				break; 
-			case 30:
+			case (int)Net.Command.JOIN_REQUESTED:
 				TeamRequested(command.data);
 				break;
-			case 31:
+			case (int)Net.Command.JOIN_ACCEPTED:
 				TeamJoined(command.data);
 				break;
-			case 32:
+			case (int)Net.Command.PLAYER_KICK:
 				PlayerKick(command.data);
 				break;
-			case 1: {
+			case (int)Net.Command.PLAYER_JOINED: {
 				PlayerJoined(command.Data);
 				break;
 			}
-			case 2: {
+			case (int)Net.Command.PLAYER_LEAVED: {
 				PlayerLeaved(command.Data);
 				break;
 			}
-			case 6: {
+			case (int)Net.Command.UPDATE_FOOD: {
 				UpdateFoods(command.Data);
 				break;
 			}
-			case 11: {
+			case (int)Net.Command.RECEIVE_CHAT_MESSAGE: {
 				instanceUIChat.ReceiveMessage(command.Data);
 				break;
 			}
-			case 12: {
+			case (int)Net.Command.RECEIVE_PING: {
 				instanceUIPing.ReceivePong(command.Data);
 				break;
 			}
-			case 14: {
+			case (int)Net.Command.DOT_EATEN: {
 				DotEaten(command.Data);
 				break;
 			}
-			case 15: {
+			case (int)Net.Command.POWERUP: {
 				Powerup(command.Data);
 				break;
 			}
-			case 17: {
+			case (int)Net.Command.ACTIVATE_EFFECT: {
 				PowerupEffect(command.Data);
 				break;
 			}
-			case 18: {
+			case (int)Net.Command.ACTIVATE_DOT_EFFECT: {
 				PowerupDotEffect(command.Data);
 				break;
 			}
-			case 21: {
+			case (int)Net.Command.GET_STAT: {
 				GetStat(command.Data);
 				break;
 			}
-			case 33: {
+			case (int)Net.Command.PAINT_ZONES: {
 				PaintZones(command.Data);
 				break;
 			}
-			case 34: {
+			case (int)Net.Command.SNAKES: {
 				Snakes(command.Data);
 				break;
 			}
@@ -672,8 +672,8 @@ public class MultiplayerController : MonoBehaviour {
 		NewClientPlayer[] newPlayerList = (NewClientPlayer[])data["players"];
 		foreach (NewClientPlayer newClientPlayer in newPlayerList) {
 			AddNewPlayer(newClientPlayer.id, newClientPlayer.name, newClientPlayer.color, newClientPlayer.team, newClientPlayer.avatar, newClientPlayer.level, newClientPlayer.horn);
-			if ((GameManager.GM.LocalPlayer == null || GameManager.GM.LocalPlayer.Id != newClientPlayer .id) && customTeam != null)
-				customTeam.AddPlayer(newClientPlayer .id, newClientPlayer .name);
+			if ((GameManager.GM.LocalPlayer == null || GameManager.GM.LocalPlayer.Id != newClientPlayer.id) && customTeam != null)
+				customTeam.AddPlayer(newClientPlayer.id, newClientPlayer.name);
 		}
 		Logger.Log("PlayerList: " + newPlayerList.Length);
 	}
@@ -706,29 +706,29 @@ public class MultiplayerController : MonoBehaviour {
 	/// <param name="data">Data.</param>
 	private void CreateTeam(Hashtable data)
 	{
-		TeamPlayer temp = (TeamPlayer)data["team"];
+		TeamPlayer team = (TeamPlayer)data["team"];
 		// The leader must already be in playerList. The leader is appended as the team's first
 		// member.
-		TeamPlayer.PlayerByTeam player = new TeamPlayer.PlayerByTeam (playerList [temp.playerLeaderId].Id, playerList[temp.playerLeaderId].Name);
-		temp.PlayerList.Add(player);
+		TeamPlayer.PlayerByTeam player = new TeamPlayer.PlayerByTeam (playerList [team.playerLeaderId].Id, playerList[team.playerLeaderId].Name);
+		team.PlayerList.Add(player);
 		Logger.Log (string.Format ("Id ledera part: {0} Nazwa: {1}", player.playerId, player.playerName));
 		// Inserts the team if it is new or replaces it if it exists, and maps the leader the same
 		// way.
-		if (partyList.ContainsKey (temp.id)) {
+		if (partyList.ContainsKey (team.id)) {
 			Logger.Log ("============słownik party list=================");
-			partyList [temp.id] = temp;
+			partyList [team.id] = team;
 		}
 		else
-			partyList.Add (temp.id, temp);
+			partyList.Add (team.id, team);
 		if (TeamPlayer.TeamByPlayerId.ContainsKey (player.playerId)) {
 			Logger.Log ("============słownik TeamByPlayerId=================");
-			TeamPlayer.TeamByPlayerId [player.playerId] = temp.id;
+			TeamPlayer.TeamByPlayerId [player.playerId] = team.id;
 		} else
-			TeamPlayer.TeamByPlayerId.Add (player.playerId, temp.id);
+			TeamPlayer.TeamByPlayerId.Add (player.playerId, team.id);
 		// The team panel is opened only for the player who created the team.
-		if (GameManager.GM.LocalPlayer.Id == (temp.PlayerList [0].playerId))
-			yourTeam.TeamCreate (temp);
-		customTeam.AddTeam (temp.id, temp.name, temp);
+		if (GameManager.GM.LocalPlayer.Id == (team.PlayerList [0].playerId))
+			yourTeam.TeamCreate (team);
+		customTeam.AddTeam (team.id, team.name, team);
 	}
 	/// <summary>
 	/// Invited the specified data.
@@ -737,8 +737,8 @@ public class MultiplayerController : MonoBehaviour {
 	private void Invited(Hashtable data)
 	{
 		int id = (int)data ["Team_id"];
-		int PlayerId = (int)data ["Player_Id"];
-		if (PlayerId == GameManager.GM.LocalPlayer.Id)
+		int playerId = (int)data ["Player_Id"];
+		if (playerId == GameManager.GM.LocalPlayer.Id)
 			cloudInv.InvitePlayer (id, partyList [id].name);
 
 
@@ -749,12 +749,12 @@ public class MultiplayerController : MonoBehaviour {
 	/// <param name="data">Data.</param>
 	private void TeamRequested(Hashtable data)
 	{
-		int TeamId = (int)data ["Team_id"];
-		int PlayerId = (int)data ["Player_id"];
-		if (GameManager.GM.LocalPlayer.Id != PlayerId &&
-		   TeamId == yourTeam.party.id){
-			PlayerDot p = playerList [PlayerId];
-			cloudInv.InvitedTeam(p, TeamId);	
+		int teamId = (int)data ["Team_id"];
+		int playerId = (int)data ["Player_id"];
+		if (GameManager.GM.LocalPlayer.Id != playerId &&
+		   teamId == yourTeam.party.id){
+			PlayerDot p = playerList [playerId];
+			cloudInv.InvitedTeam(p, teamId);	
 		}
 	}
 	/// <summary>
@@ -763,24 +763,24 @@ public class MultiplayerController : MonoBehaviour {
 	/// <param name="data">Data.</param>
 	private void TeamJoined( Hashtable data)
 	{
-		int TeamId = (int)data ["Team_id"];
-		int PlayerId = (int)data ["Player_id"];
-		PlayerDot p = playerList [PlayerId];
-		TeamPlayer.PlayerByTeam player = new TeamPlayer.PlayerByTeam (PlayerId, p.Name);
-		// TeamId must already be in partyList.
-		partyList [TeamId].PlayerList.Add (player);
-		if (yourTeam.party.id == TeamId ||
-		   GameManager.GM.LocalPlayer.Id == PlayerId) {
-			if (PlayerId == GameManager.GM.LocalPlayer.Id) {
-				yourTeam.party = partyList [TeamId];
-				if(!TeamPlayer.TeamByPlayerId.ContainsKey(PlayerId))
-					TeamPlayer.TeamByPlayerId.Add(PlayerId, TeamId);
+		int teamId = (int)data ["Team_id"];
+		int playerId = (int)data ["Player_id"];
+		PlayerDot p = playerList [playerId];
+		TeamPlayer.PlayerByTeam player = new TeamPlayer.PlayerByTeam (playerId, p.Name);
+		// teamId must already be in partyList.
+		partyList [teamId].PlayerList.Add (player);
+		if (yourTeam.party.id == teamId ||
+		   GameManager.GM.LocalPlayer.Id == playerId) {
+			if (playerId == GameManager.GM.LocalPlayer.Id) {
+				yourTeam.party = partyList [teamId];
+				if(!TeamPlayer.TeamByPlayerId.ContainsKey(playerId))
+					TeamPlayer.TeamByPlayerId.Add(playerId, teamId);
 				yourTeam.PlayerJoin (player);
 			} else {
-				if(!TeamPlayer.TeamByPlayerId.ContainsKey(PlayerId))
-					TeamPlayer.TeamByPlayerId.Add(PlayerId, TeamId);
-				yourTeam.AddPlayer (PlayerId, p.Name);
-				yourTeam.party = partyList [TeamId];
+				if(!TeamPlayer.TeamByPlayerId.ContainsKey(playerId))
+					TeamPlayer.TeamByPlayerId.Add(playerId, teamId);
+				yourTeam.AddPlayer (playerId, p.Name);
+				yourTeam.party = partyList [teamId];
 			}
 		}
 	}
@@ -791,43 +791,43 @@ public class MultiplayerController : MonoBehaviour {
 	/// <param name="data">Data.</param>
 	private void PlayerKick(Hashtable data)
 	{
-		int PlayerId = (int)data ["Player_id"];
-		Logger.Log ("===========ID wyrzucanego gracza: " + PlayerId);
-		TeamPlayer temp;
-		if (TeamPlayer.TeamByPlayerId.ContainsKey (PlayerId))
-			temp = partyList [TeamPlayer.TeamByPlayerId [PlayerId]];
+		int playerId = (int)data ["Player_id"];
+		Logger.Log ("===========ID wyrzucanego gracza: " + playerId);
+		TeamPlayer team;
+		if (TeamPlayer.TeamByPlayerId.ContainsKey (playerId))
+			team = partyList [TeamPlayer.TeamByPlayerId [playerId]];
 		else {
 			Logger.Log ("=====Powrót z kick abrka klucza=========");
 			return;		
 		}
 		// Kicks from the local player's own team are handled by the team panel only.
-		if (yourTeam.party.id == temp.id) {
-			yourTeam.PlayerKick (PlayerId);
+		if (yourTeam.party.id == team.id) {
+			yourTeam.PlayerKick (playerId);
 			return;
 		} else {
-			int size = temp.PlayerList.Count;
+			int size = team.PlayerList.Count;
 			for (int i = 0; i < size; i++) {
 				Logger.Log("Size: " + size);
-				if (temp.PlayerList [i].playerId == PlayerId) {
+				if (team.PlayerList [i].playerId == playerId) {
 					// When the leader leaves, leadership passes to the next listed member (the
 					// first after the last).
-					if (temp.playerLeaderId == PlayerId && size > 1) {
-						temp.playerLeaderId = temp.PlayerList [(i + 1) % size].playerId;
+					if (team.playerLeaderId == playerId && size > 1) {
+						team.playerLeaderId = team.PlayerList [(i + 1) % size].playerId;
 					}
-					temp.PlayerList.RemoveAt (i);
+					team.PlayerList.RemoveAt (i);
 					size--;
 					Logger.Log ("Size po zmieniejszeniu: " + size);
 					// A team left with no members is removed from every list.
 					if (size == 0) {
-						Logger.Log (string.Format ("Usuwanie Teamu o id: {0}",temp.id));
-							partyList.Remove (temp.id);
-						if(TeamPlayer.TeamByPlayerId.ContainsKey(PlayerId)){
-							TeamPlayer.TeamByPlayerId.Remove (PlayerId);
+						Logger.Log (string.Format ("Usuwanie Teamu o id: {0}",team.id));
+							partyList.Remove (team.id);
+						if(TeamPlayer.TeamByPlayerId.ContainsKey(playerId)){
+							TeamPlayer.TeamByPlayerId.Remove (playerId);
 						}
-						customTeam.DeleteTeam (temp.id);
+						customTeam.DeleteTeam (team.id);
 					} else {
-						if (TeamPlayer.TeamByPlayerId.ContainsKey (PlayerId))
-							TeamPlayer.TeamByPlayerId.Remove (PlayerId);
+						if (TeamPlayer.TeamByPlayerId.ContainsKey (playerId))
+							TeamPlayer.TeamByPlayerId.Remove (playerId);
 					}
 					break;
 				}
@@ -1270,7 +1270,7 @@ public class MultiplayerController : MonoBehaviour {
 			for(int i = 0; i < zones.Length; ++i) {
 				GameObject goBomb = GameObject.CreatePrimitive(PrimitiveType.Cube);
 				Renderer bombRenderer = goBomb.GetComponent<Renderer>();
-				goBomb.gameObject.name = "bombQuad" + i;
+				goBomb.name = "bombQuad" + i;
 				// The cube spans the zone and is centered on it. For example, x1 = 10 and x2 = 30
 				// give width 20 and center x = 20. The zone's y range is placed on world y.
 				float diffX = zones[i].x2 - zones[i].x1;
@@ -1285,7 +1285,6 @@ public class MultiplayerController : MonoBehaviour {
 				}
 				else 
 					bombRenderer.material.color = new Color(0, 0, 0, 0.4f);
-				goBomb.transform.localScale = new Vector3(diffX, diffY, 5);
 				
 				float x = diffX / 2;
 				x += zones[i].x1;
@@ -1329,17 +1328,15 @@ public class MultiplayerController : MonoBehaviour {
 			return null;
 		}
 		
-		PlayerDot player;
-		Color playerColor;
-		playerColor = new Color ();
+		Color playerColor = new Color ();
 		// The color is packed as r in the low byte, g in the next byte and b in the third. For
 		// example, 33023 gives r = 255/255, g = 128/255 and b = 0.
-		playerColor.r = ((color) % 256) / 255f;
-		playerColor.g = ((int)Mathf.Floor((float)(color) / 256f) % 256) / 255f;
-		playerColor.b = ((int)Mathf.Floor((float)(color) / 65536f) % 256) / 255f;
+		playerColor.r = (color % 256) / 255f;
+		playerColor.g = ((int)Mathf.Floor(color / 256f) % 256) / 255f;
+		playerColor.b = ((int)Mathf.Floor(color / 65536f) % 256) / 255f;
 		
 		playerColor.a = 1;
-		player = new PlayerDot();
+		PlayerDot player = new PlayerDot();
 		player.Id = playerId;
 		player.Name = playerName;
 		player.DotColor = playerColor;

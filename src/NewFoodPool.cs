@@ -33,8 +33,7 @@ public class NewFoodPool : MonoBehaviour {
 		GameObject food = Instantiate(foodPrefab, Vector3.zero, Quaternion.identity) as GameObject;
 		food.transform.SetParent(gameObject.transform);
 		food.SetActive(false);
-		Color c = new Color(UnityEngine.Random.Range(0.0f, 1.0f), UnityEngine.Random.Range(0.0f, 1.0f), UnityEngine.Random.Range(0.0f, 1.0f));
-		food.GetComponent<Renderer>().material.color = c;
+		food.GetComponent<Renderer>().material.color = new Color(UnityEngine.Random.Range(0.0f, 1.0f), UnityEngine.Random.Range(0.0f, 1.0f), UnityEngine.Random.Range(0.0f, 1.0f));
 		return food.GetComponent<ObjectFood>();
 	}
 
@@ -47,15 +46,15 @@ public class NewFoodPool : MonoBehaviour {
 		sceneArea = (int) Config.sceneSizeX * (int) Config.sceneSizeY;
 
 		int bitsInByte = 8;
-		int[] temp = new int[bitsInByte];
+		int[] bits = new int[bitsInByte];
 		List<int> decodedFood = new List<int>();
 		for (int i = 0; i < size; i++) {
 			for (int j = 0; j < bitsInByte; j++) {
-				temp[bitsInByte - 1 - j] = (foodsPos[i] & 1 << j) != 0 ? 1 : 0;
+				bits[bitsInByte - 1 - j] = (foodsPos[i] & 1 << j) != 0 ? 1 : 0;
 			}
 
 			for (int j = 0; j < bitsInByte; j++) {
-				decodedFood.Add(temp[j]);
+				decodedFood.Add(bits[j]);
 			}
 		}
 
@@ -106,14 +105,14 @@ public class NewFoodPool : MonoBehaviour {
 	/// When none is free the pool doubles and the first new object is returned.
 	/// </summary>
 	private ObjectFood GetInactiveFoodObject() {
-		int c = foodAmount;
+		int oldAmount = foodAmount;
 		for (int i = 0; i < foodAmount; i++) {
 			if (!foodPool[i].gameObject.activeSelf) {
 				return foodPool[i];
 			}
 		}
 		EnlargePool(foodAmount * 2);
-		return c < foodAmount ? foodPool[c] : null;
+		return oldAmount < foodAmount ? foodPool[oldAmount] : null;
 	}
 	
 	/// <summary>
@@ -137,7 +136,7 @@ public class NewFoodPool : MonoBehaviour {
 		if (activeFoods.TryGetValue(foodID, out food)) {
 			var foodObj = food.gameObject;
 			var dot = player.gameObject;
-			dot.gameObject.SetActive(true);
+			dot.SetActive(true);
 			StartCoroutine(FlyTheFood(dot, foodObj, foodID));
 			// Eaten food leaves the map at once, so new food given the same index keeps its entry.
 			activeFoods.Remove(foodID);
@@ -159,7 +158,7 @@ public class NewFoodPool : MonoBehaviour {
 			food.transform.position = Vector3.Lerp(food.transform.position, target.transform.position, fracJourney);
 		}
 
-		food.gameObject.SetActive(false);
+		food.SetActive(false);
 	}
 
 	public void SetNewFoods(int[] newFoods) {

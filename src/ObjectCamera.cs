@@ -108,8 +108,7 @@ public class ObjectCamera : MonoBehaviour {
         // cannot stop the camera loop.
         try {
             PlayerDot player = ObjectAdminView.trackedPlayerDot;
-            Vector3 position = Vector3.zero;
-            position = player.GetPosition();
+            Vector3 position = player.GetPosition();
             position.z = camZposition;
 
             Camera.main.transform.position = position;

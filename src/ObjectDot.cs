@@ -113,32 +113,32 @@ public class ObjectDot : MonoBehaviour {
 
             // Material type 1 is used for virus, powerup, bomb and poison. All other pieces keep
             // type 0.
-            int type = 0;
+            int materialType = 0;
             if(this.type == NewDotData.DotType.VIRUS)
             {
                 dotColor = Color.green;
-                type = 1;
+                materialType = 1;
             }
             else if(this.type == NewDotData.DotType.POWERUP)
             {
                 dotColor = Color.yellow;
-                type = 1;
+                materialType = 1;
             }
             else if(this.type == NewDotData.DotType.BOMB)
             {
                 dotColor = Color.black;
-                type = 1;
+                materialType = 1;
             }
             else if (this.type == NewDotData.DotType.POISON)
             {
                 dotColor = new Color(0.5f, 0.3f, 0.0f, 1);
-                type = 1;
+                materialType = 1;
             }
             else if (this.type == NewDotData.DotType.BALL)
             {
                 dotColor = Color.white;
                 if (GameManager.GM.CurrentRoom.type == MasterServerCommand.RoomType.PAYLOAD || GameManager.GM.CurrentRoom.type == MasterServerCommand.RoomType.CTF)
-                    dotColor = playerId == -2 ? Color.red : Color.blue;
+                    dotColor = playerId == Config.otherTeamBallId ? Color.red : Color.blue;
             }
             else if(this.type == NewDotData.DotType.COLUMN)
             {
@@ -163,7 +163,7 @@ public class ObjectDot : MonoBehaviour {
             BallMaterialFitToScene ballMaterialFitToScene = gameObject.GetComponentInChildren<BallMaterialFitToScene>();
             ballMaterialFitToScene.SetSceneSize();
 
-            ballMaterialFitToScene.ChangeType(type);
+            ballMaterialFitToScene.ChangeType(materialType);
             ballMaterialFitToScene.ChangeColor(dotColor);
 
             SetSkin();
@@ -292,10 +292,10 @@ public class ObjectDot : MonoBehaviour {
             // Index 3 of particleEffects is used for bombs and index 4 for poison. Each effect is
             // parented at local origin and removed gently after its time (3 s or 15 s) runs out.
             GameObject effect = (GameObject) Instantiate(PowerupManager.instance.particleEffects[3], Vector3.zero, Quaternion.identity);
-            effect.gameObject.transform.parent = gameObject.transform;
+            effect.transform.parent = gameObject.transform;
             effect.transform.localScale = Vector3.one;
-            effect.gameObject.transform.localPosition = Vector3.zero;
-            effect.gameObject.SetActive(true);
+            effect.transform.localPosition = Vector3.zero;
+            effect.SetActive(true);
 
             ParticleSystem.EmissionModule em = effect.GetComponent<ParticleSystem>().emission;
             em.enabled = true;
@@ -307,10 +307,10 @@ public class ObjectDot : MonoBehaviour {
             SkinManager.GetSkin("pooppoison", this);
 
             GameObject effect = (GameObject) Instantiate(PowerupManager.instance.particleEffects[4], Vector3.zero, Quaternion.identity);
-            effect.gameObject.transform.parent = gameObject.transform;
+            effect.transform.parent = gameObject.transform;
             effect.transform.localScale = Vector3.one;
-            effect.gameObject.transform.localPosition = Vector3.zero;
-            effect.gameObject.SetActive(true);
+            effect.transform.localPosition = Vector3.zero;
+            effect.SetActive(true);
 
             ParticleSystem.EmissionModule em = effect.GetComponent<ParticleSystem>().emission;
             em.enabled = true;
@@ -350,8 +350,7 @@ public class ObjectDot : MonoBehaviour {
         if (!isFood && !isPoison && !isBomb) {
             if (parent.ActivePowerupEffect == PowerupManager.PowerupType.SHIELD) {
                 PowerupManager.PowerUpDotParticleEffect(parent.ActivePowerupEffect, this, endEffectTime);
-                Color dotColor;
-                dotColor = new Color();
+                Color dotColor = new Color();
                 // The shield lightens each channel halfway toward white. For example, r = 0.2
                 // becomes 1 - 0.8 * 0.5 = 0.6.
                 dotColor.r = 1 - (1 - parent.DotColor.r) * 0.5f;

@@ -25,10 +25,10 @@ public class ObjectDotUtils
 			float y = ((y2 * y2) - (y1 * y1) + (r1 * r1) - (r2 * r2)) / (2f * (y2 - y1));
 			float D = 4f * ((r1*r1) - ((y - y1) * (y - y1)));
 			if (D < 0) return points;
-			float x1_1 = x1 - Mathf.Sqrt(D) * 0.5f;
-			float x2_1 = x1 + Mathf.Sqrt(D) * 0.5f;
-			points.Add(new Vector2(x1_1, y));
-			points.Add(new Vector2(x2_1, y));
+			float leftX = x1 - Mathf.Sqrt(D) * 0.5f;
+			float rightX = x1 + Mathf.Sqrt(D) * 0.5f;
+			points.Add(new Vector2(leftX, y));
+			points.Add(new Vector2(rightX, y));
 		}
 		//проверка, что кружочки на одной прямой с Y
 		else if (y1 == y2 && x1 != x2)
@@ -36,10 +36,10 @@ public class ObjectDotUtils
 			float x = ((x2 * x2) - (x1 * x1) + (r1 * r1) - (r2 * r2)) / (2f * (x2 - x1));
 			float D = 4f * ((r1*r1) - ((x - x1) * (x - x1)));
 			if (D < 0) return points;
-			float y1_1 = y1 - Mathf.Sqrt(D) * 0.5f;
-			float y2_1 = y1 + Mathf.Sqrt(D) * 0.5f;
-			points.Add(new Vector2(x, y1_1));
-			points.Add(new Vector2(x, y2_1));
+			float lowerY = y1 - Mathf.Sqrt(D) * 0.5f;
+			float upperY = y1 + Mathf.Sqrt(D) * 0.5f;
+			points.Add(new Vector2(x, lowerY));
+			points.Add(new Vector2(x, upperY));
 		}
 		else
 		{
@@ -134,9 +134,9 @@ public class ObjectDotUtils
 	{
 		float min = Config.dotMinSpeed - Config.velConst;
 		float max = Config.dotMaxSpeed - Config.velConst;
-		float var = (min * Config.dotMaxMass - max * Config.dotMinMass) / (max - min);
-		float temp = min * (Config.dotMaxMass + var);
-		return (temp / (dot.Mass + var)) + Config.velConst;
+		float massOffset = (min * Config.dotMaxMass - max * Config.dotMinMass) / (max - min);
+		float numerator = min * (Config.dotMaxMass + massOffset);
+		return (numerator / (dot.Mass + massOffset)) + Config.velConst;
 	}
 
 	/// <summary>
@@ -146,9 +146,9 @@ public class ObjectDotUtils
 	{
 		float min = Config.dotMinSpeed - Config.velConst;
 		float max = Config.dotMaxSpeed - Config.velConst;
-		float var = (min * Config.dotMaxMass - max * Config.dotMinMass) / (max - min);
-		float temp = min * (Config.dotMaxMass + var);
-		return (temp / (mass + var)) + Config.velConst;
+		float massOffset = (min * Config.dotMaxMass - max * Config.dotMinMass) / (max - min);
+		float numerator = min * (Config.dotMaxMass + massOffset);
+		return (numerator / (mass + massOffset)) + Config.velConst;
 	}
 
 	// Проверка касания с едой
@@ -214,7 +214,7 @@ public class ObjectDotUtils
     /// </summary>
     public static bool InsideCamera(ObjectDot dot)
     {
-        Vector2 ce = Camera.main.transform.position;
+        Vector2 cameraCenter = Camera.main.transform.position;
         // orthographicSize is half the view height, so it is doubled to get the full height.
         float cameraSize = Camera.main.orthographicSize * 2;
         float cameraSizeX = cameraSize * Camera.main.aspect;
@@ -225,9 +225,9 @@ public class ObjectDotUtils
         float radius = GetRadius(dot);
         Vector2 pos = dot.transform.position;
         
-        return !(ce.x + cameraSizeX * 0.5f < pos.x - radius ||
-                 ce.x - cameraSizeX * 0.5f > pos.x + radius ||
-                 ce.y + cameraSize * 0.5f < pos.y - radius ||
-                 ce.y - cameraSize * 0.5f > pos.y + radius);
+        return !(cameraCenter.x + cameraSizeX * 0.5f < pos.x - radius ||
+                 cameraCenter.x - cameraSizeX * 0.5f > pos.x + radius ||
+                 cameraCenter.y + cameraSize * 0.5f < pos.y - radius ||
+                 cameraCenter.y - cameraSize * 0.5f > pos.y + radius);
     }
 }

@@ -5,7 +5,7 @@ using UnityEngine;
 /// </summary>
 public class ObjectGrid : MonoBehaviour
 {
-	private const float CAMERA_Z_POSITION = 3.0f;
+	private const float GRID_Z_POSITION = 3.0f;
 
     [SerializeField]
     private GameObject leftGrid;
@@ -17,7 +17,7 @@ public class ObjectGrid : MonoBehaviour
 		// Scale equals the scene size and the position is half of it, so a unit quad centred on
 		// its pivot spans 0..sceneSize on each axis.
 		transform.localScale = new Vector3(Config.sceneSizeX, Config.sceneSizeY);
-		transform.localPosition = new Vector3(Config.sceneSizeX * 0.5f, Config.sceneSizeY * 0.5f, CAMERA_Z_POSITION);
+		transform.localPosition = new Vector3(Config.sceneSizeX * 0.5f, Config.sceneSizeY * 0.5f, GRID_Z_POSITION);
 		
 		Renderer rend = GetComponent<Renderer>();
 		// Tiling matches the scene size, giving one texture repeat per world unit.
@@ -29,10 +29,10 @@ public class ObjectGrid : MonoBehaviour
             leftGrid.transform.localScale = new Vector3(Config.sceneSizeX * 0.5f, Config.sceneSizeY);
             // Each half is offset a quarter of the scene width from the centre and sits 0.1 lower
             // in z than the main grid.
-            leftGrid.transform.localPosition = new Vector3(transform.localPosition.x - 0.25f * Config.sceneSizeX, Config.sceneSizeY * 0.5f, CAMERA_Z_POSITION - 0.1f);
+            leftGrid.transform.localPosition = new Vector3(transform.localPosition.x - 0.25f * Config.sceneSizeX, Config.sceneSizeY * 0.5f, GRID_Z_POSITION - 0.1f);
 
             rightGrid.transform.localScale = new Vector3(Config.sceneSizeX * 0.5f, Config.sceneSizeY);
-            rightGrid.transform.localPosition = new Vector3(transform.localPosition.x + 0.25f * Config.sceneSizeX, Config.sceneSizeY * 0.5f, CAMERA_Z_POSITION - 0.1f);
+            rightGrid.transform.localPosition = new Vector3(transform.localPosition.x + 0.25f * Config.sceneSizeX, Config.sceneSizeY * 0.5f, GRID_Z_POSITION - 0.1f);
 
             leftGrid.SetActive(true);
             rightGrid.SetActive(true);
@@ -57,10 +57,10 @@ public class ObjectGrid : MonoBehaviour
 
             // The negative x scale mirrors the left half's gradient relative to the right half.
             leftGrid.transform.localScale = new Vector3(-(Config.sceneSizeX * 0.5f), Config.sceneSizeY);
-            leftGrid.transform.localPosition = new Vector3(transform.localPosition.x - 0.25f * Config.sceneSizeX, Config.sceneSizeY * 0.5f, CAMERA_Z_POSITION - 0.1f);
+            leftGrid.transform.localPosition = new Vector3(transform.localPosition.x - 0.25f * Config.sceneSizeX, Config.sceneSizeY * 0.5f, GRID_Z_POSITION - 0.1f);
 
             rightGrid.transform.localScale = new Vector3(Config.sceneSizeX * 0.5f, Config.sceneSizeY);
-            rightGrid.transform.localPosition = new Vector3(transform.localPosition.x + 0.25f * Config.sceneSizeX, Config.sceneSizeY * 0.5f, CAMERA_Z_POSITION - 0.1f);
+            rightGrid.transform.localPosition = new Vector3(transform.localPosition.x + 0.25f * Config.sceneSizeX, Config.sceneSizeY * 0.5f, GRID_Z_POSITION - 0.1f);
 
             leftGrid.SetActive(true);
             rightGrid.SetActive(true);

@@ -81,8 +81,6 @@ public class PhysicsManager : MonoBehaviour {
 
 	void UpdatePosition( ObjectDot dot ) {
         SmoothDampDotPos(dot);
-		return;
-
 	}
 
     void SmoothDampDotPos(ObjectDot dot) {

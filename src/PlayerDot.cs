@@ -37,7 +37,7 @@ public class PlayerDot
     }
 	public bool DoesDotBelongToPlayer(int dotID)
 	{
-		return dotList.ContainsKey (dotID)? true : false;
+		return dotList.ContainsKey (dotID);
 	}
     public void RemoveDot(ObjectDot dot)
     {
@@ -62,14 +62,14 @@ public class PlayerDot
 		bool showAd = false;
 	    float playedTime = Time.time - GameManager.GM.timeInGame;
 	    // Ads are considered only after 600 seconds since timeInGame was last reset.
-	    if (playedTime >= 600f)
+	    if (playedTime >= GameManager.ADS_TIME)
 	    {
 	        showAd = GameManager.GM.ads.IsAdColonyAdReady(false);
 	    }
         // If no AdColony ad is ready, showAd still becomes true once 600 seconds have passed.
         if (!showAd)
         {
-            showAd = playedTime >= 600f;
+            showAd = playedTime >= GameManager.ADS_TIME;
         }
 
         if (showAd && !IAPManager.iap.RemoveAds)
@@ -96,7 +96,7 @@ public class PlayerDot
         int timeAlive = 0;
         int cellsEaten = (int)ProfilesManager.statistics.GetSessionValue(StatisticsManager.Type.CELLS_EATEN);
         int highestMass = (int)ProfilesManager.statistics.GetSessionValue(StatisticsManager.Type.HIGEST_MASS);
-        int timeAccmulated = 0;
+        int timeAccumulated = 0;
         int topPosition = (int)ProfilesManager.statistics.GetSessionValue(StatisticsManager.Type.TOP_POSITION);
 
         // Without updateStatistics, time alive and accumulated leaderboard time are shown as 0.
@@ -104,7 +104,7 @@ public class PlayerDot
         {
             Dictionary<StatisticsManager.Type, float> totalSessions = ProfilesManager.UpdateTotalStatistics();
             timeAlive = (int)totalSessions[StatisticsManager.Type.TIME_ALIVE];
-            timeAccmulated = (int)totalSessions[StatisticsManager.Type.LEADERBOARD_TIME];
+            timeAccumulated = (int)totalSessions[StatisticsManager.Type.LEADERBOARD_TIME];
         }
 
         GameManager.GM.instanceUISummary.SetSummary(
@@ -113,7 +113,7 @@ public class PlayerDot
             timeAlive,
             cellsEaten,
             highestMass,
-            timeAccmulated,
+            timeAccumulated,
             topPosition,
             str =>
             {
@@ -140,8 +140,7 @@ public class PlayerDot
     public Vector2 GetDirection()
 	{
 		// First() throws when the player has no cells.
-		Vector3 dir = dotList.Values.First().DirToSend;
-		return dir;
+		return dotList.Values.First().DirToSend;
 	}
     public Vector3 GetPosition()
     {
@@ -170,8 +169,8 @@ public class PlayerDot
 
 	public Vector2 CenterOfMass()
 	{
-		float totsummMass = 0f;
-		Vector2 COM = Vector2.zero; // центр масс	
+		float totalMass = 0f;
+		Vector2 centerOfMass = Vector2.zero; // центр масс	
 
 		foreach (ObjectDot dot in dotList.Values)
 		{
@@ -180,33 +179,33 @@ public class PlayerDot
 				// A zero-mass cell is weighted as half of dotMinMass. Halving every weight leaves
 				// the weighted mean unchanged.
 				float mass = dot.Mass == 0 ? Config.dotMinMass * 0.5f : dot.Mass * 0.5f;
-				totsummMass += mass;
-				COM += mass * (Vector2)dot.transform.position;
+				totalMass += mass;
+				centerOfMass += mass * (Vector2)dot.transform.position;
 			}
 		}
 
 		// Prevents division by zero; with no player cells the result is the zero vector.
-		if (totsummMass == 0)
+		if (totalMass == 0)
 		{
-			totsummMass = 1;
+			totalMass = 1;
 		}
 
-		return COM / totsummMass;
+		return centerOfMass / totalMass;
 	}
 
 	public float SumOfRadiuses()
     {
-        float sumr = 0.0f;
+        float sumOfRadiuses = 0.0f;
 
         foreach (ObjectDot dot in dotList.Values)
         {
             if (!dot.IsFood && !dot.IsVirus && !dot.IsPowerup)
             {
-                sumr += ObjectDotUtils.GetRadius(dot);
+                sumOfRadiuses += ObjectDotUtils.GetRadius(dot);
             }
         }
 
-        return sumr;
+        return sumOfRadiuses;
     }
     
     public float GetOrthoSize()
@@ -253,9 +252,9 @@ public class PlayerDot
         // Only the local player gets the progress bar and ticking sound.
         if (GameManager.GM.LocalPlayer != null && id == GameManager.GM.LocalPlayer.Id)
         {
-            // The default enum value or SHIELD uses a shared progress bar, while FLAG keeps its
+            // BOOST or SHIELD uses a shared progress bar, while FLAG keeps its
             // bar in flagprogressBar.
-            if (powerupType == default(PowerupManager.PowerupType) || powerupType == PowerupManager.PowerupType.SHIELD)
+            if (powerupType == PowerupManager.PowerupType.BOOST || powerupType == PowerupManager.PowerupType.SHIELD)
             {
                 ProgressBar progress = GameManager.GM.MultiplayerController.GetProgressBar();
                 progress.StartAnimate(powerupTime, PowerupManager.GetPowerupName(powerupType));
@@ -307,21 +306,21 @@ public class PlayerDot
 
     public float GetRadius()
     {
-        int sumDot = 0;
-        ObjectDot objD = null;
+        int cellCount = 0;
+        ObjectDot cell = null;
         foreach (ObjectDot dot in dotList.Values)
         {
             if (!dot.IsFood && !dot.IsVirus && !dot.IsPowerup)
             {
-                sumDot++;
-                objD = dot;
+                cellCount++;
+                cell = dot;
             }
         }
 
         // A radius is given only when exactly one player cell exists; otherwise the result is 0.
-        if (sumDot == 1 && objD != null)
+        if (cellCount == 1 && cell != null)
         {
-            return ObjectDotUtils.GetRadius(objD.Mass);
+            return ObjectDotUtils.GetRadius(cell.Mass);
         }
 
         return 0.0f;
@@ -343,11 +342,11 @@ public class PlayerDot
         if (dotList.Count > 0)
         {
             // Points are shown on the lowest-id cell.
-            var objD = dotList.First().Value;
-            FollowAnotherObject c = objD.GetComponent<FollowAnotherObject>();
-            if (c != null)
+            var cell = dotList.First().Value;
+            FollowAnotherObject follower = cell.GetComponent<FollowAnotherObject>();
+            if (follower != null)
             {
-                c.ShowPoints(mass);
+                follower.ShowPoints(mass);
             }
         }
     }

@@ -53,8 +53,8 @@ public class PowerupManager : MonoBehaviour {
                 int id = int.Parse( name );
                 powerupImages.Add( id, sprites[i] );
             }
-			// Key 100 must not also come from a Resources sprite, or Add throws.
-			powerupImages.Add(100, SkinManager.GetPremiumSkinFromCache("powerup"));
+			// The UNKNOWN key must not also come from a Resources sprite, or Add throws.
+			powerupImages.Add((int)PowerupType.UNKNOWN, SkinManager.GetPremiumSkinFromCache("powerup"));
 
 			powerupNames = new Dictionary<int, string>();
 			powerupNames.Add( (int)PowerupType.BOOST, GameManager.GM.language.GetLockit( "#powerup_boost" ) );
@@ -109,43 +109,43 @@ public class PowerupManager : MonoBehaviour {
 	
 
 	/// <summary>
-	/// -2 leaves the held powerup unchanged. FLAG sets the type without showing an icon.
+	/// CLEARFLAG leaves the held powerup unchanged. FLAG sets the type without showing an icon.
 	/// Unrecognised ids still show the fallback icon under UNKNOWN.
 	/// </summary>
 	public static void AddPowerup( int type, Powerup powerup ) {
 		Logger.Log ("Added Powerup: " + type);
 		switch( type ) {
-		case -2:
+		case (int)PowerupType.CLEARFLAG:
 			break;
-        case 0:
+        case (int)PowerupType.BOOST:
             currentPowerupType = PowerupType.BOOST;
             SetupPowerupIcon( powerup );
 			break;
-		case 1:
+		case (int)PowerupType.BOMB:
 			currentPowerupType = PowerupType.BOMB;
 			SetupPowerupIcon( powerup );
 			break;
-		case 2:
+		case (int)PowerupType.POISON:
 			currentPowerupType = PowerupType.POISON;
 			SetupPowerupIcon( powerup );
 			break;
-		case 3:
+		case (int)PowerupType.SHIELD:
 			currentPowerupType = PowerupType.SHIELD;
 			SetupPowerupIcon( powerup );
 			break;
-		case 4:
+		case (int)PowerupType.EXPLOSION:
 			currentPowerupType = PowerupType.EXPLOSION;
 			SetupPowerupIcon( powerup );
 			break;
-		case 5:
+		case (int)PowerupType.IMPLOSION:
 			currentPowerupType = PowerupType.IMPLOSION;
 			SetupPowerupIcon( powerup );
 			break;
-		case 6:
+		case (int)PowerupType.INVULNERABILITY:
 			currentPowerupType = PowerupType.INVULNERABILITY;
 			SetupPowerupIcon( powerup );
 			break;
-		case 7:
+		case (int)PowerupType.FLAG:
 			currentPowerupType = PowerupType.FLAG;
 			break;
 		default:
@@ -216,10 +216,10 @@ public class PowerupManager : MonoBehaviour {
                     SoundManager.SM.PlaySound(SoundManager.Sound.SHIELD);
                     break;
                 case PowerupType.UNDEFINED:
-                    SoundManager.SM.PLayHorn(SoundManager.Sound.HORN, playerId);
+                    SoundManager.SM.PlayHorn(SoundManager.Sound.HORN, playerId);
                     break;
                 case PowerupType.UNKNOWN:
-                    SoundManager.SM.PLayHorn(SoundManager.Sound.HORN, playerId);
+                    SoundManager.SM.PlayHorn(SoundManager.Sound.HORN, playerId);
                     break;
                 default:
                     break;
@@ -236,68 +236,68 @@ public class PowerupManager : MonoBehaviour {
         switch (type)
         {
             case PowerupType.EXPLOSION:
-			GameObject prakticleEffect1 = (GameObject) Object.Instantiate(instance.particleEffects[1], Vector3.zero, Quaternion.identity );
-			prakticleEffect1.transform.parent = dot.gameObject.transform;
-			prakticleEffect1.transform.localScale = Vector3.one;
-			prakticleEffect1.gameObject.transform.localPosition = Vector3.zero;
-			prakticleEffect1.gameObject.SetActive(true);
-			var emission1 = prakticleEffect1.GetComponent<ParticleSystem>().emission;
-			emission1.enabled = true;
-			prakticleEffect1.GetComponent<ParticleSystem>().Play();
+			GameObject explosionEffect = (GameObject) Object.Instantiate(instance.particleEffects[1], Vector3.zero, Quaternion.identity );
+			explosionEffect.transform.parent = dot.gameObject.transform;
+			explosionEffect.transform.localScale = Vector3.one;
+			explosionEffect.transform.localPosition = Vector3.zero;
+			explosionEffect.SetActive(true);
+			var explosionEmission = explosionEffect.GetComponent<ParticleSystem>().emission;
+			explosionEmission.enabled = true;
+			explosionEffect.GetComponent<ParticleSystem>().Play();
             // Emission stops when the powerup ends; the object is destroyed 0.5 s of extra wait
             // later so the remaining particles can fade.
-            instance.StartCoroutine(DestroyPowerupEffectGently(prakticleEffect1, timeWhenEffectShouldStop, timeWhenEffectShouldStop+0.5f));
+            instance.StartCoroutine(DestroyPowerupEffectGently(explosionEffect, timeWhenEffectShouldStop, timeWhenEffectShouldStop+0.5f));
             break;
             case PowerupType.IMPLOSION:
             break;
             case PowerupType.SHIELD:
             break;
             case PowerupType.BOMB:
-			GameObject prakticleEffect3 = (GameObject) Object.Instantiate(instance.particleEffects[3], Vector3.zero, Quaternion.identity );
-			prakticleEffect3.transform.parent = dot.gameObject.transform;
-			prakticleEffect3.transform.localScale = Vector3.one;
-			prakticleEffect3.gameObject.transform.localPosition = Vector3.zero;
-			prakticleEffect3.gameObject.SetActive(true);
-			var emission3 = prakticleEffect3.GetComponent<ParticleSystem>().emission;
-			emission3.enabled = true;
-			prakticleEffect3.GetComponent<ParticleSystem>().Play();
+			GameObject bombEffect = (GameObject) Object.Instantiate(instance.particleEffects[3], Vector3.zero, Quaternion.identity );
+			bombEffect.transform.parent = dot.gameObject.transform;
+			bombEffect.transform.localScale = Vector3.one;
+			bombEffect.transform.localPosition = Vector3.zero;
+			bombEffect.SetActive(true);
+			var bombEmission = bombEffect.GetComponent<ParticleSystem>().emission;
+			bombEmission.enabled = true;
+			bombEffect.GetComponent<ParticleSystem>().Play();
             // Fixed 3 s lifetime regardless of powerup time.
-            instance.StartCoroutine(DestroyPowerupEffectGently(prakticleEffect3, 3, 3.5f));
+            instance.StartCoroutine(DestroyPowerupEffectGently(bombEffect, 3, 3.5f));
             break;
             case PowerupType.POISON:
-			GameObject prakticleEffect4 = (GameObject) Object.Instantiate(instance.particleEffects[4], Vector3.zero, Quaternion.identity );
-			prakticleEffect4.transform.parent = dot.gameObject.transform;
-			prakticleEffect4.transform.localScale = Vector3.one;
-			prakticleEffect4.gameObject.transform.localPosition = Vector3.zero;
-			prakticleEffect4.gameObject.SetActive(true);
-			var emission4 = prakticleEffect4.GetComponent<ParticleSystem>().emission;
-			emission4.enabled = true;
-			prakticleEffect4.GetComponent<ParticleSystem>().Play();
-            instance.StartCoroutine(DestroyPowerupEffectGently(prakticleEffect4, 3, 3.5f));
+			GameObject poisonEffect = (GameObject) Object.Instantiate(instance.particleEffects[4], Vector3.zero, Quaternion.identity );
+			poisonEffect.transform.parent = dot.gameObject.transform;
+			poisonEffect.transform.localScale = Vector3.one;
+			poisonEffect.transform.localPosition = Vector3.zero;
+			poisonEffect.SetActive(true);
+			var poisonEmission = poisonEffect.GetComponent<ParticleSystem>().emission;
+			poisonEmission.enabled = true;
+			poisonEffect.GetComponent<ParticleSystem>().Play();
+            instance.StartCoroutine(DestroyPowerupEffectGently(poisonEffect, 3, 3.5f));
             break;
             case PowerupType.BOOST:
-			GameObject prakticleEffect0 = (GameObject) Object.Instantiate(instance.particleEffects[0], Vector3.zero, Quaternion.identity );
-			prakticleEffect0.transform.parent = dot.gameObject.transform;
-			prakticleEffect0.transform.localScale = Vector3.one;
-			prakticleEffect0.gameObject.transform.localPosition = Vector3.zero;
-			prakticleEffect0.gameObject.SetActive(true);
-			var emission0 = prakticleEffect0.GetComponent<ParticleSystem>().emission;
-			emission0.enabled = true;
-			prakticleEffect0.GetComponent<ParticleSystem>().Play();
-            instance.StartCoroutine(DestroyPowerupEffectGently(prakticleEffect0, timeWhenEffectShouldStop, timeWhenEffectShouldStop + 0.5f));
+			GameObject boostEffect = (GameObject) Object.Instantiate(instance.particleEffects[0], Vector3.zero, Quaternion.identity );
+			boostEffect.transform.parent = dot.gameObject.transform;
+			boostEffect.transform.localScale = Vector3.one;
+			boostEffect.transform.localPosition = Vector3.zero;
+			boostEffect.SetActive(true);
+			var boostEmission = boostEffect.GetComponent<ParticleSystem>().emission;
+			boostEmission.enabled = true;
+			boostEffect.GetComponent<ParticleSystem>().Play();
+            instance.StartCoroutine(DestroyPowerupEffectGently(boostEffect, timeWhenEffectShouldStop, timeWhenEffectShouldStop + 0.5f));
             break;
             case PowerupType.INVULNERABILITY:
             break;
             case PowerupType.UNDEFINED:
-			GameObject prakticleEffect5 = (GameObject) Object.Instantiate(instance.particleEffects[5], Vector3.zero, Quaternion.identity );
-			prakticleEffect5.transform.parent = dot.gameObject.transform;
-			prakticleEffect5.transform.localScale = Vector3.one;
-			prakticleEffect5.gameObject.transform.localPosition = Vector3.zero;
-			prakticleEffect5.gameObject.SetActive(true);
-			var emission5 = prakticleEffect5.GetComponent<ParticleSystem>().emission;
-			emission5.enabled = true;
-			prakticleEffect5.GetComponent<ParticleSystem>().Play();
-            instance.StartCoroutine(DestroyPowerupEffectGently(prakticleEffect5, 1, 2.5f));
+			GameObject hornEffect = (GameObject) Object.Instantiate(instance.particleEffects[5], Vector3.zero, Quaternion.identity );
+			hornEffect.transform.parent = dot.gameObject.transform;
+			hornEffect.transform.localScale = Vector3.one;
+			hornEffect.transform.localPosition = Vector3.zero;
+			hornEffect.SetActive(true);
+			var hornEmission = hornEffect.GetComponent<ParticleSystem>().emission;
+			hornEmission.enabled = true;
+			hornEffect.GetComponent<ParticleSystem>().Play();
+            instance.StartCoroutine(DestroyPowerupEffectGently(hornEffect, 1, 2.5f));
             break;
             case PowerupType.UNKNOWN:
             break;
@@ -310,21 +310,21 @@ public class PowerupManager : MonoBehaviour {
 
     /// <summary>
     /// Both times count from the start: emission stops at timeToDeactivate and the object is
-    /// destroyed at timetoDestroy, e.g. 3 and 3.5 s. Null checks cover the object already being destroyed
+    /// destroyed at timeToDestroy, e.g. 3 and 3.5 s. Null checks cover the object already being destroyed
     /// with its dot.
     /// </summary>
-    public static IEnumerator DestroyPowerupEffectGently(GameObject praticleSystemGameObject, float timeToDeactivate, float timetoDestroy)
+    public static IEnumerator DestroyPowerupEffectGently(GameObject particleSystemObject, float timeToDeactivate, float timeToDestroy)
     {
         yield return new WaitForSeconds(timeToDeactivate);
-        if (praticleSystemGameObject != null)
+        if (particleSystemObject != null)
         {
-            praticleSystemGameObject.GetComponent<ParticleSystem>().Stop();
+            particleSystemObject.GetComponent<ParticleSystem>().Stop();
         }
 
-        yield return new WaitForSeconds(timetoDestroy - timeToDeactivate);
-        if (praticleSystemGameObject != null)
+        yield return new WaitForSeconds(timeToDestroy - timeToDeactivate);
+        if (particleSystemObject != null)
         {
-            Destroy(praticleSystemGameObject);
+            Destroy(particleSystemObject);
         }
     }
 
@@ -348,7 +348,7 @@ public class PowerupManager : MonoBehaviour {
         ObjectDot dot = GameManager.GM.dots.GetDot(dotId);
         if (dot.gameObject.activeInHierarchy && dot.Exists)
         {
-            dot.Parent.ApplyPowerupDotEffect(dotId, (PowerupType) powerupId, powerupTime, (Time.time+powerupTime));
+            dot.Parent.ApplyPowerupDotEffect(dotId, (PowerupType) powerupId, powerupTime, Time.time+powerupTime);
             PowerUpDotParticleEffect((PowerupType)powerupId, dot, powerupTime);
             // Camera effects are applied only for dots that belong to the local player.
             if (GameManager.GM.dots.GetPlayerDot(dotId) == GameManager.GM.LocalPlayer)
@@ -382,8 +382,8 @@ public class PowerupManager : MonoBehaviour {
             case PowerupType.BOOST:
                 if (isThisALocalPlayerEffect)
                 {
-                    ObjectCamera payCameraBoost = Camera.main.GetComponent<ObjectCamera>();
-                    payCameraBoost.CameraEffectMotionBlur(0.5f, 0.5f, 0.2f, 2);
+                    ObjectCamera cameraMotionBlur = Camera.main.GetComponent<ObjectCamera>();
+                    cameraMotionBlur.CameraEffectMotionBlur(0.5f, 0.5f, 0.2f, 2);
 
                 }
                 break;
@@ -417,7 +417,7 @@ public class PowerupManager : MonoBehaviour {
     static void SetupPowerupIcon( Powerup powerup ) {
 		int typeID;
 		if( currentPowerupType == PowerupType.UNKNOWN ) {
-			typeID = 100;
+			typeID = (int)PowerupType.UNKNOWN;
 		} else {
 			typeID = (int)currentPowerupType;
 		}

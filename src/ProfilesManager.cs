@@ -72,7 +72,7 @@ public static class ProfilesManager
     public static void ResetSessionStatistics()
     {
         statistics.ResetSession();
-        achievements.ResetCheckOAchieveAtTimeData();
+        achievements.ResetTimedAchievementsData();
     }
 
     /// <summary>

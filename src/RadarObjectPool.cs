@@ -30,15 +30,15 @@ public class RadarObjectPool : MonoBehaviour
         // Make Pool of Radar Dots
         for (int i = 0; i < dotAmount; i++)
         {
-            GameObject tempGameObject = Instantiate(radarDotPrefab, radar.transform.position, Quaternion.identity) as GameObject;
-            tempGameObject.transform.SetParent(radar.transform);
-            tempGameObject.SetActive(false);
-            radarDotPool.Add(tempGameObject);
+            GameObject radarDot = Instantiate(radarDotPrefab, radar.transform.position, Quaternion.identity) as GameObject;
+            radarDot.transform.SetParent(radar.transform);
+            radarDot.SetActive(false);
+            radarDotPool.Add(radarDot);
         }
         // Half extents are stored because blip positions are offsets from the radar centre,
         // clamped to plus or minus these values.
         radarWidth = (int)radar.transform.GetComponent<RectTransform>().rect.width / 2;
-        radarHeight = (int)radar.transform.GetComponent<RectTransform>().rect.height / 2; ;
+        radarHeight = (int)radar.transform.GetComponent<RectTransform>().rect.height / 2;
     }
 
     void LateUpdate()
@@ -57,9 +57,9 @@ public class RadarObjectPool : MonoBehaviour
     {
         foreach (GameObject radarDot in radarDotPool)
         {
-            if (!radarDot.gameObject.activeSelf)
+            if (!radarDot.activeSelf)
             {
-                radarDot.gameObject.SetActive(true);
+                radarDot.SetActive(true);
                 radarDot.GetComponent<RadarBlipScript>().SetColor(colorIndex);
                 radarDot.transform.localPosition = position;
                 return radarDot;
@@ -165,10 +165,10 @@ public class RadarObjectPool : MonoBehaviour
         {
             for (int i = dotAmount; i < newAmount; i++)
             {
-                GameObject tempGameObject = Instantiate(radarDotPrefab, radar.transform.position, Quaternion.identity) as GameObject;
-                tempGameObject.transform.SetParent(radar.transform);
-                tempGameObject.SetActive(false);
-                radarDotPool.Add(tempGameObject);
+                GameObject radarDot = Instantiate(radarDotPrefab, radar.transform.position, Quaternion.identity) as GameObject;
+                radarDot.transform.SetParent(radar.transform);
+                radarDot.SetActive(false);
+                radarDotPool.Add(radarDot);
             }
             dotAmount = newAmount;
         }

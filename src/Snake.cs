@@ -75,7 +75,7 @@ public class Snake : MonoBehaviour{
             // Dividing by d + 1 means t never reaches 1. With 10 segments the last sample is t =
             // 10/11, so the node at each curve's end is drawn once, as the first point of the next
             // curve.
-            t = ((float)seg == 0) ? 0 : (float)seg / ( d + 1);
+            t = (seg == 0) ? 0 : seg / (d + 1);
             // The front curve runs from the projected head node to the first tail node. Its
             // control points stretch with the distance the head has covered since that node was
             // inserted.
@@ -85,7 +85,7 @@ public class Snake : MonoBehaviour{
         }
         for (int i = 0; i < tailSize - 1; i++) {
             for (int seg = 0; seg <= SEGMENTS_PER_CURVE; seg++) {
-                t = ((float)seg == 0) ? 0 : (float)seg / ( d + 1);
+                t = (seg == 0) ? 0 : seg / (d + 1);
                 Vector3 p = ComputeCubicBezierPoint(t, tail[i].node, tail[i].leftPoint, tail[i + 1].rightPoint, tail[i + 1].node);
                 p.z = z;
                 allPointsToDraw.Add(p);
@@ -103,7 +103,7 @@ public class Snake : MonoBehaviour{
             // dropped, so the tail end disappears in steps of one sample.
             float tailT = tailPathLength / tailPathSize;
             for (int seg = 0; seg <= SEGMENTS_PER_CURVE; seg++) {
-                t = ((float)seg == 0) ? 0 : (float)seg / (d + 1);
+                t = (seg == 0) ? 0 : seg / (d + 1);
                 if (t > tailT) {
                     break;
                 }

@@ -100,7 +100,7 @@ public class SoundManager : MonoBehaviour {
     /// Uses the first idle player. If all are busy the horn is not played. playerId indexes
     /// PlayerList. An unknown horn falls back to "default", which must be a key in soundList.
     /// </summary>
-    public void PLayHorn(Sound sound, int playerId) {
+    public void PlayHorn(Sound sound, int playerId) {
         AudioClip clip;
         for (int i = 0; i < soundPlayerList.Count; i++) {
             SoundPlayer player = soundPlayerList[i];
