@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using Lockit;
 
 public class ListViev {
 	public string PlayerName;

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using Lockit;
 
 /// <summary>
 /// Builds a horizontal row of achievement buttons; clicking one shows its text and enlarges it.

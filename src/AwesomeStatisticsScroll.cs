@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using System.Collections.Generic;
-using Lockit;
 
 /// <summary>
 /// Lays statistics out in columns of three name/value lines, each column 595 wide.

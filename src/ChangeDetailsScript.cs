@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Lockit;
 
 /// <summary>
 /// Changes the account e-mail or password through the master server, keeping the other field

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using Lockit;
 
 /// <summary>
 /// Shows the level, experience progress and icons of active bonuses.

@@ -1,4 +1,3 @@
-using Kakera;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine.UI;
 using System.Linq;
-using Cone;
 
 public class UIPing : MonoBehaviour
 {
@@ -48,8 +47,8 @@ public class UIPing : MonoBehaviour
 	{
 		pingIndex++;
 		pingStartTime.Add(pingIndex.ToString(), Time.time);
-		ClientCommand comand = GameManager.GM.commands.SendPing(pingIndex.ToString(), lastCalculatedPing);
-		GameManager.GM.clientToServer.SendCommand(comand);
+		ClientCommand command = GameManager.GM.commands.SendPing(pingIndex.ToString(), lastCalculatedPing);
+		GameManager.GM.clientToServer.SendCommand(command);
 	}
 
 	public void ReceivePong(Hashtable data)
