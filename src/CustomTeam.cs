@@ -67,7 +67,7 @@ public class CustomTeam : MonoBehaviour {
 
     void Awake()
     {
-        // The free-for-all panel appears only in DEATHMATCH and MINI_FFA rooms. This is set in
+        // The free-for-all panel appears only in FFA and MINI_FFA rooms. This is set in
         // Awake, before Start hides the other panels.
         teamFFA.SetActive(GameManager.GM.CurrentRoom.type == MasterServerCommand.RoomType.FFA || GameManager.GM.CurrentRoom.type == MasterServerCommand.RoomType.MINI_FFA );
 
@@ -154,7 +154,7 @@ public class CustomTeam : MonoBehaviour {
             PlayerListButton playerButton = go.GetComponent<PlayerListButton>();
             if (playerButton != null)
             {
-                playerButton.setButton(id, playerName);
+                playerButton.SetButton(id, playerName);
             }
         
     
@@ -168,10 +168,10 @@ public class CustomTeam : MonoBehaviour {
             go.transform.SetParent(teamListContent.transform);
         go.transform.localScale = Vector3.one;
 
-            PlayerJoinTeamButon watkaLista = go.GetComponent<PlayerJoinTeamButon>();
-            if (watkaLista != null)
+            PlayerJoinTeamButon teamButton = go.GetComponent<PlayerJoinTeamButon>();
+            if (teamButton != null)
             {
-                watkaLista.SetButton(id, teamName, multiPlayer, this);
+                teamButton.SetButton(id, teamName, multiPlayer, this);
             }
         
     }
@@ -226,13 +226,13 @@ public class CustomTeam : MonoBehaviour {
         inputFieldTeamName.SetActive(false);
 
         Logger.Log("================Pobieranie danych z przycisków===============");
-        int lenght = panelContentPlayer.transform.childCount;
+        int length = panelContentPlayer.transform.childCount;
 
-        string nameTem = string.Empty;
+        string newTeamName = string.Empty;
 
         // Selected players are appended to cacheInvPlayer, and their flags are reset so the next
         // selection starts clear. The cache is not cleared here, so ids pile up across calls.
-        for (int i = 0; i < lenght; i++)
+        for (int i = 0; i < length; i++)
         {
             Transform child = panelContentPlayer.transform.GetChild(i);
             PlayerListButton childComp = child.GetComponent<PlayerListButton>();
@@ -244,7 +244,7 @@ public class CustomTeam : MonoBehaviour {
         }
 
 
-        multiPlayer.TeamCreate(nameTem);
+        multiPlayer.TeamCreate(newTeamName);
         
         Logger.Log("===============Moje id :" + GameManager.GM.LocalPlayer.Id + "===============");
     }

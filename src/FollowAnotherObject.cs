@@ -11,15 +11,15 @@ public class FollowAnotherObject : MonoBehaviour {
     
     private GameObject canvasHUDobject;
     private GameObject ballText;
-    private Canvas weUseThisCanvasToDisplayNames;
-    private Text myText;
+    private Canvas namesCanvas;
+    private Text nameText;
     
     
     private string playerName;
     private float dotMass;
     private float dotMassValueInPreviousFrame = 0.0f;
-    private float iOStextOffsetValue = 0.0f;
-    private Vector3 iOStextOffsetVector;
+    private float textOffsetValue = 0.0f;
+    private Vector3 textOffsetVector;
 
     private bool isVirus;
     private bool isFood;
@@ -36,8 +36,8 @@ public class FollowAnotherObject : MonoBehaviour {
 
 
     void Awake () {
-        iOStextOffsetValue = -0.5f;
-        iOStextOffsetVector = new Vector3(0.0f, iOStextOffsetValue, 0.0f);
+        textOffsetValue = -0.5f;
+        textOffsetVector = new Vector3(0.0f, textOffsetValue, 0.0f);
 	}
 	
 	/// <summary>
@@ -46,30 +46,30 @@ public class FollowAnotherObject : MonoBehaviour {
 	void Update () {
         if (!isVirus && !isFood && dot != null) {
             dotMass = dot.Mass;
-            if (dotMass != dotMassValueInPreviousFrame && myText != null) {
+            if (dotMass != dotMassValueInPreviousFrame && nameText != null) {
                 // Example: mass 100 gives 60; the size is then clamped to the range 50–300.
-                myText.fontSize = (int)dotMass / 2 + 10;
+                nameText.fontSize = (int)dotMass / 2 + 10;
                 
-                if (myText.fontSize < 50) {
-                    myText.fontSize = 50;
+                if (nameText.fontSize < 50) {
+                    nameText.fontSize = 50;
                 }
-                if (myText.fontSize > 300) {
-                    myText.fontSize = 300;
+                if (nameText.fontSize > 300) {
+                    nameText.fontSize = 300;
                 }
 
                 // Moves the label down as the cell grows. Example: mass 300 gives about -1.15.
                 // Small cells get extra steps totalling up to -0.14 below mass 36.
-                iOStextOffsetVector.y = -(Mathf.Sqrt(dotMass / 300f) + dotMass / 2000f);
+                textOffsetVector.y = -(Mathf.Sqrt(dotMass / 300f) + dotMass / 2000f);
                 if (dotMass < 72f)
-                    iOStextOffsetVector.y -= 0.035f;
+                    textOffsetVector.y -= 0.035f;
                 if (dotMass < 50f)
-                    iOStextOffsetVector.y -= 0.035f;
+                    textOffsetVector.y -= 0.035f;
                 if (dotMass < 36f)
-                    iOStextOffsetVector.y -= 0.07f;
+                    textOffsetVector.y -= 0.07f;
 
                 // Height is twice the font size so the text is not clipped vertically; the width
                 // of 1 relies on the overflow mode set at creation.
-                myText.rectTransform.sizeDelta = new Vector2(1f, myText.fontSize + myText.fontSize);
+                nameText.rectTransform.sizeDelta = new Vector2(1f, nameText.fontSize + nameText.fontSize);
             }
             dotMassValueInPreviousFrame = dotMass;
         }
@@ -82,7 +82,7 @@ public class FollowAnotherObject : MonoBehaviour {
         if (!isVirus && !isFood) {
             if (ballText == null || followThisObject == null)
                 return;
-            ballText.transform.position = followThisObject.transform.position + iOStextOffsetVector;
+            ballText.transform.position = followThisObject.transform.position + textOffsetVector;
         }
     }
 
@@ -126,7 +126,7 @@ public class FollowAnotherObject : MonoBehaviour {
         isFood = dot.IsFood;
 
         canvasHUDobject = GameObject.Find("PlayerNames");
-        weUseThisCanvasToDisplayNames = canvasHUDobject.GetComponent<Canvas>();
+        namesCanvas = canvasHUDobject.GetComponent<Canvas>();
         if (!isVirus && !isFood) {
             WriteTextToCanvas();
         }
@@ -139,14 +139,14 @@ public class FollowAnotherObject : MonoBehaviour {
 
     public void WriteTextToCanvas() {
         ballText = Instantiate(textGameobjectForBall);
-        ballText.transform.SetParent(weUseThisCanvasToDisplayNames.transform);
+        ballText.transform.SetParent(namesCanvas.transform);
         
-        myText= ballText.GetComponent<Text>();
-        myText.color = new Color(0.0f, 0.0f, 0.0f);
-        myText.horizontalOverflow = HorizontalWrapMode.Overflow;
-        myText.alignment = TextAnchor.MiddleCenter;
-        myText.text = playerName;
-        myText.fontSize = (int)dotMass;
+        nameText= ballText.GetComponent<Text>();
+        nameText.color = new Color(0.0f, 0.0f, 0.0f);
+        nameText.horizontalOverflow = HorizontalWrapMode.Overflow;
+        nameText.alignment = TextAnchor.MiddleCenter;
+        nameText.text = playerName;
+        nameText.fontSize = (int)dotMass;
 
         // The canvas uses world units, so text sized in points is scaled down 100 times.
         ballText.transform.localScale = new Vector3(0.01f, 0.01f, 0.01f);
@@ -164,7 +164,7 @@ public class FollowAnotherObject : MonoBehaviour {
 
         GameObject pointsObject = Instantiate(textGameobjectForBall, Vector3.zero,
                 Quaternion.identity) as GameObject;
-        pointsObject.transform.SetParent(weUseThisCanvasToDisplayNames.transform);
+        pointsObject.transform.SetParent(namesCanvas.transform);
         pointsObject.transform.localScale = new Vector3(0.02f, 0.02f, 0.02f);
 
         pointsText = pointsObject.GetComponent<Text>();

@@ -18,7 +18,7 @@ public class LanguageManagerScript : MonoBehaviour {
 			if (textInfo.text != null)
 			{
 				if (textInfo.name != "") {
-					textInfo.text.text = GameManager.GM.language.GetLockit (textInfo.name, new string[0]);
+					textInfo.text.text = GameManager.GM.language.GetLockit (textInfo.name);
 				}
 			}
 		}

@@ -50,7 +50,7 @@ public class LoginRewardItem : MonoBehaviour {
         logOnMobile.text = GameManager.GM.language.GetLockit("#logged_on_mobile");
         getReward.text = GameManager.GM.language.GetLockit("#get_reward");
         // The price is shown as a positive number, e.g. -500 displays as 500.
-        descriptionText.text = GameManager.GM.language.GetLockit("#log_on_web_and_mobile", new string[] { Mathf.Abs(item.price).ToString() });
+        descriptionText.text = GameManager.GM.language.GetLockit("#log_on_web_and_mobile", Mathf.Abs(item.price).ToString());
         ShopWindow shopWindow = UnityEngine.Object.FindObjectOfType<ShopWindow>();
         
         if (shopWindow != null) {

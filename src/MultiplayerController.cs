@@ -382,7 +382,7 @@ public class MultiplayerController : MonoBehaviour {
 		if (!GameManager.GM.IsInternetConnection) {
 			// The check cancels itself, so the disconnect popup appears at most once.
 			CancelInvoke("CheckInternetConnection");
-			GameManager.GM.instanceUIPopup.SetPopup(GameManager.GM.language.GetLockit("#disconnect", new string[0]), string.Empty, "Ok", string.Empty, 
+			GameManager.GM.instanceUIPopup.SetPopup(GameManager.GM.language.GetLockit("#disconnect"), string.Empty, "Ok", string.Empty, 
 			                                        (string str) => {
 				GameManager.GM.clientToServer.Close();
 			});
@@ -897,7 +897,7 @@ public class MultiplayerController : MonoBehaviour {
 		if (showLagPopupAgain && packageTime != 0f) {
 			float responseTime = Time.time - packageTime;
 			if (responseTime > PACKAGE_RESPONSE_TIMEOUT) {
-				GameManager.GM.instanceUIPopup.SetPopup(GameManager.GM.language.GetLockit("#problem_with_internet_connection", new string[0]), string.Empty, "Ok", string.Empty, 
+				GameManager.GM.instanceUIPopup.SetPopup(GameManager.GM.language.GetLockit("#problem_with_internet_connection"), string.Empty, "Ok", string.Empty, 
 				                                        (string str) => {
 				});
 				showLagPopupAgain = false;

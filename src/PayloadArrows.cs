@@ -156,10 +156,10 @@ public class PayloadArrows : MonoBehaviour
         gameObject.SetActive(true);
     }
 
-    public void SetColorToArrow(Color what)
+    public void SetColorToArrow(Color color)
     {
         var image = arrow.GetComponent<Image>();
-        image.color = what;
+        image.color = color;
     }
 
     public bool HasSoccerDot()

@@ -29,18 +29,18 @@ public class PayloadLeaderboard : MonoBehaviour
 
     private void Start()
     {
-        base.InvokeRepeating("UpdateLeaderboard", 0f, 0.5f);
-        base.InvokeRepeating("SavePlayerMaxMass", 0f, 0.5f);
+        InvokeRepeating("UpdateLeaderboard", 0f, 0.5f);
+        InvokeRepeating("SavePlayerMaxMass", 0f, 0.5f);
     }
 
     private void OnDestroy()
     {
-        base.CancelInvoke();
+        CancelInvoke();
     }
 
     private void UpdateLeaderboard()
     {
-        if (base.gameObject.activeInHierarchy == false)
+        if (!gameObject.activeInHierarchy)
             return;
 
         if (!GameManager.GM.IsLocalPlayerReady())

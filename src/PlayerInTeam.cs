@@ -50,13 +50,13 @@ public class PlayerInTeam : MonoBehaviour
         }
     }
 
-    public void SetPlayer(int id, string name, YourTeam yt, CustomTeam ct, MultiplayerController mp)
+    public void SetPlayer(int id, string name, YourTeam teamPanel, CustomTeam customTeamPanel, MultiplayerController controller)
     {
         idPlayer = id;
         playerName.text = name;
-        yourTeam = yt;
-        customTeam = ct;
-        multiPlayer = mp;
+        yourTeam = teamPanel;
+        customTeam = customTeamPanel;
+        multiPlayer = controller;
     }
 
    public void KickClick()

@@ -17,12 +17,12 @@ public class PlayerJoinTeamButon : MonoBehaviour
         multiPlayer.TeamRequest(idTeam);
     }
 
-    public void SetButton(int id, string teamName, MultiplayerController mp, CustomTeam ct)
+    public void SetButton(int id, string teamName, MultiplayerController controller, CustomTeam customTeamPanel)
     {
         idTeam = id;
         this.teamName.text = teamName;
-        multiPlayer = mp;
-        custemTeam = ct;
+        multiPlayer = controller;
+        custemTeam = customTeamPanel;
     }
 
 }

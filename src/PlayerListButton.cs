@@ -39,12 +39,12 @@ public class PlayerListButton : MonoBehaviour
 
     }
 
-    public void setButton(int playerID, string playerName)
+    public void SetButton(int playerID, string playerName)
     {
        this.playerName.text = playerName;
         idPlayer = playerID;
-        var textBuf = GetComponent<Text>();
-        if (textBuf != null)
-            textBuf.text = this.playerName.text;
+        var label = GetComponent<Text>();
+        if (label != null)
+            label.text = this.playerName.text;
     }
 }

@@ -37,7 +37,7 @@ public class RateUsPopup : MonoBehaviour
 		Item item = ProfilesManager.items.GetShopSpecialItem ("rating");
 		// Abs makes a negative stored price display as positive, so -50 shows as 50.
 		int price = item != null ? Mathf.Abs (item.price) : FAKE_PRICE;
-		description.text = GameManager.GM.language.GetLockit ("#rate_popup_desc", new string[] { price.ToString() });
+		description.text = GameManager.GM.language.GetLockit ("#rate_popup_desc", price.ToString());
 	
 		rateButtonTitle.text = rate;
 		remindButtonTitle.text = remind;

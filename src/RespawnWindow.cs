@@ -50,10 +50,10 @@ public class RespawnWindow : MonoBehaviour
         {
             countMass = respawnMass > Config.maxRespawnMass ? Config.maxRespawnMass : respawnMass;
         }
-        premiumRespawnText.text = GameManager.GM.language.GetLockit("#respawn_at_mass", new string[] { Mathf.RoundToInt(countMass).ToString() });
+        premiumRespawnText.text = GameManager.GM.language.GetLockit("#respawn_at_mass", Mathf.RoundToInt(countMass).ToString());
 
         // prikaz bodova za default respawn
-        defaultRespawnText.text = GameManager.GM.language.GetLockit("#respawn_at_mass", new string[] { Mathf.RoundToInt(Config.dotMinMass).ToString() });
+        defaultRespawnText.text = GameManager.GM.language.GetLockit("#respawn_at_mass", Mathf.RoundToInt(Config.dotMinMass).ToString());
 
         // premium respawn with video ad
         respawnButtonWithAd.interactable = GameManager.GM.ads.IsAnySpecialReadyAd(true);

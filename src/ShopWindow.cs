@@ -143,7 +143,7 @@ public class ShopWindow : MonoBehaviour {
                     shopItem.Make(myStuffList[i]);
                 }
                 else {
-                    go = YouHorn(myStuffList[i].id);
+                    go = YourHorn(myStuffList[i].id);
                 }
             } else {
                 // Skins whose timeToEnd is zero or below get no slot.
@@ -360,11 +360,11 @@ public class ShopWindow : MonoBehaviour {
     private void AddLoggingItemShop() {
         GameObject go = Instantiate(loginShopItemPrefab);
 		LoginRewardItem itemSlot = go.GetComponent<LoginRewardItem>();
-        Item loggin = ProfilesManager.items.GetShopSpecialItem("both_devices");
+        Item loginReward = ProfilesManager.items.GetShopSpecialItem("both_devices");
 
         // The slot appears only when the server has a "both_devices" special item.
-        if (loggin != null) {
-            itemSlot.Make(loggin);
+        if (loginReward != null) {
+            itemSlot.Make(loginReward);
             tabs[0].AddItemToScrollView(go);
         } else {
             Destroy(go);
@@ -382,14 +382,14 @@ public class ShopWindow : MonoBehaviour {
 		for (int i = 0; i < item.Count; i++) {
 			GameObject go = Instantiate(premiumHornPrefab);
 			var itemSlot = go.GetComponent<PremiumHorn>();
-			Item loggin = ProfilesManager.items.GetShopSpecialItem("both_devices");
+			Item loginReward = ProfilesManager.items.GetShopSpecialItem("both_devices");
 
 			// Horn slots are added only when the "both_devices" item exists. Otherwise the tab
 			// stays empty.
-			if (loggin != null) {
-				var wasSound = customDotGui.GetComponent<AudioSource>();
+			if (loginReward != null) {
+				var hornSource = customDotGui.GetComponent<AudioSource>();
 
-				itemSlot.SetPremiumHorn(horn[i], item[i].price, CustomDotGUI.soundList[horn[i]].sound, wasSound, CustomDotGUI.yourSoundsHave, go);
+				itemSlot.SetPremiumHorn(horn[i], item[i].price, CustomDotGUI.soundList[horn[i]].sound, hornSource, CustomDotGUI.yourSoundsHave, go);
 				tabs[4].AddItemToScrollView(go);
 			} else {
 				Destroy(go);
@@ -402,7 +402,7 @@ public class ShopWindow : MonoBehaviour {
     /// </summary>
     /// <param name="name">String name of item in server (checks all items in players horns)</param>
     /// <returns></returns>
-    private GameObject YouHorn(string name) {
+    private GameObject YourHorn(string name) {
         GameObject go = Instantiate(premiumHornPrefab);
 		var itemSlot = go.GetComponent<PremiumHorn>();
 		// The second "_"-separated segment is the sound key, so "a_b" gives "b". An id without "_"
@@ -410,9 +410,9 @@ public class ShopWindow : MonoBehaviour {
 		string[] horn = name.Split(new[] { "_" }, StringSplitOptions.None);
 
         if (itemSlot != null) {
-			var wasSound = customDotGui.GetComponent<AudioSource>();
+			var hornSource = customDotGui.GetComponent<AudioSource>();
 
-			itemSlot.SetPremiumHorn(horn[1], CustomDotGUI.soundList[horn[1]].sound, wasSound, CustomDotGUI.yourSoundsHave, go);
+			itemSlot.SetPremiumHorn(horn[1], CustomDotGUI.soundList[horn[1]].sound, hornSource, CustomDotGUI.yourSoundsHave, go);
         }
         return go;
     }

@@ -17,9 +17,9 @@ public class SnakeLeaderboard : MonoBehaviour
 
     void Start()
     {
-        foreach (var playerLabel in playerLabel)
+        foreach (var label in playerLabel)
         {
-            playerLabel.text = string.Empty;
+            label.text = string.Empty;
         }
 
         // The board refreshes every 0.5 s from the first frame. OnDestroy cancels this.
@@ -37,9 +37,9 @@ public class SnakeLeaderboard : MonoBehaviour
     {
         if (gameObject.activeInHierarchy && GameManager.GM.IsLocalPlayerReady() && GameManager.GM.LocalSnake != null)
         {
-            foreach (var playerLabel in playerLabel)
+            foreach (var label in playerLabel)
             {
-                playerLabel.text = string.Empty;
+                label.text = string.Empty;
             }
 
             PlayerDot player = GameManager.GM.LocalPlayer;

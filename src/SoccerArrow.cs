@@ -32,11 +32,11 @@ public class SoccerArrow : MonoBehaviour {
 
         SA = this;
         
-        if (GameManager.GM.CurrentRoom.type == global::MasterServerCommand.RoomType.PAYLOAD)
+        if (GameManager.GM.CurrentRoom.type == MasterServerCommand.RoomType.PAYLOAD)
         {
             ball.sprite = ballBomb;
         }
-        else if (GameManager.GM.CurrentRoom.type == global::MasterServerCommand.RoomType.CTF)
+        else if (GameManager.GM.CurrentRoom.type == MasterServerCommand.RoomType.CTF)
         {
             ball.sprite = ballFlag;
         }
@@ -94,7 +94,7 @@ public class SoccerArrow : MonoBehaviour {
             soccerArrow.rectTransform.localPosition = pos;
 
             // update rotacije
-            float angle = Mathf.Atan2(vector.y, vector.x) * 180 / Mathf.PI;
+            float angle = Mathf.Atan2(vector.y, vector.x) * Mathf.Rad2Deg;
             // Rotating by -angle around -forward is the same as rotating by angle around forward.
             soccerArrow.transform.rotation = Quaternion.AngleAxis(-angle, -Vector3.forward);
             
@@ -129,7 +129,7 @@ public class SoccerArrow : MonoBehaviour {
             }
             else if (dot.Type == NewDotData.DotType.BALL && dot.isActiveAndEnabled)
             {
-                if (GameManager.GM.CurrentRoom.type == global::MasterServerCommand.RoomType.PAYLOAD)
+                if (GameManager.GM.CurrentRoom.type == MasterServerCommand.RoomType.PAYLOAD)
                 {
                     if (dot.GetComponentInChildren<BallMaterialFitToScene>().GetColor() == Color.blue)
                     {
@@ -158,7 +158,7 @@ public class SoccerArrow : MonoBehaviour {
     }
     public void Activate() {
 
-        if(GameManager.GM.CurrentRoom.type == global::MasterServerCommand.RoomType.PAYLOAD || GameManager.GM.CurrentRoom.type == MasterServerCommand.RoomType.CTF)
+        if(GameManager.GM.CurrentRoom.type == MasterServerCommand.RoomType.PAYLOAD || GameManager.GM.CurrentRoom.type == MasterServerCommand.RoomType.CTF)
         {
             // Only Payload and CTF re-search every 3 s after a 3 s delay. Other modes never search
             // from here.
@@ -168,20 +168,20 @@ public class SoccerArrow : MonoBehaviour {
         gameObject.SetActive(true);
     }
 
-    public void SetColorToArrow(Color what) {
-        Image decapittedArrow = arrow.GetComponent<Image>();
-        decapittedArrow.color = what;
+    public void SetColorToArrow(Color color) {
+        Image image = arrow.GetComponent<Image>();
+        image.color = color;
     }
 
     public bool HasSoccerDot() {
         return soccerDot != null;
     }
 
-    private Vector3 oneTimeVec(Vector3 newStuff)
+    private Vector3 GetStartPosition(Vector3 position)
     {
         if(startPosition == Vector3.zero)
         {
-            startPosition = newStuff;
+            startPosition = position;
         }
 
         return startPosition;

@@ -98,7 +98,7 @@ public class TeamLeaderboard : MonoBehaviour
 
 				// Only teams with at least one player get an entry, so only their texts are
 				// filled this pass.
-				if (teamsScore.ContainsKey(player.TeamId) == true) {
+				if (teamsScore.ContainsKey(player.TeamId)) {
 					teamsScore[player.TeamId] += playerMass;
 					teamPlayersCounter[player.TeamId]++;
 				} else {

@@ -33,16 +33,16 @@ public class UIChat : MonoBehaviour
         }
     }
 
-    private char[] arrChar = "@#$%^&*()".ToCharArray();
+    private char[] blockedChars = "@#$%^&*()".ToCharArray();
     Dictionary<float, string> dictionaryMessages = new Dictionary<float, string>();
 
     void Awake()
     {
         // Returning '\0' from onValidateInput drops the typed character, blocking everything in
-        // arrChar.
+        // blockedChars.
         inputChat.onValidateInput += delegate (string input, int charIndex, char addedChar)
         {
-            return MyValidate(addedChar);
+            return ValidateChar(addedChar);
         };
 
         // onEndEdit fires on submit or focus loss: non-empty text is sent, then the field hides.
@@ -73,7 +73,7 @@ public class UIChat : MonoBehaviour
     {
         if (input.text.Length >0)
         {
-            SendMessageToServer(input.text.ToString());
+            SendMessageToServer(input.text);
             input.text = string.Empty;
         }
 
@@ -87,9 +87,9 @@ public class UIChat : MonoBehaviour
         InputChatVisible = false;
     }
 
-    char MyValidate(char charToValidate)
+    char ValidateChar(char charToValidate)
     {
-        foreach (char c in arrChar)
+        foreach (char c in blockedChars)
         {
             if (c == charToValidate)
             {
@@ -148,7 +148,7 @@ public class UIChat : MonoBehaviour
     void SendMessageToServer(string msg)
     {
         GUAInterface.ChatMessage(ProfilesManager.playerName + ":" + msg);
-        ClientCommand comand = GameManager.GM.commands.SendChatMessage(msg);
-        GameManager.GM.clientToServer.SendCommand(comand);
+        ClientCommand command = GameManager.GM.commands.SendChatMessage(msg);
+        GameManager.GM.clientToServer.SendCommand(command);
     }
 }

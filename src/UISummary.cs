@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using UnityEngine.Events;
 using UnityEngine.UI;
 
 public class UISummary : MonoBehaviour
@@ -66,7 +65,7 @@ public class UISummary : MonoBehaviour
 		this.timeAliveLabel.gameObject.SetActive(true);
 		this.leaderboardTimeLabel.gameObject.SetActive(true);
 		// In-game the panel is half transparent and the two time rows are hidden.
-		if (mode == UISummary.SummaryMode.PLAY_TIME)
+		if (mode == SummaryMode.PLAY_TIME)
 		{
 			this.PanelImageBG.color = this.colorInGame;
 			this.TextTimeAliveValue.gameObject.SetActive(false);
@@ -74,11 +73,11 @@ public class UISummary : MonoBehaviour
 			this.timeAliveLabel.gameObject.SetActive(false);
 			this.leaderboardTimeLabel.gameObject.SetActive(false);
 		}
-		else if (mode == UISummary.SummaryMode.GAME_OVER)
+		else if (mode == SummaryMode.GAME_OVER)
 		{
 			this.PanelImageBG.color = Color.white;
 			this.LabelMatchResults.gameObject.SetActive(true);
-			this.LabelMatchResults.text = GameManager.GM.language.GetLockit("#match_result", new string[0]);
+			this.LabelMatchResults.text = GameManager.GM.language.GetLockit("#match_result");
 			this.ButtonBackToMenu.gameObject.SetActive(true);
 			// Listeners are removed before adding, because SetSummary runs many times on the same
 			// buttons and each call would otherwise stack another handler.
@@ -90,13 +89,13 @@ public class UISummary : MonoBehaviour
 			});
 			this.ButtonContinue.gameObject.SetActive(true);
 			this.ButtonContinue.onClick.RemoveAllListeners();
-			this.ButtonContinue.onClick.AddListener(new UnityAction(this.OnRespawnClick));
+			this.ButtonContinue.onClick.AddListener(this.OnRespawnClick);
 		}
-		else if (mode == UISummary.SummaryMode.MAIN_MENU)
+		else if (mode == SummaryMode.MAIN_MENU)
 		{
 			this.PanelImageBG.color = Color.white;
 			this.LabelMatchResults.gameObject.SetActive(true);
-			this.LabelMatchResults.text = GameManager.GM.language.GetLockit("#total_statistics", new string[0]);
+			this.LabelMatchResults.text = GameManager.GM.language.GetLockit("#total_statistics");
 			this.ButtonBack.gameObject.SetActive(true);
 			this.ButtonBack.onClick.RemoveAllListeners();
 			this.ButtonBack.onClick.AddListener(delegate
@@ -117,17 +116,14 @@ public class UISummary : MonoBehaviour
 			this.goToLogin.gameObject.SetActive(false);
 			this.guestLoggingMessage.gameObject.SetActive(false);
 			this.playerLoggingMessage.gameObject.SetActive(true);
-			this.playerLoggingMessage.text = GameManager.GM.language.GetLockit("#you_are", new string[]
-			{
-				GameManager.GM.playerSettings.accountEmail
-			});
+			this.playerLoggingMessage.text = GameManager.GM.language.GetLockit("#you_are", GameManager.GM.playerSettings.accountEmail);
 		}
 		else
 		{
 			this.playerLoggingMessage.gameObject.SetActive(false);
 			this.goToLogin.gameObject.SetActive(true);
 			this.guestLoggingMessage.gameObject.SetActive(true);
-			this.guestLoggingMessage.text = GameManager.GM.language.GetLockit("#you_are_quest", new string[0]);
+			this.guestLoggingMessage.text = GameManager.GM.language.GetLockit("#you_are_quest");
 		}
 		// Until the player has rated, the rating offer replaces the shop offer. The shop offer
 		// only appears when ads have not been removed.
@@ -137,10 +133,10 @@ public class UISummary : MonoBehaviour
 			Item shopSpecialItem = ProfilesManager.items.GetShopSpecialItem("rating");
 			// The price is shown without its sign, so a stored -50 displays as 50. If there is no
 			// "rating" item, 50 is used.
-			int num = (shopSpecialItem != null) ? Mathf.Abs(shopSpecialItem.price) : 50;
+			int reward = (shopSpecialItem != null) ? Mathf.Abs(shopSpecialItem.price) : 50;
 			// Every "0" in the template is replaced. The template has exactly one, so a reward of
 			// 120 reads "get 120 coins".
-			this.rateText.text = originalString.Replace("0", num.ToString());
+			this.rateText.text = originalString.Replace("0", reward.ToString());
 			this.rateText.gameObject.SetActive(true);
 			this.goToRating.gameObject.SetActive(true);
 		}
@@ -158,7 +154,7 @@ public class UISummary : MonoBehaviour
 	/// </summary>
 	private void OnRespawnClick()
 	{
-		ObjectCamera objectCamera = Camera.main.GetComponent(typeof(ObjectCamera)) as ObjectCamera;
+		ObjectCamera objectCamera = Camera.main.GetComponent<ObjectCamera>();
 		if (objectCamera != null)
 		{
 			objectCamera.Reset();
@@ -167,11 +163,11 @@ public class UISummary : MonoBehaviour
 		this.HideSummary();
 		if (GameManager.GM.CurrentRoom.type == MasterServerCommand.RoomType.FFA || GameManager.GM.CurrentRoom.type == MasterServerCommand.RoomType.MINI_FFA)
 		{
-			Score score = UnityEngine.Object.FindObjectOfType(typeof(Score)) as Score;
+			Score score = FindObjectOfType<Score>();
 			if (score != null)
 			{
-				float mass = 0.4f * score.GetMaxScore();
-				this.respawnWindow.Show(mass, new Action(this.HideSummary));
+				float mass = RespawnWindow.RESPAWN_MASS_FACTOR * score.GetMaxScore();
+				this.respawnWindow.Show(mass, this.HideSummary);
 			}
 			else
 			{
@@ -180,11 +176,11 @@ public class UISummary : MonoBehaviour
 		}
 		else if (GameManager.GM.CurrentRoom.type == MasterServerCommand.RoomType.TEAMS || GameManager.GM.CurrentRoom.type == MasterServerCommand.RoomType.MINI_TEAMS)
 		{
-			TeamLeaderboard teamLeaderboard = UnityEngine.Object.FindObjectOfType(typeof(TeamLeaderboard)) as TeamLeaderboard;
+			TeamLeaderboard teamLeaderboard = FindObjectOfType<TeamLeaderboard>();
 			if (teamLeaderboard != null)
 			{
-				float mass2 = 0.4f * teamLeaderboard.MaxPlayerMass;
-				this.respawnWindow.Show(mass2, new Action(this.HideSummary));
+				float mass = RespawnWindow.RESPAWN_MASS_FACTOR * teamLeaderboard.MaxPlayerMass;
+				this.respawnWindow.Show(mass, this.HideSummary);
 			}
 			else
 			{
@@ -193,11 +189,11 @@ public class UISummary : MonoBehaviour
 		}
 		else if (GameManager.GM.CurrentRoom.type == MasterServerCommand.RoomType.SOCCER)
 		{
-			SoccerLeaderboard soccerLeaderboard = UnityEngine.Object.FindObjectOfType(typeof(SoccerLeaderboard)) as SoccerLeaderboard;
+			SoccerLeaderboard soccerLeaderboard = FindObjectOfType<SoccerLeaderboard>();
 			if (soccerLeaderboard != null)
 			{
-				float mass3 = 0.4f * soccerLeaderboard.MaxPlayerMass;
-				this.respawnWindow.Show(mass3, new Action(this.HideSummary));
+				float mass = RespawnWindow.RESPAWN_MASS_FACTOR * soccerLeaderboard.MaxPlayerMass;
+				this.respawnWindow.Show(mass, this.HideSummary);
 			}
 			else
 			{
@@ -206,11 +202,11 @@ public class UISummary : MonoBehaviour
 		}
 		else if (GameManager.GM.CurrentRoom.type == MasterServerCommand.RoomType.PAINT)
 		{
-			DominationLeaderboard dominationLeaderboard = UnityEngine.Object.FindObjectOfType(typeof(DominationLeaderboard)) as DominationLeaderboard;
+			DominationLeaderboard dominationLeaderboard = FindObjectOfType<DominationLeaderboard>();
 			if (dominationLeaderboard != null)
 			{
-				float mass4 = 0.4f * dominationLeaderboard.MaxPlayerMass;
-				this.respawnWindow.Show(mass4, new Action(this.HideSummary));
+				float mass = RespawnWindow.RESPAWN_MASS_FACTOR * dominationLeaderboard.MaxPlayerMass;
+				this.respawnWindow.Show(mass, this.HideSummary);
 			}
 			else
 			{
@@ -219,11 +215,11 @@ public class UISummary : MonoBehaviour
 		}
 		else if (GameManager.GM.CurrentRoom.type == MasterServerCommand.RoomType.SLITHER)
 		{
-			Score score2 = UnityEngine.Object.FindObjectOfType(typeof(Score)) as Score;
-			if (score2 != null)
+			Score score = FindObjectOfType<Score>();
+			if (score != null)
 			{
-				float mass5 = 0.4f * score2.GetMaxScore();
-				this.respawnWindow.Show(mass5, new Action(this.HideSummary));
+				float mass = RespawnWindow.RESPAWN_MASS_FACTOR * score.GetMaxScore();
+				this.respawnWindow.Show(mass, this.HideSummary);
 			}
 			else
 			{
@@ -232,11 +228,11 @@ public class UISummary : MonoBehaviour
 		}
 		else if (GameManager.GM.CurrentRoom.type == MasterServerCommand.RoomType.PAYLOAD)
 		{
-			PayloadLeaderboard payloadLeaderboard = UnityEngine.Object.FindObjectOfType(typeof(PayloadLeaderboard)) as PayloadLeaderboard;
+			PayloadLeaderboard payloadLeaderboard = FindObjectOfType<PayloadLeaderboard>();
 			if (payloadLeaderboard != null)
 			{
-				float mass6 = 0.4f * payloadLeaderboard.MaxPlayerMass;
-				this.respawnWindow.Show(mass6, new Action(this.HideSummary));
+				float mass = RespawnWindow.RESPAWN_MASS_FACTOR * payloadLeaderboard.MaxPlayerMass;
+				this.respawnWindow.Show(mass, this.HideSummary);
 			}
 			else
 			{
@@ -245,11 +241,11 @@ public class UISummary : MonoBehaviour
 		}
 		else if (GameManager.GM.CurrentRoom.type == MasterServerCommand.RoomType.DIEP)
 		{
-			DiepLeaderboard diepLeaderboard = UnityEngine.Object.FindObjectOfType(typeof(DiepLeaderboard)) as DiepLeaderboard;
+			DiepLeaderboard diepLeaderboard = FindObjectOfType<DiepLeaderboard>();
 			if (diepLeaderboard != null)
 			{
-				float mass7 = 0.4f * diepLeaderboard.MaxPlayerMass;
-				this.respawnWindow.Show(mass7, new Action(this.HideSummary));
+				float mass = RespawnWindow.RESPAWN_MASS_FACTOR * diepLeaderboard.MaxPlayerMass;
+				this.respawnWindow.Show(mass, this.HideSummary);
 			}
 			else
 			{
@@ -258,11 +254,11 @@ public class UISummary : MonoBehaviour
 		}
 		else if (GameManager.GM.CurrentRoom.type == MasterServerCommand.RoomType.CTF)
 		{
-			CTFLeaderboard cTFLeaderboard = UnityEngine.Object.FindObjectOfType(typeof(CTFLeaderboard)) as CTFLeaderboard;
-			if (cTFLeaderboard != null)
+			CTFLeaderboard ctfLeaderboard = FindObjectOfType<CTFLeaderboard>();
+			if (ctfLeaderboard != null)
 			{
-				float mass8 = 0.4f * cTFLeaderboard.MaxPlayerMass;
-				this.respawnWindow.Show(mass8, new Action(this.HideSummary));
+				float mass = RespawnWindow.RESPAWN_MASS_FACTOR * ctfLeaderboard.MaxPlayerMass;
+				this.respawnWindow.Show(mass, this.HideSummary);
 			}
 			else
 			{

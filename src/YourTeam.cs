@@ -59,7 +59,7 @@ public class YourTeam : MonoBehaviour
     private GameObject arrow;
     [SerializeField]
     private EventSystem eventSystem;
-    private Vector2 showPosiotion;
+    private Vector2 showPosition;
     private Vector2 closePosition;
     public TeamPlayer  party = new TeamPlayer();
     private bool isShow = true;    
@@ -72,7 +72,7 @@ public class YourTeam : MonoBehaviour
     {
         teamBoard.SetActive(false);
         buttonInvRequest.SetActive(false);
-        showPosiotion = teamNameLabel.transform.position;
+        showPosition = teamNameLabel.transform.position;
         closePosition = customTeam.buttonCreateTeam.transform.position;
     }
 
@@ -99,11 +99,11 @@ public class YourTeam : MonoBehaviour
         TeamPlayer.PlayerByTeam player = new TeamPlayer.PlayerByTeam(GameManager.GM.LocalPlayer.Id, GameManager.GM.LocalPlayer.Name);
         GameObject gameObj = Instantiate(playerTeam);
 
-        PlayerInTeam player_team = gameObj.GetComponent<PlayerInTeam>();
-        if (player_team != null)
+        PlayerInTeam playerInTeam = gameObj.GetComponent<PlayerInTeam>();
+        if (playerInTeam != null)
         {
             Logger.Log("Dodawanie gracza do LB id: " + player.playerId + " name:" + player.playerName);
-            player_team.SetPlayer(player.playerId, player.playerName, this, customTeam, multiPlayer);
+            playerInTeam.SetPlayer(player.playerId, player.playerName, this, customTeam, multiPlayer);
         }
         gameObj.transform.SetParent(yourTeamBoard.transform);
         gameObj.transform.localScale = Vector3.one;
@@ -200,11 +200,11 @@ public class YourTeam : MonoBehaviour
 
 
                         leaderboadScore.SetActive(true);
-                        party = multiPlayer.partyList[-1];
+                        party = multiPlayer.partyList[DEFAULT_TEAM_ID];
                         return;
                     }
                     leaderboadScore.SetActive(true);
-                    party = multiPlayer.partyList[-1];
+                    party = multiPlayer.partyList[DEFAULT_TEAM_ID];
                     return;
 
                 }
@@ -257,15 +257,15 @@ public class YourTeam : MonoBehaviour
     /// Adds one member row and records the member's party. The map entry is added only when absent,
     /// because Dictionary.Add throws on a duplicate key.
     /// </summary>
-    public void AddPlayer(int idPlayer,string playername)
+    public void AddPlayer(int idPlayer,string playerName)
     {
         GameObject gameObj = Instantiate(playerTeam);
 
-        PlayerInTeam player_team = gameObj.GetComponent<PlayerInTeam>();
-        if (player_team != null)
+        PlayerInTeam playerInTeam = gameObj.GetComponent<PlayerInTeam>();
+        if (playerInTeam != null)
         {
-            Logger.Log("Dodawanie gracza do LB id: " + idPlayer + " name:" + playername);
-            player_team.SetPlayer(idPlayer, playername, this, customTeam, multiPlayer);
+            Logger.Log("Dodawanie gracza do LB id: " + idPlayer + " name:" + playerName);
+            playerInTeam.SetPlayer(idPlayer, playerName, this, customTeam, multiPlayer);
         }
         gameObj.transform.SetParent(yourTeamBoard.transform);
         gameObj.transform.localScale = Vector3.one;
@@ -327,7 +327,7 @@ public class YourTeam : MonoBehaviour
         }
         else
         {
-            teamNameLabel.transform.position = showPosiotion;
+            teamNameLabel.transform.position = showPosition;
             isShow = true;
         }
         leaderboadScore.SetActive(!isShow);
