@@ -78,7 +78,7 @@ public class BonusShopItem : MonoBehaviour {
         bonusTimeToEnd.text = timeSpan.ToString();
         // The loaded asset is kept so OnDestroy can unload it. Both a Sprite asset and a plain
         // Texture2D are accepted, and a texture is wrapped in a centred sprite.
-        bonusSpriteObject = Resources.Load("Shop/" + bonusItem.id);
+        bonusSpriteObject = Resources.Load(ShopItem.ITEM_IMG_PATH + bonusItem.id);
         if(bonusSpriteObject != null)
         {
             Sprite itemSprite = bonusSpriteObject as Sprite;
@@ -111,10 +111,10 @@ public class BonusShopItem : MonoBehaviour {
             {
                 bonusTimeToEnd.text = "00:00:00";
                 ProfilesManager.items.SetTimeToEndInPlayerItem(bonusItemId, 0);
-                ShopWindow sw = FindObjectOfType<ShopWindow>();
-                if (sw != null && sw.isOpen)
+                ShopWindow shopWindow = FindObjectOfType<ShopWindow>();
+                if (shopWindow != null && shopWindow.isOpen)
                 {
-                    sw.RefreshMyStuffTab();
+                    shopWindow.RefreshMyStuffTab();
                 }
             }
             else

@@ -14,7 +14,7 @@ public class CustomDotGUI : MonoBehaviour
 	private const string DEFAULT_HORN = "default";
 	
 	[HideInInspector]
-	public static List<string> yourSoundsHave = new List<string> ();
+	public static List<string> ownedHorns = new List<string> ();
 	[HideInInspector]
 	public static Dictionary<string, CustomSounds> soundList = new Dictionary<string, CustomSounds> ();
 
@@ -42,10 +42,10 @@ public class CustomDotGUI : MonoBehaviour
 	private Navigation navigation;
 	
 	private List<string> listAllSounds;
-	private Dictionary<string, string> dictionyYuorHorns;
+	private Dictionary<string, string> knownHorns;
 
-	private static int counter;
-	private int curentConter;
+	private static int lastIndex;
+	private int currentIndex;
 	
 	void Start()
 	{
@@ -63,56 +63,56 @@ public class CustomDotGUI : MonoBehaviour
 		
 		// Puts the default horn in the owned list before InitYourHorn has run, so index 0 below
 		// has an entry.
-		yourSoundsHave.Add(DEFAULT_HORN);
+		ownedHorns.Add(DEFAULT_HORN);
 		
 		// Indices here follow soundList's enumeration order, the same order listAllSounds is built
-		// from, so curentConter points at the same horn in both.
-		List<CustomSounds> cs = soundList.Values.ToList();
+		// from, so currentIndex points at the same horn in both.
+		List<CustomSounds> sounds = soundList.Values.ToList();
 		
-		for (int i = 0; i < cs.Count; i++)
+		for (int i = 0; i < sounds.Count; i++)
 		{
-			if (cs[i].Name == GameManager.GM.playerSettings.horn)
+			if (sounds[i].Name == GameManager.GM.playerSettings.horn)
 			{
-				soundsName.text = cs[i].Name;    
-				curentConter = i;
+				soundsName.text = sounds[i].Name;    
+				currentIndex = i;
 				return;
 			}
 		}
 		
 		// The saved horn is not in the list, so the selection falls back to the first owned horn.
-		soundsName.text = (soundList[yourSoundsHave[0]]).Name;
-		curentConter = 0;
+		soundsName.text = (soundList[ownedHorns[0]]).Name;
+		currentIndex = 0;
 	}
 
 	public void Init()
 	{
-		List<Item> iL = ProfilesManager.items.GetAllHorn();
-		// splitList[i] is the horn name taken from iL[i].category, so the two lists stay
+		List<Item> hornItems = ProfilesManager.items.GetAllHorn();
+		// splitList[i] is the horn name taken from hornItems[i].category, so the two lists stay
 		// index-aligned.
-		List<string> splitList = Split(iL);
+		List<string> splitList = Split(hornItems);
 
-		for (int i = 0, j = iL.Count; i < j; i++)
+		for (int i = 0, j = hornItems.Count; i < j; i++)
 		{
 			var audio = Resources.Load<AudioClip>("Sound/Horn/" + splitList[i]);
 			
-			CustomSounds cs = new CustomSounds (i, splitList [i], audio, SpliteType (iL[i].category));
+			CustomSounds sound = new CustomSounds (i, splitList [i], audio, SplitType (hornItems[i].category));
 			
 			// Repeated Init calls keep the first entry loaded for a name and skip the rest.
 			if (!soundList.ContainsKey(splitList[i]))
 			{
-				soundList.Add(splitList[i], cs);
+				soundList.Add(splitList[i], sound);
 			}
 		}
 		
 		listAllSounds = ToList ();
-		// Last valid index. With 5 sounds, counter is 4 and the valid range is 0..4.
-		counter = listAllSounds.Count - 1;
+		// Last valid index. With 5 sounds, lastIndex is 4 and the valid range is 0..4.
+		lastIndex = listAllSounds.Count - 1;
 	}
 
 	public void InitYourHorn(StashItem[] item)
 	{
-		yourSoundsHave.Clear();
-		yourSoundsHave.Add(DEFAULT_HORN);
+		ownedHorns.Clear();
+		ownedHorns.Add(DEFAULT_HORN);
 		
 		for (int i = 0; i < item.Length; i++)
 		{
@@ -122,15 +122,15 @@ public class CustomDotGUI : MonoBehaviour
 				// A stash id such as "horn_siren" gives "siren". The id needs at least one
 				// underscore or [1] throws.
 				string[] itemHorn = item[i].id.Split(new string[] {"_"}, StringSplitOptions.None);
-				yourSoundsHave.Add(itemHorn[1]);
+				ownedHorns.Add(itemHorn[1]);
 			}
 		}
-		dictionyYuorHorns = ToDictionary();
+		knownHorns = ToDictionary();
 	}
 	
 	public void ClickButtonShow()
 	{
-		dictionyYuorHorns = ToDictionary();
+		knownHorns = ToDictionary();
 		// Rebuilt from the keys, so it follows the same order as soundList's values.
 		listAllSounds = new List<string>(soundList.Keys);
 		
@@ -142,7 +142,7 @@ public class CustomDotGUI : MonoBehaviour
 		
 	public void CloseButtonClick()
 	{
-		dictionyYuorHorns.Clear();
+		knownHorns.Clear();
 		listAllSounds.Clear();
 		canvasCustomGui.SetActive(false);
 		canvasNewGui.SetActive(true);
@@ -152,7 +152,7 @@ public class CustomDotGUI : MonoBehaviour
 	 public void GoToShopClick()
     {
 		CloseButtonClick();
-        navigation.GoToTabAfterEnable("Bip");
+        navigation.GoToTabAfterEnable(ShopTab.BEEPS_TAB);
         navigation.GoToShop();
     }
 	
@@ -163,51 +163,51 @@ public class CustomDotGUI : MonoBehaviour
 	
 	public void NextClick()
 	{		
-		// Moving past the last index wraps to 0. With counter 4, index 4 goes to 0.
-		if (counter == curentConter)
+		// Moving past the last index wraps to 0. With lastIndex 4, index 4 goes to 0.
+		if (lastIndex == currentIndex)
 		{
-			curentConter = 0;	
+			currentIndex = 0;	
 		}
-		else if (counter > curentConter)		
+		else if (lastIndex > currentIndex)		
 		{
-			curentConter++;			
+			currentIndex++;			
 		}
 		else
 		{
-			curentConter = 0;
+			currentIndex = 0;
 		}
 		
-		soundsName.text = listAllSounds[curentConter];
-		GameManager.GM.playerSettings.horn = listAllSounds[curentConter];
+		soundsName.text = listAllSounds[currentIndex];
+		GameManager.GM.playerSettings.horn = listAllSounds[currentIndex];
 		
 		// The purchase key is "horn_<name>_<type>", for example "horn_siren_coins". The default
 		// horn has an empty type and is allowed through by the second check.
-		usesButton.SetActive(ProfilesManager.items.IsPurchased("horn_" + soundsName.text + "_" + soundList[soundsName.text].Type) || listAllSounds[curentConter] == DEFAULT_HORN);
-		goToShopButton.SetActive(!ProfilesManager.items.IsPurchased("horn_" + soundsName.text + "_" + soundList[soundsName.text].Type) && !(listAllSounds[curentConter] == DEFAULT_HORN));
+		usesButton.SetActive(ProfilesManager.items.IsPurchased("horn_" + soundsName.text + "_" + soundList[soundsName.text].Type) || listAllSounds[currentIndex] == DEFAULT_HORN);
+		goToShopButton.SetActive(!ProfilesManager.items.IsPurchased("horn_" + soundsName.text + "_" + soundList[soundsName.text].Type) && !(listAllSounds[currentIndex] == DEFAULT_HORN));
 	}
 	
 	public void BackClick()
 	{
-		// Moving back from 0 wraps to the last index. With counter 4, index 0 goes to 4.
-		if (curentConter == 0)
+		// Moving back from 0 wraps to the last index. With lastIndex 4, index 0 goes to 4.
+		if (currentIndex == 0)
 		{
-			curentConter = counter;	
+			currentIndex = lastIndex;	
 		}
-		else if (curentConter <= counter)		
+		else if (currentIndex <= lastIndex)		
 		{
-			curentConter--;
+			currentIndex--;
 		}
 		
-		soundsName.text = listAllSounds[curentConter];		
-		GameManager.GM.playerSettings.horn = listAllSounds[curentConter];
+		soundsName.text = listAllSounds[currentIndex];		
+		GameManager.GM.playerSettings.horn = listAllSounds[currentIndex];
 		
-		usesButton.SetActive(ProfilesManager.items.IsPurchased("horn_" + soundsName.text + "_" + soundList[soundsName.text].Type) || listAllSounds[curentConter] == DEFAULT_HORN);
-		goToShopButton.SetActive(!ProfilesManager.items.IsPurchased("horn_" + soundsName.text + "_" + soundList[soundsName.text].Type) && !(listAllSounds[curentConter] == DEFAULT_HORN));
+		usesButton.SetActive(ProfilesManager.items.IsPurchased("horn_" + soundsName.text + "_" + soundList[soundsName.text].Type) || listAllSounds[currentIndex] == DEFAULT_HORN);
+		goToShopButton.SetActive(!ProfilesManager.items.IsPurchased("horn_" + soundsName.text + "_" + soundList[soundsName.text].Type) && !(listAllSounds[currentIndex] == DEFAULT_HORN));
 	}
 	
 	public void PlayCLick()
 	{
-		hornAudio.clip = soundList[listAllSounds[curentConter]].sound;
+		hornAudio.clip = soundList[listAllSounds[currentIndex]].sound;
 		hornAudio.Play();
 	}
 
@@ -225,9 +225,9 @@ public class CustomDotGUI : MonoBehaviour
 
 	CustomSounds InitDefaultHorn()
 	{
-		var ac = Resources.Load<AudioClip>("Sound/Horn/" + DEFAULT_HORN);
+		var clip = Resources.Load<AudioClip>("Sound/Horn/" + DEFAULT_HORN);
 		
-		CustomSounds sound = new CustomSounds(0, DEFAULT_HORN, ac, string.Empty);
+		CustomSounds sound = new CustomSounds(0, DEFAULT_HORN, clip, string.Empty);
 		
 		return sound;
 	}
@@ -237,30 +237,30 @@ public class CustomDotGUI : MonoBehaviour
 	/// </summary>
 	public static List<string> Split(List<Item> hornItem)
 	{
-		List<string> _hornItem = new List<string>();
+		List<string> hornNames = new List<string>();
 		for (int i = 0; i < hornItem.Count; i++)
 		{
 			string[] param = hornItem[i].category.Split(new string[] {"_"}, StringSplitOptions.None);
-			_hornItem.Add(param[1]);
+			hornNames.Add(param[1]);
 		}
-		return _hornItem;
+		return hornNames;
 	}
 
 	/// <summary>
 	/// "horn_siren_coins" gives "coins", and "horn_siren_money_2" gives "money_2". There must be at
 	/// least three parts, and four for money, or indexing throws.
 	/// </summary>
-	string SpliteType(string type)
+	string SplitType(string type)
 	{
-		string[] Type = type.Split(new string[] {"_"}, StringSplitOptions.None);
-		if (Type[2] == "coins")
+		string[] parts = type.Split(new string[] {"_"}, StringSplitOptions.None);
+		if (parts[2] == "coins")
 		{
-			return Type[2];
+			return parts[2];
 		}
 		
-		if (Type[2] == "money")
+		if (parts[2] == "money")
 		{
-			return Type[2] + "_" + Type[3];
+			return parts[2] + "_" + parts[3];
 		}
 		
 		return "dupa";
@@ -273,9 +273,9 @@ public class CustomDotGUI : MonoBehaviour
 	{
 		Dictionary<string, string> newDictionary = new Dictionary<string, string>();
 		
-		foreach(KeyValuePair<string, CustomSounds> val in soundList)
+		foreach(KeyValuePair<string, CustomSounds> entry in soundList)
 		{
-			newDictionary.Add(val.Key, val.Key);
+			newDictionary.Add(entry.Key, entry.Key);
 		}
 		
 		return newDictionary;
@@ -285,9 +285,9 @@ public class CustomDotGUI : MonoBehaviour
 	{
 		List<string> newList = new List<string>();
 		
-		foreach(KeyValuePair<string, CustomSounds> val in soundList)
+		foreach(KeyValuePair<string, CustomSounds> entry in soundList)
 		{
-			newList.Add(val.Value.Name);
+			newList.Add(entry.Value.Name);
 		}
 		return newList;
 	}
@@ -330,11 +330,11 @@ public class CustomSounds
 		type = string.Empty;
     }
 
-    public CustomSounds(int ID, string NAME, AudioClip AS, string type)
+    public CustomSounds(int id, string name, AudioClip sound, string type)
     {
-        this.id = ID;
-        this.name = NAME;
-        this.sound = AS;
+        this.id = id;
+        this.name = name;
+        this.sound = sound;
 		this.type = type;
     }
 

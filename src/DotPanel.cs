@@ -32,12 +32,12 @@ using UnityEngine.UI;
               Avatar
              };
         /// <summary>
-        /// Per category: couter is the last valid index (Count - 1) and curentConter is the index
+        /// Per category: lastIndex is the last valid index (Count - 1) and currentIndex is the index
         /// currently shown.
         /// </summary>
-        public static Dictionary<ItemCustom, List<SkinPremiumCustom>> dorListSprite = new Dictionary<ItemCustom, List<SkinPremiumCustom>>();
-        private static Dictionary<ItemCustom, int> couter = new Dictionary<ItemCustom, int>();
-        private static Dictionary<ItemCustom, int> curentConter = new Dictionary<ItemCustom, int>();
+        public static Dictionary<ItemCustom, List<SkinPremiumCustom>> skinLists = new Dictionary<ItemCustom, List<SkinPremiumCustom>>();
+        private static Dictionary<ItemCustom, int> lastIndex = new Dictionary<ItemCustom, int>();
+        private static Dictionary<ItemCustom, int> currentIndex = new Dictionary<ItemCustom, int>();
 
         private AvatarPanel avatarPanel;
         private UserInfo userInfo;
@@ -60,48 +60,48 @@ using UnityEngine.UI;
 
         /// <summary>
         /// The skin list is built only on the first call, and later calls reuse it. Both branches
-        /// then move curentConter to the profile's current skin. If the skin is empty or not found,
+        /// then move currentIndex to the profile's current skin. If the skin is empty or not found,
         /// the index stays at 0.
         /// </summary>
         public void Init()
         {
             //AvatarInit
-            if (!DotPanel.dorListSprite.ContainsKey(ItemCustom.Avatar))
+            if (!DotPanel.skinLists.ContainsKey(ItemCustom.Avatar))
             {
             DownloadAllSkins();
-            List<SkinPremiumCustom> customs = DotPanel.dorListSprite[ItemCustom.Avatar];
+            List<SkinPremiumCustom> customs = DotPanel.skinLists[ItemCustom.Avatar];
             // With an empty skin list this stores -1, and NextCLick and BackClick do nothing.
-            DotPanel.couter.Add(ItemCustom.Avatar, customs.Count - 1);
-            DotPanel.curentConter.Add(ItemCustom.Avatar, 0);
-            for (int k = 0; k <= DotPanel.couter[DotPanel.ItemCustom.Avatar]; k++)
+            DotPanel.lastIndex.Add(ItemCustom.Avatar, customs.Count - 1);
+            DotPanel.currentIndex.Add(ItemCustom.Avatar, 0);
+            for (int k = 0; k <= DotPanel.lastIndex[DotPanel.ItemCustom.Avatar]; k++)
             {
                 if (ProfilesManager.skin == "") break;
-                if (ProfilesManager.skin == DotPanel.dorListSprite[ItemCustom.Avatar][k].name)
+                if (ProfilesManager.skin == DotPanel.skinLists[ItemCustom.Avatar][k].name)
                 {
-                    avatar.sprite = DotPanel.dorListSprite[ItemCustom.Avatar][k].sprite;
-                    dotPanel[0].text = DotPanel.dorListSprite[ItemCustom.Avatar][k].name;
+                    avatar.sprite = DotPanel.skinLists[ItemCustom.Avatar][k].sprite;
+                    dotPanel[0].text = DotPanel.skinLists[ItemCustom.Avatar][k].name;
                     break;
                 }
-                DotPanel.curentConter[DotPanel.ItemCustom.Avatar]++;
+                DotPanel.currentIndex[DotPanel.ItemCustom.Avatar]++;
             }
         }
 
-            if (DotPanel.dorListSprite.ContainsKey(ItemCustom.Avatar))
+            if (DotPanel.skinLists.ContainsKey(ItemCustom.Avatar))
             {
-                DotPanel.curentConter[DotPanel.ItemCustom.Avatar] = 0;
-                for (int k = 0; k <= DotPanel.couter[DotPanel.ItemCustom.Avatar]; k++)
+                DotPanel.currentIndex[DotPanel.ItemCustom.Avatar] = 0;
+                for (int k = 0; k <= DotPanel.lastIndex[DotPanel.ItemCustom.Avatar]; k++)
                 {
                     if (ProfilesManager.skin == "") break;
-                    if (ProfilesManager.skin == DotPanel.dorListSprite[ItemCustom.Avatar][k].name)
+                    if (ProfilesManager.skin == DotPanel.skinLists[ItemCustom.Avatar][k].name)
                     {
-                        avatar.sprite = DotPanel.dorListSprite[ItemCustom.Avatar][k].sprite;
-                        dotPanel[0].text = DotPanel.dorListSprite[ItemCustom.Avatar][k].name;
+                        avatar.sprite = DotPanel.skinLists[ItemCustom.Avatar][k].sprite;
+                        dotPanel[0].text = DotPanel.skinLists[ItemCustom.Avatar][k].name;
                         break;
                     }
-                    DotPanel.curentConter[DotPanel.ItemCustom.Avatar]++;
+                    DotPanel.currentIndex[DotPanel.ItemCustom.Avatar]++;
                 }
-                if (DotPanel.curentConter[DotPanel.ItemCustom.Avatar] > DotPanel.couter[DotPanel.ItemCustom.Avatar])
-                    DotPanel.curentConter[DotPanel.ItemCustom.Avatar] = 0;
+                if (DotPanel.currentIndex[DotPanel.ItemCustom.Avatar] > DotPanel.lastIndex[DotPanel.ItemCustom.Avatar])
+                    DotPanel.currentIndex[DotPanel.ItemCustom.Avatar] = 0;
             }
 
         }
@@ -112,30 +112,30 @@ using UnityEngine.UI;
         /// </summary>
         public void NextCLick(int item)
         {
-            ItemCustom itemCustom1 = (ItemCustom)item;
-            if (couter[itemCustom1] < 0) return;
-            if (curentConter[itemCustom1] == 0 && couter[itemCustom1] > 0)
+            ItemCustom itemCustom = (ItemCustom)item;
+            if (lastIndex[itemCustom] < 0) return;
+            if (currentIndex[itemCustom] == 0 && lastIndex[itemCustom] > 0)
             {
-                curentConter[itemCustom1]++;
+                currentIndex[itemCustom]++;
             }
-            else if (curentConter[itemCustom1] == couter[itemCustom1])
+            else if (currentIndex[itemCustom] == lastIndex[itemCustom])
             {
-                curentConter[itemCustom1] = 0;
+                currentIndex[itemCustom] = 0;
             }
-            else if (curentConter[itemCustom1] < couter[itemCustom1])
+            else if (currentIndex[itemCustom] < lastIndex[itemCustom])
             {
-                curentConter[itemCustom1]++;
+                currentIndex[itemCustom]++;
             }
 
-            dotPanel[(int) itemCustom1].text = dorListSprite[itemCustom1][curentConter[itemCustom1]].name;
-            if ((int) itemCustom1 == 0) avatar.sprite = dorListSprite[itemCustom1][curentConter[itemCustom1]].sprite;
+            dotPanel[(int) itemCustom].text = skinLists[itemCustom][currentIndex[itemCustom]].name;
+            if (itemCustom == ItemCustom.Avatar) avatar.sprite = skinLists[itemCustom][currentIndex[itemCustom]].sprite;
 
             // The purchase id is the category's prefix from namePremiumItem joined to the skin
             // name. The list must be indexed by the enum value.
-            listButtonUse[(int) itemCustom1].gameObject.SetActive(
-                ProfilesManager.items.IsPurchased(namePremiumItem[(int)itemCustom1] + dorListSprite[itemCustom1][curentConter[itemCustom1]].name));
-            listButtonBuyIt[(int) itemCustom1].gameObject.SetActive(!ProfilesManager.items.IsPurchased(
-                    namePremiumItem[(int)itemCustom1] + dorListSprite[itemCustom1][curentConter[itemCustom1]].name));
+            listButtonUse[(int) itemCustom].gameObject.SetActive(
+                ProfilesManager.items.IsPurchased(namePremiumItem[(int)itemCustom] + skinLists[itemCustom][currentIndex[itemCustom]].name));
+            listButtonBuyIt[(int) itemCustom].gameObject.SetActive(!ProfilesManager.items.IsPurchased(
+                    namePremiumItem[(int)itemCustom] + skinLists[itemCustom][currentIndex[itemCustom]].name));
                
         }
 
@@ -144,24 +144,24 @@ using UnityEngine.UI;
     /// </summary>
     public void BackClick(int item)
         {
-        ItemCustom itemCustom1 = (ItemCustom) item;
-        if (couter[itemCustom1] < 0) return;
-        if (curentConter[itemCustom1] == 0)
+        ItemCustom itemCustom = (ItemCustom) item;
+        if (lastIndex[itemCustom] < 0) return;
+        if (currentIndex[itemCustom] == 0)
         {
-            curentConter[itemCustom1] = couter[itemCustom1];
+            currentIndex[itemCustom] = lastIndex[itemCustom];
         }
-        else if (curentConter[itemCustom1] <= couter[itemCustom1])
+        else if (currentIndex[itemCustom] <= lastIndex[itemCustom])
         {
-            curentConter[itemCustom1]--;
+            currentIndex[itemCustom]--;
         }
         
-        dotPanel[(int) itemCustom1].text = dorListSprite[itemCustom1][curentConter[itemCustom1]].name;
-        if ((int) itemCustom1 == 0) avatar.sprite = dorListSprite[itemCustom1][curentConter[itemCustom1]].sprite;
+        dotPanel[(int) itemCustom].text = skinLists[itemCustom][currentIndex[itemCustom]].name;
+        if (itemCustom == ItemCustom.Avatar) avatar.sprite = skinLists[itemCustom][currentIndex[itemCustom]].sprite;
 
-        listButtonUse[(int) itemCustom1].gameObject.SetActive(
-                 ProfilesManager.items.IsPurchased(namePremiumItem[(int)itemCustom1] + dorListSprite[itemCustom1][curentConter[itemCustom1]].name));
-        listButtonBuyIt[(int) itemCustom1].gameObject.SetActive(!ProfilesManager.items.IsPurchased(
-                    namePremiumItem[(int)itemCustom1] + dorListSprite[itemCustom1][curentConter[itemCustom1]].name));
+        listButtonUse[(int) itemCustom].gameObject.SetActive(
+                 ProfilesManager.items.IsPurchased(namePremiumItem[(int)itemCustom] + skinLists[itemCustom][currentIndex[itemCustom]].name));
+        listButtonBuyIt[(int) itemCustom].gameObject.SetActive(!ProfilesManager.items.IsPurchased(
+                    namePremiumItem[(int)itemCustom] + skinLists[itemCustom][currentIndex[itemCustom]].name));
         }
 
         public void UsesClick(int item)
@@ -171,7 +171,7 @@ using UnityEngine.UI;
             {
                 case ItemCustom.Avatar:
                     // The label text is used as the skin name, so it must hold the exact name from
-                    // dorListSprite.
+                    // skinLists.
                     ProfilesManager.skin = dotPanel[(int) itemCustom].text;
                     SkinManager.GetPremiumSkin(dotPanel[(int)itemCustom].text, null, avatarPanel, userInfo);
                     ProfilesManager.SaveProfileInDevice();
@@ -189,7 +189,7 @@ using UnityEngine.UI;
                 case ItemCustom.Avatar:
                 // Closes the custom GUI and preselects the Skins tab before opening the shop.
                 customDotGui.CloseButtonClick();
-                navigation.GoToTabAfterEnable("Skins");
+                navigation.GoToTabAfterEnable(ShopTab.PREMIUM_SKINS_TAB);
                 navigation.GoToShop();
                 break;
             }
@@ -202,19 +202,19 @@ using UnityEngine.UI;
         /// </summary>
         public void DownloadAllSkins()
         {
-            List<Item> items = ProfilesManager.items.GetShopItemsByType("skin_premium");
+            List<Item> items = ProfilesManager.items.GetShopItemsByType(ItemManager.TYPE_PREMIUM_SKIN);
             int count = items.Count;
-            List<string> parns = CustomDotGUI.Split(items);
+            List<string> skinNames = CustomDotGUI.Split(items);
 
             List<SkinPremiumCustom> listSkinPremium = new List<SkinPremiumCustom>();
             for (int i = 0; i < count; i++)
             {
-                Sprite sprite = SkinManager.GetPremiumSkinFromCache(parns[i]);
-                SkinPremiumCustom skinPremiumCustom = new SkinPremiumCustom(parns[i], items[(i)].type, sprite);
+                Sprite sprite = SkinManager.GetPremiumSkinFromCache(skinNames[i]);
+                SkinPremiumCustom skinPremiumCustom = new SkinPremiumCustom(skinNames[i], items[i].type, sprite);
                 listSkinPremium.Add(skinPremiumCustom);
             }
 
 
-            dorListSprite.Add(ItemCustom.Avatar, listSkinPremium);
+            skinLists.Add(ItemCustom.Avatar, listSkinPremium);
         }
     }

@@ -112,7 +112,7 @@ public class ExperienceBar : MonoBehaviour
 	{
 		// The icon is loaded from Resources "Shop/" plus the item id and may be a Sprite or a
 		// Texture2D.
-		Object bonusObject = Resources.Load ("Shop/" + bonusItem.id);
+		Object bonusObject = Resources.Load (ShopItem.ITEM_IMG_PATH + bonusItem.id);
 		if (bonusObject != null) 
 		{
 			bonusSpriteObjects.Add (bonusObject);

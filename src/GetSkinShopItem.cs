@@ -39,10 +39,10 @@ public class GetSkinShopItem : MonoBehaviour
 
     void GoToPremiumSkins()
     {
-        ShopWindow sw = FindObjectOfType<ShopWindow>();
-        if(sw != null)
+        ShopWindow shopWindow = FindObjectOfType<ShopWindow>();
+        if(shopWindow != null)
         {
-            ShopTab tab = sw.GetShopTabByName(GameManager.GM.language.GetLockit("#premium"));
+            ShopTab tab = shopWindow.GetShopTabByName(GameManager.GM.language.GetLockit("#premium"));
             if(tab != null)
             {
                 tab.SwitchTab();

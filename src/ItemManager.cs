@@ -229,14 +229,14 @@ public class ItemManager
 	public List<Item> GetAllHorn()
 	{
 		List<Item> items = new List<Item> ();
-		foreach (KeyValuePair<string, List<Item>> item in categoryListItems)
+		foreach (KeyValuePair<string, List<Item>> category in categoryListItems)
 		{
-			bool isContains = item.Key.Contains ("horn");
+			bool isContains = category.Key.Contains ("horn");
 			if (isContains)
 			{
-				foreach (Item _i in item.Value)
+				foreach (Item item in category.Value)
 				{
-					items.Add (_i);
+					items.Add (item);
 				}
 			}
 		}
@@ -313,18 +313,18 @@ public class ItemManager
 	/// </summary>
 	public Item GetMostExpensiveItem()
 	{
-		Item mostExp = null;
+		Item mostExpensive = null;
 		foreach (List<Item> list in categoryListItems.Values)
 		{
-			if(mostExp == null)
-				mostExp = list[0];
+			if(mostExpensive == null)
+				mostExpensive = list[0];
 
 			foreach(Item item in list)
 			{
-				if (item.price > mostExp.price)
-					mostExp = item;
+				if (item.price > mostExpensive.price)
+					mostExpensive = item;
 			}
 		}
-		return mostExp;
+		return mostExpensive;
 	}
 }

@@ -54,16 +54,14 @@ public class LoginRewardItem : MonoBehaviour {
         ShopWindow shopWindow = UnityEngine.Object.FindObjectOfType<ShopWindow>();
         
         if (shopWindow != null) {
-            bool webAnswer = false;
-            bool mobileAnswer = false;
-            webAnswer = shopWindow.loggedOnWeb;
-            mobileAnswer = true;
+            bool webAnswer = shopWindow.loggedOnWeb;
+            bool mobileAnswer = true;
             webAnswerText.text = webAnswer ? GameManager.GM.language.GetLockit("#yes"): GameManager.GM.language.GetLockit("#no");
             webAnswerText.color = webAnswer ? Color.green : Color.red;
             mobileAnswerText.text = mobileAnswer ? GameManager.GM.language.GetLockit("#yes") : GameManager.GM.language.GetLockit("#no");
             mobileAnswerText.color = mobileAnswer ? Color.green : Color.red;
             // In every other case both buttons stay disabled, so no claim listener can fire.
-            if (webAnswer == true && mobileAnswer == true && ProfilesManager.bothDevicesReward == false) {
+            if (webAnswer && mobileAnswer && !ProfilesManager.bothDevicesReward) {
                 getRewardButton.interactable = true;
                 getRewardButton.onClick.AddListener(() => OnGetRewardClicked());
                 slotButton.enabled = true;
@@ -91,12 +89,12 @@ public class LoginRewardItem : MonoBehaviour {
         // claim again.
         getRewardButton.interactable = false;
         slotButton.enabled = false;
-        MasterServerCommand s = MasterServerCommand.SpecialEvent(MasterServerCommand.SpecialEventType.PREMIUM_LOGGING);
-        GameManager.GM.clientToMasterServer.SendCommand(s);
+        MasterServerCommand command = MasterServerCommand.SpecialEvent(MasterServerCommand.SpecialEventType.PREMIUM_LOGGING);
+        GameManager.GM.clientToMasterServer.SendCommand(command);
         ShopWindow shopWindow = UnityEngine.Object.FindObjectOfType<ShopWindow>();
         if (shopWindow != null) {
-            // Rebuilds the free-coins tab so it shows the state after the claim.
-            shopWindow.RefreshFreeCoinsTab();
+            // Rebuilds the beeps tab so it shows the state after the claim.
+            shopWindow.RefreshBeepsTab();
         }
     }
 }

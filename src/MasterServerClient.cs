@@ -784,14 +784,14 @@ public class MasterServerClient : MonoBehaviour
         if (shopWindow.isOpen)
         {
             shopWindow.RefreshMyStuffTab();
-            shopWindow.RefreshFreeCoinsTab();
+            shopWindow.RefreshBeepsTab();
         }
 
         // Only exp, food and mass items count down here; skins keep an absolute timestamp instead,
         // as the log below shows.
-        allBonuses = ProfilesManager.items.GetPlayerItems("exp");
-        allBonuses.AddRange(ProfilesManager.items.GetPlayerItems("food"));
-        allBonuses.AddRange(ProfilesManager.items.GetPlayerItems("mass"));
+        allBonuses = ProfilesManager.items.GetPlayerItems(ItemManager.EXP_CATEGORY);
+        allBonuses.AddRange(ProfilesManager.items.GetPlayerItems(ItemManager.FOOD_CATEGORY));
+        allBonuses.AddRange(ProfilesManager.items.GetPlayerItems(ItemManager.MASS_CATEGORY));
         // The timer is cancelled before being restarted so repeated Stats messages do not stack
         // several countdowns ticking faster than once per second.
         CancelInvoke("CheckTimeToEndForPlayerItems");

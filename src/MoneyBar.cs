@@ -19,16 +19,16 @@ public class MoneyBar : MonoBehaviour
     }
 
 
-    public void UpdateCoins(int newCointAmount)
+    public void UpdateCoins(int newCoinAmount)
     {
-        this.playersCoins = newCointAmount;
+        this.playersCoins = newCoinAmount;
         this.howMuchCoins.text = this.playersCoins.ToString();
         this.MoneyBarValue();
     }
 
     public void GoToShop()
     {
-        navigation.GoToTabAfterEnable("Premium");
+        navigation.GoToTabAfterEnable(ShopTab.PREMIUM_TAB);
         navigation.GoToShop();
     }
 

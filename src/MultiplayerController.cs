@@ -142,9 +142,9 @@ public class MultiplayerController : MonoBehaviour {
 		// Bonuses, their countdown and the exp bar exist only for logged-in players. allBonuses
 		// stays unset otherwise.
 		if (GameManager.GM.IsLogged) {
-			allBonuses = ProfilesManager.items.GetPlayerItems("exp");
-			allBonuses.AddRange(ProfilesManager.items.GetPlayerItems("food"));
-			allBonuses.AddRange(ProfilesManager.items.GetPlayerItems("mass"));
+			allBonuses = ProfilesManager.items.GetPlayerItems(ItemManager.EXP_CATEGORY);
+			allBonuses.AddRange(ProfilesManager.items.GetPlayerItems(ItemManager.FOOD_CATEGORY));
+			allBonuses.AddRange(ProfilesManager.items.GetPlayerItems(ItemManager.MASS_CATEGORY));
 			InvokeRepeating("CheckTimeToEndForPlayerItems", 0f, 1f);
 
 			gameExpBar.gameObject.SetActive(true);

@@ -8,7 +8,7 @@ using System;
 /// </summary>
 public class NotificationManager : MonoBehaviour {
 
-	private const int TWENTY_FOUR_HOURS = 1;
+	private const int DAILY_NOTIFICATION_ID = 1;
 	private const string NOTIFICATION_REWARD_TIME = "notification_reward_time";
 	private const int REWARD_TIME = 60 * 60 * 24;
 
@@ -78,7 +78,7 @@ public class NotificationManager : MonoBehaviour {
 	}
 	
 	private static void Cancel() {
-		CancelNotification( TWENTY_FOUR_HOURS );
+		CancelNotification( DAILY_NOTIFICATION_ID );
 	}
 
 	private static void CancelNotification( int id ) {
@@ -108,9 +108,9 @@ public class NotificationManager : MonoBehaviour {
 		var message = "Press here, doge has something special!";
 		var ticker = "Doge got a suprise for you!";
         int delay = 86400000;
-		// Scheduled under id TWENTY_FOUR_HOURS, the same id Cancel uses, so rescheduling and
+		// Scheduled under id DAILY_NOTIFICATION_ID, the same id Cancel uses, so rescheduling and
 		// cancelling act on one notification.
-		var builder = new NotificationBuilder( TWENTY_FOUR_HOURS, title, message );
+		var builder = new NotificationBuilder( DAILY_NOTIFICATION_ID, title, message );
 		builder.setTicker( ticker ).setDefaults( -1 ).setAlertOnlyOnce( true )
 			.setAutoCancel( true ).setSmallIcon( "small_icon" )
 				.setLargeIcon( "large_icon" ).setDelay( delay );

@@ -37,8 +37,8 @@ public class PremiumHorn : MonoBehaviour {
         buyHorn = hornName.text;
         if (CustomDotGUI.soundList[buyHorn].Type == "coins")
         {
-            MasterServerCommand mc = MasterServerCommand.BuyItem("horn_" + buyHorn + "_" + CustomDotGUI.soundList[buyHorn].Type);
-            GameManager.GM.clientToMasterServer.SendCommand(mc);
+            MasterServerCommand command = MasterServerCommand.BuyItem("horn_" + buyHorn + "_" + CustomDotGUI.soundList[buyHorn].Type);
+            GameManager.GM.clientToMasterServer.SendCommand(command);
         }
         else if (CustomDotGUI.soundList[buyHorn].Type == "money_0")
         {
@@ -63,11 +63,11 @@ public class PremiumHorn : MonoBehaviour {
     /// Coin horns show their coin cost, and money horns show the store price cached in price, or
     /// "0" if that price is not loaded yet.
     /// </summary>
-    public void SetPremiumHorn(string name, int cost, AudioClip clip, AudioSource AS, List<string> hornListHave, GameObject slot)
+    public void SetPremiumHorn(string name, int cost, AudioClip clip, AudioSource source, List<string> hornListHave, GameObject slot)
     {
         hornName.text = name;
         hornClip = clip;
-        audioSource = AS;
+        audioSource = source;
 
         if (CustomDotGUI.soundList[name].Type == "coins")
         {
@@ -100,12 +100,12 @@ public class PremiumHorn : MonoBehaviour {
     /// Overload for a horn that is already owned. It hides the buy controls and only keeps the
     /// preview.
     /// </summary>
-    public void SetPremiumHorn(string name, AudioClip clip, AudioSource AS, List<string> hornListHave, GameObject slot)
+    public void SetPremiumHorn(string name, AudioClip clip, AudioSource source, List<string> hornListHave, GameObject slot)
     {
         hornName.text = name;
         gameObjectButtonGate.SetActive(false);
         hornClip = clip;
-        audioSource = AS;
+        audioSource = source;
 
     }
 

@@ -21,7 +21,7 @@ public class RateQuestionDescription : MonoBehaviour
 	{
 		// Back is routed to a handler that only logs, so the hardware Back key cannot close this
 		// pop-up while it is shown. Hide clears it.
-		EventBack.BackBehaviour = new Action(() => { Logger.Log(string.Empty); });
+		EventBack.BackBehaviour = () => { Logger.Log(string.Empty); };
 		gameObject.SetActive(true);
 	}
 	

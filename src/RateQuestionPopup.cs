@@ -17,7 +17,7 @@ public class RateQuestionPopup : MonoBehaviour
 
 	public void Show()
 	{
-		EventBack.BackBehaviour = new Action(() => { Logger.Log(string.Empty); });
+		EventBack.BackBehaviour = () => { Logger.Log(string.Empty); };
 		gameObject.SetActive(true);
 	}
 

@@ -34,7 +34,7 @@ public class RateUsPopup : MonoBehaviour
 	public void Init(string popupTitle, string popupDesc, string rate, string remind, string never)
 	{
 		title.text = popupTitle;
-		Item item = ProfilesManager.items.GetShopSpecialItem ("rating");
+		Item item = ProfilesManager.items.GetShopSpecialItem (ItemManager.SPECIAL_EVENT_RATING);
 		// Abs makes a negative stored price display as positive, so -50 shows as 50.
 		int price = item != null ? Mathf.Abs (item.price) : FAKE_PRICE;
 		description.text = GameManager.GM.language.GetLockit ("#rate_popup_desc", price.ToString());
@@ -52,8 +52,8 @@ public class RateUsPopup : MonoBehaviour
 	public void Rate()
 	{
 		//give a reward			
-		MasterServerCommand a = MasterServerCommand.SpecialEvent(MasterServerCommand.SpecialEventType.RATING);		
-		GameManager.GM.clientToMasterServer.SendCommand (a);
+		MasterServerCommand command = MasterServerCommand.SpecialEvent(MasterServerCommand.SpecialEventType.RATING);		
+		GameManager.GM.clientToMasterServer.SendCommand (command);
 		// This is empty until SetAndroidAppUrl is called.
 		Application.OpenURL (androidAppUrl);
 		GameManager.GM.playerSettings.rateDone = true;

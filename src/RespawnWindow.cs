@@ -67,7 +67,7 @@ public class RespawnWindow : MonoBehaviour
         }
 
         // premium respawn for coins
-        var respawnItem = ProfilesManager.items.GetShopSpecialItem("respawn");
+        var respawnItem = ProfilesManager.items.GetShopSpecialItem(ItemManager.SPECIAL_EVENT_RESPAWN);
 
         if (respawnItem != null)
         {

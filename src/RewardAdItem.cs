@@ -46,10 +46,10 @@ public class RewardAdItem : MonoBehaviour {
             GameManager.GM.ads.ShowRewardedAd();
         }
         else {
-            MasterServerClient mscInstance = UnityEngine.Object.FindObjectOfType<MasterServerClient>();
-            if (mscInstance != null) {
+            MasterServerClient masterServerClient = UnityEngine.Object.FindObjectOfType<MasterServerClient>();
+            if (masterServerClient != null) {
                 Debug.Log("KURWAJAPIERDOLEna");
-                mscInstance.buyResponseWindow.Show("We don't have for you any ad at this moment!", false, string.Empty);
+                masterServerClient.buyResponseWindow.Show("We don't have for you any ad at this moment!", false, string.Empty);
             }
         }
     }

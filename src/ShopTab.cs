@@ -38,9 +38,9 @@ public class ShopTab : MonoBehaviour
 	public const string PREMIUM_TAB = "Premium";
 	public const string BONUSES_TAB = "Bonuses";
 	public const string PREMIUM_SKINS_TAB = "Skins";
-	public const string FREE_COINS_TAB = "Bip";
+	public const string BEEPS_TAB = "Bip";
 	public const string MY_STUFF_TAB = "My Stuff";
-	public const string STUFF = "Stuff";
+	public const string STUFF_TAB = "Stuff";
 
 	/// <summary>
 	/// Shared by every tab, so that only one tab is shown as active at a time.

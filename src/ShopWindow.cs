@@ -162,7 +162,7 @@ public class ShopWindow : MonoBehaviour {
         AddGetSkinItemShop();
     }
 
-    public void RefreshFreeCoinsTab() {
+    public void RefreshBeepsTab() {
         // Rebuilds the horn tab (index 4) from the full horn list.
         tabs[4].RemoveAllElementsFromScrollView();
         
@@ -314,10 +314,10 @@ public class ShopWindow : MonoBehaviour {
 		// ascending price. OrderBy is stable, so prices 30, 10, 20 become 10, 20, 30 and equal
 		// prices keep their server order.
 		var bonusNames = new List<string>();
-		bonusNames.Add("exp");
-		bonusNames.Add("food");
-		bonusNames.Add("mass");
-		bonusNames.Add("radar");
+		bonusNames.Add(ItemManager.EXP_CATEGORY);
+		bonusNames.Add(ItemManager.FOOD_CATEGORY);
+		bonusNames.Add(ItemManager.MASS_CATEGORY);
+		bonusNames.Add(ItemManager.RADAR_CATEGORY);
 		var list = new List<Item>();
 
         foreach (var bonusName in bonusNames) {
@@ -346,7 +346,7 @@ public class ShopWindow : MonoBehaviour {
     private void AddRewardedAdItemShop() {
         GameObject go = Instantiate(rewardAdShopItemPrefab);
 		RewardAdItem itemSlot = go.GetComponent<RewardAdItem>();
-        Item rewarded = ProfilesManager.items.GetShopSpecialItem("advert");
+        Item rewarded = ProfilesManager.items.GetShopSpecialItem(ItemManager.SPECIAL_EVENT_ADVERT);
 
         // The slot appears only when the server has an "advert" special item.
         if (rewarded != null) {
@@ -360,7 +360,7 @@ public class ShopWindow : MonoBehaviour {
     private void AddLoggingItemShop() {
         GameObject go = Instantiate(loginShopItemPrefab);
 		LoginRewardItem itemSlot = go.GetComponent<LoginRewardItem>();
-        Item loginReward = ProfilesManager.items.GetShopSpecialItem("both_devices");
+        Item loginReward = ProfilesManager.items.GetShopSpecialItem(ItemManager.SPECIAL_EVENT_BOTH_DEVICES);
 
         // The slot appears only when the server has a "both_devices" special item.
         if (loginReward != null) {
@@ -382,14 +382,14 @@ public class ShopWindow : MonoBehaviour {
 		for (int i = 0; i < item.Count; i++) {
 			GameObject go = Instantiate(premiumHornPrefab);
 			var itemSlot = go.GetComponent<PremiumHorn>();
-			Item loginReward = ProfilesManager.items.GetShopSpecialItem("both_devices");
+			Item loginReward = ProfilesManager.items.GetShopSpecialItem(ItemManager.SPECIAL_EVENT_BOTH_DEVICES);
 
 			// Horn slots are added only when the "both_devices" item exists. Otherwise the tab
 			// stays empty.
 			if (loginReward != null) {
 				var hornSource = customDotGui.GetComponent<AudioSource>();
 
-				itemSlot.SetPremiumHorn(horn[i], item[i].price, CustomDotGUI.soundList[horn[i]].sound, hornSource, CustomDotGUI.yourSoundsHave, go);
+				itemSlot.SetPremiumHorn(horn[i], item[i].price, CustomDotGUI.soundList[horn[i]].sound, hornSource, CustomDotGUI.ownedHorns, go);
 				tabs[4].AddItemToScrollView(go);
 			} else {
 				Destroy(go);
@@ -412,7 +412,7 @@ public class ShopWindow : MonoBehaviour {
         if (itemSlot != null) {
 			var hornSource = customDotGui.GetComponent<AudioSource>();
 
-			itemSlot.SetPremiumHorn(horn[1], CustomDotGUI.soundList[horn[1]].sound, hornSource, CustomDotGUI.yourSoundsHave, go);
+			itemSlot.SetPremiumHorn(horn[1], CustomDotGUI.soundList[horn[1]].sound, hornSource, CustomDotGUI.ownedHorns, go);
         }
         return go;
     }
@@ -424,7 +424,7 @@ public class ShopWindow : MonoBehaviour {
     private void CreateSkinItems() {
         GameObject randSkinPremiumSlot = Instantiate(randomSkinShopItemPrefab);
 		var randPremItemSlot = randSkinPremiumSlot.GetComponent<ShopItem>();
-		var randomizerPremium = ProfilesManager.items.GetShopItemsWithCategoryParam("draw_premium_skin");
+		var randomizerPremium = ProfilesManager.items.GetShopItemsWithCategoryParam(ItemManager.PREMIUM_SKIN_CATEGORY);
         Item randomItemPremium = randomizerPremium.Count > 0 ? randomizerPremium[0] : null;
 
         if (randomItemPremium != null) {
@@ -436,7 +436,7 @@ public class ShopWindow : MonoBehaviour {
         
         GameObject randSkinSpecialSlot = Instantiate(randomSkinShopItemPrefab);
 		var randSpecItemSlot = randSkinSpecialSlot.GetComponent<ShopItem>();
-        var randomizerSpecial = ProfilesManager.items.GetShopItemsWithCategoryParam("draw_special_skin");
+        var randomizerSpecial = ProfilesManager.items.GetShopItemsWithCategoryParam(ItemManager.SPECIAL_SKIN_CATEGORY);
 		Item randomItemSpecial = randomizerSpecial.Count > 0 ? randomizerSpecial[0] : null;
 
         if (randomItemSpecial != null) {
@@ -447,7 +447,7 @@ public class ShopWindow : MonoBehaviour {
         }
 
         UnityEngine.Purchasing.Product premiumSkinProduct = IAPManager.iap.GetProduct("premium_skin");
-        List<Item> premiumSkinsItems = ProfilesManager.items.GetShopItemsByType("skin_premium");
+        List<Item> premiumSkinsItems = ProfilesManager.items.GetShopItemsByType(ItemManager.TYPE_PREMIUM_SKIN);
         for (int i = 0; i < premiumSkinsItems.Count; i++) {
             GameObject go = Instantiate(premiumSkinShopItemPrefab);
             ShopItem itemSlot = go.GetComponent<ShopItem>();
@@ -463,7 +463,7 @@ public class ShopWindow : MonoBehaviour {
         }
 
         UnityEngine.Purchasing.Product specialSkinProduct = IAPManager.iap.GetProduct("special_skin");
-        List<Item> specialSkinsItems = ProfilesManager.items.GetShopItemsByType("skin_special");
+        List<Item> specialSkinsItems = ProfilesManager.items.GetShopItemsByType(ItemManager.TYPE_SPECIAL_SKIN);
         for (int i = 0; i < specialSkinsItems.Count; i++) {
             GameObject go = Instantiate(specialSkinShopItemPrefab);
             ShopItem itemSlot = go.GetComponent<ShopItem>();

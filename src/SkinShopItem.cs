@@ -72,7 +72,7 @@ public class SkinShopItem : MonoBehaviour {
             ShopWindow shopWindow = FindObjectOfType<ShopWindow>();
             if (shopWindow != null) {
                 // Only finds the tab if its localized name equals "My Stuff".
-                ShopTab shopTab = shopWindow.GetShopTabByName("My Stuff");
+                ShopTab shopTab = shopWindow.GetShopTabByName(ShopTab.MY_STUFF_TAB);
                 if (shopTab != null) {
                     lastSkinShopItem = shopTab.GetItemSlot(ProfilesManager.skin);
                 }

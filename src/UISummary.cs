@@ -130,10 +130,10 @@ public class UISummary : MonoBehaviour
 		if (!GameManager.GM.playerSettings.rateDone)
 		{
 			string originalString = "Like this game? Rate it and get 0 coins";
-			Item shopSpecialItem = ProfilesManager.items.GetShopSpecialItem("rating");
+			Item shopSpecialItem = ProfilesManager.items.GetShopSpecialItem(ItemManager.SPECIAL_EVENT_RATING);
 			// The price is shown without its sign, so a stored -50 displays as 50. If there is no
 			// "rating" item, 50 is used.
-			int reward = (shopSpecialItem != null) ? Mathf.Abs(shopSpecialItem.price) : 50;
+			int reward = (shopSpecialItem != null) ? Mathf.Abs(shopSpecialItem.price) : RateUsPopup.FAKE_PRICE;
 			// Every "0" in the template is replaced. The template has exactly one, so a reward of
 			// 120 reads "get 120 coins".
 			this.rateText.text = originalString.Replace("0", reward.ToString());

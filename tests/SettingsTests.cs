@@ -145,7 +145,7 @@ public class SettingsTests
         ProfilesManager.skin = "retired";
         Client.Do("CustomDotGUI.ClickButtonShow");
         Client.Do("DotPanel.NextCLick 0");
-        Assert.True(Shows(DotPanel.dorListSprite[DotPanel.ItemCustom.Avatar][1].name));
+        Assert.True(Shows(DotPanel.skinLists[DotPanel.ItemCustom.Avatar][1].name));
         ProfilesManager.skin = "tiger";
 
         Client.Play("StartFFAMode");
