@@ -12,11 +12,11 @@ public class ListViev {
 
 	public bool flag = false;
 	
-	public ListViev(string p, int id){
+	public ListViev(string playerName, int id){
 
         Debug.Log("=======Konstruktor wywłany===========");
 
-	    PlayerName = p;
+	    PlayerName = playerName;
 	    idPlayer = id;
 	}
 

@@ -258,12 +258,12 @@ public class AchievementManager
 
     private Sprite LoadImage(Type achievType)
     {
-        Sprite s = Resources.Load<Sprite>("Achievs/" + achievType);
-        if (s == null)
+        Sprite sprite = Resources.Load<Sprite>("Achievs/" + achievType);
+        if (sprite == null)
         {
             Logger.LogError(achievType + " sprite not loaded !");
         }
-        return s;
+        return sprite;
     }
 
     /// <summary>

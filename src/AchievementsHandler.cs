@@ -63,9 +63,9 @@ public class AchievementsHandler : MonoBehaviour {
             // Copied to a local so each listener keeps its own description.
             string tempDesc = achievs[currentAchievement].GetInfo(); // to avoid lambda expression conflict
 			
-			Button myButton = achievementScript.GetButton ();
+			Button button = achievementScript.GetButton ();
 
-			myButton.onClick.AddListener (delegate {
+			button.onClick.AddListener (delegate {
                 PrintDescription(tempDesc);
                 // Only one item is enlarged at a time; the previous one returns to normal scale.
                 if (lastClickedAchievement != null)
@@ -80,7 +80,7 @@ public class AchievementsHandler : MonoBehaviour {
             // unlocked.
             if (currentAchievement == firstUnlocked)
             {
-                myButton.onClick.Invoke();
+                button.onClick.Invoke();
             }
         }
     }
@@ -95,7 +95,7 @@ public class AchievementsHandler : MonoBehaviour {
     {
         for(int i = 0; i < achievs.Count; i++)
         {
-            if (achievs[i].GetUnlocked() == true)
+            if (achievs[i].GetUnlocked())
                 return i;
         }
 

@@ -12,7 +12,7 @@ public class AwesomeStatisticsScroll : MonoBehaviour {
     private Text statsName;
     private Text statsValue;
     private int totalWidth = 2000;
-    private int columnWithin = 595;
+    private int columnWidth = 595;
 
     public void CreateStatistics(Dictionary<string, string> statsDictionary)
     {
@@ -25,14 +25,14 @@ public class AwesomeStatisticsScroll : MonoBehaviour {
         {
             GameObject statsColumn = Instantiate(statisticColumnPrefab);
             statsColumn.transform.SetParent(transform);
-            statsColumn.transform.localPosition = new Vector3(columnWithin * n, 0, 0);
+            statsColumn.transform.localPosition = new Vector3(columnWidth * n, 0, 0);
             statsColumn.transform.localScale = Vector3.one;
 
             StatisticColumn statisticColumn = statsColumn.GetComponent<StatisticColumn>();
             statColumnDictionary.Add(n, statisticColumn);
         }
 
-        totalWidth = statColumnDictionary.Count * columnWithin;
+        totalWidth = statColumnDictionary.Count * columnWidth;
         ((RectTransform)gameObject.transform).SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, totalWidth);
 
         string names = string.Empty;

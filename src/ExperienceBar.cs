@@ -79,9 +79,9 @@ public class ExperienceBar : MonoBehaviour
 		{
 			image.gameObject.SetActive (false);
 		}
-		List<StashItem> playerBonuses = ProfilesManager.items.GetPlayerItems ("exp");
-		playerBonuses.AddRange (ProfilesManager.items.GetPlayerItems ("food"));
-		playerBonuses.AddRange (ProfilesManager.items.GetPlayerItems ("mass"));
+		List<StashItem> playerBonuses = ProfilesManager.items.GetPlayerItems (ItemManager.EXP_CATEGORY);
+		playerBonuses.AddRange (ProfilesManager.items.GetPlayerItems (ItemManager.FOOD_CATEGORY));
+		playerBonuses.AddRange (ProfilesManager.items.GetPlayerItems (ItemManager.MASS_CATEGORY));
 		for (int i = 0; i < playerBonuses.Count; ++i) 
 		{
 			if (i >= bonuses.Count)

@@ -85,7 +85,7 @@ public class MenuSettingsPanel : MonoBehaviour
         this.radarToogle.isOn = value;
 
         //check, if radar is excisting
-        bool hasRadar = value && ProfilesManager.items.GetPlayerItem("radar") != null;
+        bool hasRadar = value && ProfilesManager.items.GetPlayerItem(ItemManager.STUFF_ITEM_RADAR) != null;
         this.radar.SetActive(hasRadar);
 
     }

@@ -126,9 +126,9 @@ public class Navigation : MonoBehaviour {
 		
 		// Stats shows server messages only while open; the flag is cleared again in
 		// GoToSettingsFromStats.
-		MasterServerClient ms = FindObjectOfType<MasterServerClient>();
-		if( ms != null )
-			ms.ShowMessage = true;
+		MasterServerClient masterServerClient = FindObjectOfType<MasterServerClient>();
+		if( masterServerClient != null )
+			masterServerClient.ShowMessage = true;
 		
 		settings.SetActive(false);
 		stats.SetActive(true);
@@ -139,9 +139,9 @@ public class Navigation : MonoBehaviour {
 
 		EventBack.BackBehaviour = () => {GoToMainFromSettings();};
 		
-		MasterServerClient ms = FindObjectOfType<MasterServerClient>();
-		if( ms != null )
-			ms.ShowMessage = false;
+		MasterServerClient masterServerClient = FindObjectOfType<MasterServerClient>();
+		if( masterServerClient != null )
+			masterServerClient.ShowMessage = false;
 		
 		stats.SetActive(false);
 		settings.SetActive(true);

@@ -93,7 +93,7 @@ public class UIAchievementNotification : MonoBehaviour
 
     void CheckNotification()
     {
-        if(this.inProgress==false)
+        if(!this.inProgress)
         {
             if(queue!=null && queue.Count > 0)
             {

@@ -15,7 +15,7 @@ public class UISettings : MonoBehaviour
         this.fpsText.gameObject.SetActive(GameManager.GM.playerSettings.displayFps);
         this.pingText.gameObject.SetActive(GameManager.GM.playerSettings.displayPing);
         // The radar needs both the setting enabled and an owned "radar" item.
-        bool display = (GameManager.GM.playerSettings.displayRadar && ProfilesManager.items.GetPlayerItem("radar") != null);  
+        bool display = (GameManager.GM.playerSettings.displayRadar && ProfilesManager.items.GetPlayerItem(ItemManager.STUFF_ITEM_RADAR) != null);  
 		radar.SetActive(display);  
     }
 }
