@@ -245,8 +245,7 @@ public class ItemManager
 
     public List<StashItem> GetAllHornPlayer()
     {
-        List<StashItem> items = new List<StashItem>();
-        return items;
+        return new List<StashItem>();
     }
 
     /// <summary>

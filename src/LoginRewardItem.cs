@@ -51,7 +51,7 @@ public class LoginRewardItem : MonoBehaviour {
         getReward.text = GameManager.GM.language.GetLockit("#get_reward");
         // The price is shown as a positive number, e.g. -500 displays as 500.
         descriptionText.text = GameManager.GM.language.GetLockit("#log_on_web_and_mobile", Mathf.Abs(item.price).ToString());
-        ShopWindow shopWindow = UnityEngine.Object.FindObjectOfType<ShopWindow>();
+        ShopWindow shopWindow = FindObjectOfType<ShopWindow>();
         
         if (shopWindow != null) {
             bool webAnswer = shopWindow.loggedOnWeb;
@@ -91,7 +91,7 @@ public class LoginRewardItem : MonoBehaviour {
         slotButton.enabled = false;
         MasterServerCommand command = MasterServerCommand.SpecialEvent(MasterServerCommand.SpecialEventType.PREMIUM_LOGGING);
         GameManager.GM.clientToMasterServer.SendCommand(command);
-        ShopWindow shopWindow = UnityEngine.Object.FindObjectOfType<ShopWindow>();
+        ShopWindow shopWindow = FindObjectOfType<ShopWindow>();
         if (shopWindow != null) {
             // Rebuilds the beeps tab so it shows the state after the claim.
             shopWindow.RefreshBeepsTab();

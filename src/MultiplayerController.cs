@@ -336,14 +336,13 @@ public class MultiplayerController : MonoBehaviour {
 
 	public List<PlayerDot> GetPlayerListSortByMass()
 	{
-		List<PlayerDot> temp = new List<PlayerDot>();
+		List<PlayerDot> activePlayers = new List<PlayerDot>();
 		foreach (PlayerDot player in playerList.Values)
 		{
 			if (player.Id != Config.virusPlayerId && player.Leave)
-				temp.Add(player);
+				activePlayers.Add(player);
 		}
-		List<PlayerDot> sortedNewPlayerList = temp.OrderByDescending(p => p.GetMass()).ToList();
-		return sortedNewPlayerList;
+		return activePlayers.OrderByDescending(p => p.GetMass()).ToList();
 	}
 
 	/// <summary>
@@ -544,8 +543,7 @@ public class MultiplayerController : MonoBehaviour {
 		Vector2 direction = inputController.WorldPosition;
 		// WorldPosition is used as the joystick direction. The offset grows with the square of its
 		// length: (0.5, 0) gives an offset of (25, 0), and (1, 0) gives (100, 0).
-		Vector2 result = GameManager.GM.LocalPlayer.CenterOfMass() + direction * direction.magnitude * 100f;
-		return result;
+		return GameManager.GM.LocalPlayer.CenterOfMass() + direction * direction.magnitude * 100f;
 	}
 
 	public void MakeBlend(System.Action completeCallback) {

@@ -18,7 +18,7 @@ public class PlayerListButton : MonoBehaviour
 
     private void Update()
     {
-        if (flagClick == false)
+        if (!flagClick)
         {
             GetComponent<Image>().color =oldColor;
         }
@@ -26,7 +26,7 @@ public class PlayerListButton : MonoBehaviour
 
     public void Click()
     {
-        if (flagClick == false)
+        if (!flagClick)
         {
             GetComponent<Image>().color = new Color(0.55f, 0.89f, 0.97f);
             flagClick = true;

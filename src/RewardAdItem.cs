@@ -46,7 +46,7 @@ public class RewardAdItem : MonoBehaviour {
             GameManager.GM.ads.ShowRewardedAd();
         }
         else {
-            MasterServerClient masterServerClient = UnityEngine.Object.FindObjectOfType<MasterServerClient>();
+            MasterServerClient masterServerClient = FindObjectOfType<MasterServerClient>();
             if (masterServerClient != null) {
                 Debug.Log("KURWAJAPIERDOLEna");
                 masterServerClient.buyResponseWindow.Show("We don't have for you any ad at this moment!", false, string.Empty);

@@ -268,8 +268,7 @@ public class Snake : MonoBehaviour{
         uu = u * u;
         uuu = uu * u;
 
-        Vector3 p = (uuu * p0) + (3 * uu * t * p1) + (3 * u * tt * p2) + ttt * p3;
-        return p;
+        return (uuu * p0) + (3 * uu * t * p1) + (3 * u * tt * p2) + ttt * p3;
     }
 
     private void ComputeHeadNode(){
